@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Condition a bounty asks the player to meet.
+/// </summary>
+public enum BountyRequirement
+{
+	Runs,
+	Boundaries,
+	Singles,
+	Stumped,
+	Bails,
+}
+
+public enum BountyReward
+{
+	Card,
+	Equipment,
+	Bails,
+	Achievement,
+	Machine,
+	ZacCard,
+}

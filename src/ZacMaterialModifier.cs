@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class ZacMaterialModifier : MonoBehaviour {
+	public Renderer    targetRenderer;
+	public Material    disabledMaterial;
+	public Material    enabledMaterial;
+	public int         materialIndex;
+
+	void OnEnable() {
+		// Renderer.materials returns a copy, so the changed array must be assigned back. An index
+		// outside the array is ignored.
+		Material[] materials = targetRenderer.materials;
+
+		if ( materialIndex < materials.Length && materialIndex >= 0 ) {
+			materials[materialIndex] = enabledMaterial;
+			targetRenderer.materials = materials;
+		}
+	}
+
+	void OnDisable() {
+		Material[] materials = targetRenderer.materials;
+
+		if ( materialIndex < materials.Length && materialIndex >= 0 ) {
+			materials[materialIndex] = disabledMaterial;
+			targetRenderer.materials = materials;
+		}
+	}
+}
