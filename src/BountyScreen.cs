@@ -10,6 +10,7 @@ public enum BountyRequirement
 	Singles,
 	Stumped,
 	Bails,
+	Survive,
 }
 
 public enum BountyReward
@@ -20,4 +21,5 @@ public enum BountyReward
 	Achievement,
 	Machine,
 	ZacCard,
+	CardRandom = Card,
 }

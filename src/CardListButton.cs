@@ -81,9 +81,8 @@ public class CardListButton : MonoBehaviour
 	
 	private void Update()
 	{
-		// The flag clears only once the portrait is on screen; the Single "new" tag keeps repeat
-		// frames from stacking fades while the label stays active.
-		if(newItem.gameObject.activeSelf && portrait.isVisible)
+		// The flag clears only once the portrait is on screen, and the fade starts once.
+		if(newItem.gameObject.activeSelf && portrait.isVisible && ZBAProfileController.CurrentProfile.ShowingNewCard(_cardNumber))
 		{
 			// turn off the new flag
 			ZBAProfileController.CurrentProfile.HideNewCard(_cardNumber);

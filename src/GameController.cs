@@ -266,7 +266,7 @@ public class GameController : MonoBehaviour
 
         // Transitions are declared in this order so the guarded shotgun route is considered before
         // the plain over route for the same Play signal.
-        wait.CreateTransition(GameSignals.Play, shotgunOver, guard: () => PowerLevel >= 1f);
+        wait.CreateTransition(GameSignals.Play, shotgunOver, guardCondition: () => PowerLevel >= 1f);
         wait.CreateTransition(GameSignals.Play, over);
 
 		wait.CreateTransition(GameSignals.Stumped, stumpedOut);
@@ -274,7 +274,7 @@ public class GameController : MonoBehaviour
 
 		// Ready only advances once the machine and the HUD both report ready. Regaining focus or
 		// resuming re-posts Ready so the state is not left stuck.
-		waitForBounty.CreateTransition(GameSignals.Ready, waitForInput, guard: CheckWaitReady);
+		waitForBounty.CreateTransition(GameSignals.Ready, waitForInput, guardCondition: CheckWaitReady);
 		
 		startOver.CreateTransition(GameSignals.Ready, playerReady);
 		
@@ -423,6 +423,7 @@ public class GameController : MonoBehaviour
 		this.powerLevel = 0f;
         this.runs = 0;
         this.wickets = 0;
+        _currentMachineIndex = 0;
         // Clearing these lists lets the getters rebuild them at the current numOverBalls length.
         _overResults = null;
         _overWickets = null;
@@ -497,9 +498,9 @@ public class GameController : MonoBehaviour
 			if (target.Count == 0) {
 				target.Add(item);
 			} else {
-				// The index is clamped to the shortened list, so an item at either end stays in
-				// range. For example, i=0 with offset -1 reinserts the item at 0.
-				target.Insert(Mathf.Clamp(i + diffusion[i], 0, target.Count - 1), item);
+				// The index is clamped to the insert positions of the shortened list, so an item at
+				// either end stays in range. For example, i=0 with offset -1 reinserts the item at 0.
+				target.Insert(Mathf.Clamp(i + diffusion[i], 0, target.Count), item);
 			}
 		}
 	}
@@ -712,10 +713,11 @@ public class GameController : MonoBehaviour
     }
 
     void PlayerReadyEnter() {
-        OverBowl();
-        
-        // AimTime differs between a normal ball (1) and a shotgun ball (0.1).
+        // AimTime differs between a normal ball (1) and a shotgun ball (0.1). It is set first,
+        // because OverBowl bowls at once.
         AimTime = 1f;
+        
+        OverBowl();
         
         gameHsm.Post(GameSignals.Wait);
     }
@@ -724,9 +726,9 @@ public class GameController : MonoBehaviour
 		shotgunTutorial.Show(2f);
 		Messenger.Post(GameEvents.Shotgun);
 
-        OverBowl();
-        
         AimTime = 0.1f;
+        
+        OverBowl();
         
         gameHsm.Post(GameSignals.Wait);
     }
@@ -779,7 +781,7 @@ public class GameController : MonoBehaviour
 			) {
 				overs++;
 
-				Messenger.Post(GameEvents.GameOver);
+				gameHsm.Post(GameSignals.GameOver);
 				GA.API.Design.NewEvent("GameOver:OversCompleted");
                 return;
             }

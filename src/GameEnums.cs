@@ -13,6 +13,7 @@ public enum Area
 	LowerCenter,
 	LowerRight,
 	Invalid,
+	None = Invalid,
 }
 
 public enum BBJuiceLoopType
@@ -20,6 +21,7 @@ public enum BBJuiceLoopType
 	RunOnce,
 	Loop,
 	PingPong,
+	None = RunOnce,
 }
 
 public enum BBTweenType
@@ -88,6 +90,10 @@ public enum HitResult
 	TwoRuns,
 	FourRuns = 4,
 	SixRuns = 6,
+	NoRuns = 7,
+	CrazyRuns = 8,
+	EarlyMiss = Early,
+	LateMiss = Late,
 }
 
 public enum MecanimStateEvent
@@ -135,6 +141,8 @@ public enum SwipeGestureType
 	SwipeDown,
 	SwipeLeft,
 	SwipeRight,
+	Down = SwipeDown,
+	SingleTap = Tap,
 }
 
 /// <summary>

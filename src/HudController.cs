@@ -390,7 +390,7 @@ public class HudController : MonoBehaviour
 
 			var a = background.color;
 			var b = Color.white;
-			a.a = 0f;
+			b.a = 0f;
 			BBJuice.Juice(background, (t) =>
 			{
 				background.color = BBMath.Lerp(a, b, t);

@@ -38,12 +38,11 @@ public class MachineButton : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Clears the new flag once the name label is visible; the fade keeps the label active, so
-	/// Single "new" stops duplicate fades.
+	/// Clears the new flag once the name label is visible, and fades the flag out once.
 	/// </summary>
 	private void Update()
 	{
-		if(newItem.gameObject.activeSelf && upgradeName.isVisible)
+		if(newItem.gameObject.activeSelf && upgradeName.isVisible && ZBAProfileController.CurrentProfile.ShowingNewMachine((int)machineType))
 		{
 			// turn off the new flag
 			ZBAProfileController.CurrentProfile.HideNewMachine((int)machineType);

@@ -6,6 +6,7 @@ public enum ObjectFactoryPrespawnType
 	Pool,
 	Live,
 	Initialize,
+	None = Pool,
 }
 
 /// <summary>
@@ -16,6 +17,7 @@ public enum ObjectFactoryInstanceState
     Pooled,
     Spawned,
     Fetched,
+    Unset = -1,
 }
 
 public enum ObjectFactorySpace

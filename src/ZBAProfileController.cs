@@ -25,6 +25,10 @@ public class ZBAProfileController : ProfileController<ZBAProfileController, ZBAP
 	public ZBAProfileController() {
 	}
 	
+	public static void TestAchievement(string achievement, float total) {
+		TestAchievement(achievement, total, total);
+	}
+	
 	public static void TestAchievement(string achievement, float total, float current) {
 		// An achievement counts as earned once its stored progress reaches 1, and is never tested
 		// again after that.

@@ -79,11 +79,11 @@ public class ZacController : MonoBehaviour {
 	void ValidateZac() {
 		if (zac == null) {
 			// The batter is spawned once. Later resets only rebuild the modifier list.
-			zac = ObjectFactory.Prefetch("Zac")
+			zac = (GameObject)ObjectFactory.Prefetch("Zac")
 				.Parent(transform)
 					.LocalPosition(Vector3.zero)
 					.LocalRotation(Quaternion.Euler(0,-90,0))
-				.Spawn() as GameObject;
+				.Spawn();
 
 			animator = zac.GetComponent<Animator>();
 			mecanimStates.animator = animator;

@@ -1,12 +1,5 @@
 using UnityEngine;
 
-public enum bbMessageDelivery
-{
-	SendMessage,
-	BroadcastMessage,
-	SendMessageUpwards
-}
-
 public class bbGameObjectUtility
 {
 	public static void Destruct (Behaviour argBehaviour, bbDestructMode argDestructMode)

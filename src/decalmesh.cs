@@ -11,6 +11,8 @@ public enum DecalUVOperation
 	Generated,
 	UseReceiverUV1,
 	UseReceiverUV2,
+	UseAtlas = Generated,
+	Constant,
 }
 
 public enum DecalColourOperation

@@ -9,6 +9,7 @@ public enum SegmentUVMapping
 	FollowMapping,
 	AbsolutePlanarMapping,
 	RelativePlanarMapping,
+	StretchToFit = FollowMapping,
 }
 
 public enum SegmentNormal

@@ -1,0 +1,6 @@
+namespace bbExtensionMethods
+{
+	public static class bbExtensions
+	{
+	}
+}
