@@ -6,7 +6,7 @@ using UnityEngine;
 [AddComponentMenu("DorreFen Toolkit/App/AudioManager")]
 public class AudioManager : MonoBehaviour {
     public GameObject defaultPrefab; // assign this if you need an alternative default prefab
-    public string prefabPath = "prefabs/audioSources";
+    public string prefabPath = "prefabs/audioSources/";
     public string audioPath = "audio/";
 
     public AudioSource Play(string argName, Vector3 argPosition) {

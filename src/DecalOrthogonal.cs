@@ -18,7 +18,7 @@ public class DecalOrthogonal : DecalBase {
       Vector3 center_offset = CenterOffset;
       center_offset.x *= -0.5f;
       center_offset.y *= 0.5f;
-      center_offset.z = 0.5f;
+      center_offset.z = 0f;
       b.Encapsulate(transform.TransformPoint(center_offset + new Vector3( 0.5f, 0.5f, 0f)));
       b.Encapsulate(transform.TransformPoint(center_offset + new Vector3(-0.5f, 0.5f, 0f)));
       b.Encapsulate(transform.TransformPoint(center_offset + new Vector3(-0.5f,-0.5f, 0f)));

@@ -297,7 +297,7 @@ public class DetailObjects : MonoBehaviour
     {
         if (cloud == null)
         {
-            GetComponent<DetailCloud>();
+            cloud = GetComponent<DetailCloud>();
         }
         // Runs in edit mode as well, so the mesh is rebuilt each time the component is enabled.
         BuildDetailMesh();

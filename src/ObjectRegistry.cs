@@ -247,9 +247,9 @@ public class ObjectRegistry : ScriptableObject
 
 	private void HashRegister()
 	{
-		// Rebuilds only when the cached count matches the array length. Duplicate names are
-		// skipped, which shrinks the count.
-		if (_registers != null && _registers.Count != registers.Length) return;
+		// Rebuilds when the array length differs from the cached count (a duplicate name, which is
+		// skipped, keeps it rebuilding).
+		if (_registers != null && _registers.Count == registers.Length) return;
 		if (registers == null) return;
 		_registers = new Hashtable();
 		foreach(ObjectRegister register in registers)

@@ -525,6 +525,8 @@ public class RegistrySound : MonoBehaviour
 	public RegistrySound Loops( int loops )
 	{
 		this.loops = loops;
+		// Any count other than 1 loops the source; the counter then stops it after that many passes.
+		audio.loop = loops != 1;
 		// Restarts the curves and takes a new loop-counter license, superseding earlier counters.
 		Initialize();
 

@@ -342,7 +342,8 @@ public class SoundFactory : MonoBehaviour {
 		SoundRegister.PanControl = proto.panControl;
 		SoundRegister.PanControl.Initialize();
 		
-		source.loop = loop;
+		// A loop plays until stopped (loops 0); a one-shot plays once.
+		SoundRegister.SetLoops(loop ? 0 : 1);
 		
 		if (source.pitch == 0 && Time.timeScale > 0f) {
 			source.Stop();

@@ -216,15 +216,14 @@ public class SoundFactoryInstance:MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Paused and stopped both require isPlaying, so state reports Playing for either and never
-	/// reaches those branches.
+	/// Paused keeps its play position; stopped is back at the start.
 	/// </summary>
 	public bool isPaused
 	{
 		get
 		{
 			if(audio != null)
-				return audio.isPlaying && audio.time > 0;
+				return !audio.isPlaying && audio.time > 0;
 			else 
 				return false;
 		}
@@ -235,7 +234,7 @@ public class SoundFactoryInstance:MonoBehaviour
 		get
 		{
 			if(audio != null)
-				return audio.isPlaying && audio.time == 0;
+				return !audio.isPlaying && audio.time == 0;
 			else 
 				return false;
 		}

@@ -608,6 +608,7 @@ public class SoundRegistry : ScriptableObject {
             Destroy(prefab);
             return null;
         }
+        soundController.Initialize();
         spawnSource.Play();
 
         return soundController;
@@ -697,11 +698,7 @@ public class SoundRegistry : ScriptableObject {
 
         //loops must be assigned before Initialize is called, otherwise looping sounds end after the first playback
         soundController.loops = loops;
-        if (loops < 0 ) {
-            spawnSource.loop = true;
-        } else {
-            spawnSource.loop = false;
-        }
+        spawnSource.loop = loops != 1;
 
         // Initialize runs after the clip, the volume and pitch modes and the curves are all
         // assigned. Any curve-driven volume or pitch is worked out by the controller from those

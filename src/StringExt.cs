@@ -14,9 +14,7 @@ public static class StringExt {
             }
             var firstLetter = words[i].Substring(0,1);
             var remainder = words[i].Substring(1,words[i].Length - 1);
-            // Checks the raw index, so with a leading space the first real word is capitalised
-            // too.
-            if(i > 0){
+            if(sb.Length > 0){
                 sb.Append( firstLetter.ToUpper() + remainder );
             }else{
                 sb.Append( firstLetter.ToLower() + remainder );

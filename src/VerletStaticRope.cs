@@ -77,6 +77,7 @@ public class VerletStaticRope : MonoBehaviour
 			{
 				points[i] = new VerletPoint ();
 				points[i].position = Vector3.Lerp (startPoint.position, endPoint.position, lerp * i);
+				points[i].previousPosition = points[i].position;
 				points[i].invMass = 1f;
 			}
 

@@ -15,8 +15,12 @@ public class bbGameObjectUtility
 			case bbDestructMode.DisableBehaviour:
 				argBehaviour.enabled = false;
 				break;			
-			// This mode does nothing.
+			case bbDestructMode.DisableGameObject:
+				argBehaviour.gameObject.SetActive(false);
+				break;
 			case bbDestructMode.DisableGameObjectRecursive:
+				foreach (Transform t in argBehaviour.GetComponentsInChildren<Transform>(true))
+					t.gameObject.SetActive(false);
 				break;
 		}
 	}

@@ -237,9 +237,7 @@ public class bbPolyLineUtility
         int waypointCount = argWaypoints.Length;
         int i = argStartIndex;
         float sqrMagnitude = 1f;
-        // Distances are compared squared, and the remainder is reduced by squared segment lengths
-        // rather than true lengths.
-        float distance = argDistance * argDistance;
+        float distance = argDistance;
 
         argPosition = argStartPosition;
         argDirection = Vector3.forward;
@@ -249,16 +247,16 @@ public class bbPolyLineUtility
             argDirection = argWaypoints[i] - argPosition;
             sqrMagnitude = argDirection.sqrMagnitude;
 
-            if (sqrMagnitude > distance)
+            if (sqrMagnitude > distance * distance)
             {
                 // Stops partway along the current leg, scaling by the ratio of lengths.
-                argPosition = argPosition + argDirection * Mathf.Sqrt(distance / sqrMagnitude);
+                argPosition = argPosition + argDirection * (distance / Mathf.Sqrt(sqrMagnitude));
                 break;
             }
             else
             {
                 argPosition = argWaypoints[i];
-                distance -= sqrMagnitude;
+                distance -= Mathf.Sqrt(sqrMagnitude);
             }
             i += 1; // for loop increment
         }
@@ -302,7 +300,7 @@ public class bbPolyLineUtility
             Debug.Log(string.Format("Bezier knot count must be divisible by 4, got {0}", knots.Length));
             return;
         }
-        if ((knots.Length / 4) < segment)
+        if ((knots.Length / 4) <= segment)
         {
             Debug.Log(string.Format("Segment out of range, max {0} got {1}", (knots.Length / 4), segment));
             return;

@@ -418,9 +418,17 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		/// <summary>Forgets every object, scene, asset, preference and input state; PlayerPrefs kept in the given file, or in memory.</summary>
+		/// <summary>Forgets every object (they read as destroyed), scene, asset, preference and input state; PlayerPrefs kept in the given file, or in memory.</summary>
 		public static void Reset(string prefsPath = null)
 		{
+			foreach(GameObject go in objects)
+			{
+				go.destroyed = true;
+				foreach(Component c in go.components)
+				{
+					c.destroyed = true;
+				}
+			}
 			objects.Clear();
 			pendingStart.Clear();
 			coroutines.Clear();
@@ -443,6 +451,9 @@ namespace UnityEngine
 			Application.logCallback = null;
 			Application.loadedLevelName = "";
 			Time.timeScale = 1f;
+			AudioListener.volume = 1f;
+			RenderSettings.Reset();
+			Physics.gravity = new Vector3(0f, -9.81f, 0f);
 		}
 		#endregion
 	}

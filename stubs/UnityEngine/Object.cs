@@ -227,6 +227,10 @@ namespace UnityEngine
 				if(pair.Key is Component source && !(source is Transform))
 				{
 					CopyFields(source, pair.Value, map);
+					if(source is Behaviour behaviour)
+					{
+						((Behaviour)pair.Value).enabled = behaviour.enabled;
+					}
 				}
 			}
 			Transform t = root.transform;

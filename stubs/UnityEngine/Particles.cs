@@ -1,4 +1,4 @@
-// Stand-in for the engine's scripting API: particle systems (settings stored, particles counted by their lifetimes).
+// Stand-in for the engine's scripting API: particle systems (settings stored, particles kept, moving, until their lifetimes end).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,11 +6,22 @@ namespace UnityEngine
 	/// <summary>
 	/// While playing, time runs on scaled time and the system emits emissionRate particles a second
 	/// (while enableEmission) until duration, then wraps when looping or stops. Each particle only
-	/// counts down its lifetime. Alive while playing or while any particle lives.
+	/// counts down its lifetime and moves by its velocity. Alive while playing or while any particle
+	/// lives.
 	/// </summary>
 	public class ParticleSystem : Component
 	{
-		private readonly List<float> lifetimes = new List<float>();
+		public struct Particle
+		{
+			public Vector3 position { get; set; }
+			public Vector3 velocity { get; set; }
+			public float size { get; set; }
+			public float lifetime { get; set; }
+			public float startLifetime { get; set; }
+			public Color32 color { get; set; }
+		}
+
+		private readonly List<Particle> alive = new List<Particle>();
 		private float emitAccumulator;
 		private bool playing;
 
@@ -34,7 +45,7 @@ namespace UnityEngine
 
 		public int particleCount
 		{
-			get { return lifetimes.Count; }
+			get { return alive.Count; }
 		}
 
 		public void Play(bool withChildren = true)
@@ -62,7 +73,7 @@ namespace UnityEngine
 		{
 			foreach(ParticleSystem p in Systems(withChildren))
 			{
-				p.lifetimes.Clear();
+				p.alive.Clear();
 				p.emitAccumulator = 0f;
 			}
 		}
@@ -71,7 +82,7 @@ namespace UnityEngine
 		{
 			foreach(ParticleSystem p in Systems(withChildren))
 			{
-				if(p.playing || p.lifetimes.Count > 0)
+				if(p.playing || p.alive.Count > 0)
 				{
 					return true;
 				}
@@ -83,8 +94,18 @@ namespace UnityEngine
 		{
 			if(lifetime > 0f)
 			{
-				lifetimes.Add(lifetime);
+				alive.Add(new Particle { position = position, velocity = velocity, size = size, lifetime = lifetime, startLifetime = lifetime, color = color });
 			}
+		}
+
+		/// <summary>
+		/// Copies the live particles into the array, as many as fit; returns how many.
+		/// </summary>
+		public int GetParticles(Particle[] particles)
+		{
+			int n = System.Math.Min(particles.Length, alive.Count);
+			alive.CopyTo(0, particles, 0, n);
+			return n;
 		}
 
 		private IEnumerable<ParticleSystem> Systems(bool withChildren)
@@ -105,19 +126,22 @@ namespace UnityEngine
 		{
 			base.Sleep();
 			playing = false;
-			lifetimes.Clear();
+			alive.Clear();
 			emitAccumulator = 0f;
 		}
 
 		internal override void EngineUpdate(float deltaTime)
 		{
 			float dt = deltaTime * Time.timeScale;
-			for(int i = lifetimes.Count - 1; i >= 0; i--)
+			for(int i = alive.Count - 1; i >= 0; i--)
 			{
-				lifetimes[i] -= dt;
-				if(lifetimes[i] <= 0f)
+				Particle p = alive[i];
+				p.lifetime -= dt;
+				p.position += p.velocity * dt;
+				alive[i] = p;
+				if(p.lifetime <= 0f)
 				{
-					lifetimes.RemoveAt(i);
+					alive.RemoveAt(i);
 				}
 			}
 			if(!playing)
@@ -132,7 +156,7 @@ namespace UnityEngine
 				while(emitAccumulator >= 1f)
 				{
 					emitAccumulator -= 1f;
-					lifetimes.Add(startLifetime);
+					Emit(transform.position, Vector3.zero, startSize, startLifetime, startColor);
 				}
 			}
 			if(time >= duration)
