@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -9,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	private static readonly Dictionary<UILabel, string> shown = new Dictionary<UILabel, string>();
+	private static readonly Dictionary<Component, string> shown = new Dictionary<Component, string>();
 
 	public static void Main(string[] args)
 	{
@@ -27,6 +28,7 @@ public static class Program
 	/// <summary>Resets the engine with preferences kept in the given file, registers everything and loads the main menu.</summary>
 	public static void Start(string prefsPath)
 	{
+		NewProcess();
 		Engine.Reset(prefsPath);
 		shown.Clear();
 		Scenes.Register();
@@ -35,15 +37,42 @@ public static class Program
 		PrintScreen();
 	}
 
+	/// <summary>
+	/// A second start in the same process (tests) begins as a new process would: no objects left
+	/// over, and the game's statics back at their starting values.
+	/// </summary>
+	private static void NewProcess()
+	{
+		for(GameObject[] live = UnityEngine.Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = UnityEngine.Object.FindObjectsOfType<GameObject>())
+		{
+			foreach(GameObject go in live)
+			{
+				UnityEngine.Object.DestroyImmediate(go.transform.root.gameObject);
+			}
+		}
+		ZBAProfileController.profiles = null;
+		foreach(Type type in new Type[] { typeof(Messenger), typeof(BBJuice), typeof(ObjectFactory), typeof(GameController) })
+		{
+			foreach(string name in new string[] { "appClosing", "paused" })
+			{
+				FieldInfo field = type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
+				if(field != null)
+				{
+					field.SetValue(null, false);
+				}
+			}
+		}
+	}
+
 	/// <summary>Runs one command line: click NAME, swipe up|down|left|right, tap, key NAME, wait SECONDS.</summary>
 	public static void Command(string line)
 	{
 		string[] words = line.Trim().Split(new char[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-		if(words.Length == 0)
+		if(words.Length == 0 || words[0].StartsWith("#"))
 		{
 			return;
 		}
-		string argument = words.Length > 1 ? words[1] : "";
+		string argument = words.Length > 1 ? words[1].Trim() : "";
 		switch(words[0])
 		{
 			case "click":
@@ -58,7 +87,7 @@ public static class Program
 				break;
 			case "swipe":
 				Vector2 direction = argument == "up" ? Vector2.up : argument == "down" ? -Vector2.up : argument == "left" ? -Vector2.right : Vector2.right;
-				Touches(direction * 40f, 6);
+				Touches(direction * 120f, 3);
 				break;
 			case "tap":
 				Touches(Vector2.zero, 2);
@@ -72,6 +101,12 @@ public static class Program
 				break;
 			case "wait":
 				Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
+				break;
+			case "dump":
+				foreach(GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+				{
+					System.Console.WriteLine("  obj " + go.name + " <- " + (go.transform.parent != null ? go.transform.parent.name : "") + (go.GetComponent<UILabel>() != null ? " label '" + go.GetComponent<UILabel>().text + "' vis=" + go.GetComponent<UILabel>().isVisible : ""));
+				}
 				break;
 			default:
 				System.Console.WriteLine("unknown command " + words[0]);
@@ -97,11 +132,21 @@ public static class Program
 		Engine.Step();
 	}
 
-	private static GameObject Find(string name)
+	/// <summary>
+	/// The active object called NAME (a clone answers to its original's name); NAME#N is the N-th
+	/// of them, in the order they were made.
+	/// </summary>
+	public static GameObject Find(string name)
 	{
+		int index = 1;
+		int hash = name.LastIndexOf('#');
+		if(hash > 0 && int.TryParse(name.Substring(hash + 1), out index))
+		{
+			name = name.Substring(0, hash);
+		}
 		foreach(GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 		{
-			if(go.name == name)
+			if((go.name == name || go.name == name + "(Clone)") && --index == 0)
 			{
 				return go;
 			}
@@ -109,30 +154,66 @@ public static class Program
 		return null;
 	}
 
-	/// <summary>Prints each visible label whose text is new on the screen.</summary>
+	/// <summary>
+	/// Prints each screen (a top-level object holding widgets) shown or hidden, each visible label
+	/// whose text is new, each visible bar whose fill changed, each camera whose fade changed, and
+	/// each label hidden while its screen stays up.
+	/// </summary>
 	public static void PrintScreen()
 	{
-		HashSet<UILabel> visible = new HashSet<UILabel>();
+		HashSet<Component> seen = new HashSet<Component>();
+		foreach(Transform screen in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			if(screen.parent == null && screen.childCount > 0 && screen.GetComponents<Component>().Length == 1)
+			{
+				Show(seen, screen, "shown");
+			}
+		}
 		foreach(UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
-			if(!label.isVisible)
+			if(label.isVisible && label.text.Length > 0)
 			{
-				continue;
-			}
-			visible.Add(label);
-			string text;
-			if(!shown.TryGetValue(label, out text) || text != label.text)
-			{
-				System.Console.WriteLine("  [" + label.name + "] " + label.text);
-				shown[label] = label.text;
+				Show(seen, label, label.text.Replace("\n", " "));
 			}
 		}
-		foreach(UILabel label in new List<UILabel>(shown.Keys))
+		foreach(UISprite sprite in UnityEngine.Object.FindObjectsOfType<UISprite>())
 		{
-			if(!visible.Contains(label))
+			if(sprite.isVisible && (shown.ContainsKey(sprite) || sprite.fillAmount < 1f))
 			{
-				shown.Remove(label);
+				Show(seen, sprite, "fill " + sprite.fillAmount.ToString("0.00"));
 			}
 		}
+		foreach(CameraFade.Overlay overlay in UnityEngine.Object.FindObjectsOfType<CameraFade.Overlay>())
+		{
+			Show(seen, overlay, overlay.color.a > 0.99f ? "faded out" : overlay.color.a < 0.01f ? "faded in" : "fading " + overlay.color.a.ToString("0.00"));
+		}
+		foreach(Component c in new List<Component>(shown.Keys))
+		{
+			if(!seen.Contains(c))
+			{
+				shown.Remove(c);
+				if(c != null && (c is Transform || (c is UILabel && c.transform.root.gameObject.activeInHierarchy && c.transform.root != c.transform)))
+				{
+					System.Console.WriteLine("  [" + Name(c) + "] hidden");
+				}
+			}
+		}
+	}
+
+	private static void Show(HashSet<Component> seen, Component c, string text)
+	{
+		seen.Add(c);
+		string before;
+		if(!shown.TryGetValue(c, out before) || before != text)
+		{
+			System.Console.WriteLine("  [" + Name(c) + "] " + text);
+			shown[c] = text;
+		}
+	}
+
+	/// <summary>Unnamed widgets (the game blanks some) go by their parent's name.</summary>
+	private static string Name(Component c)
+	{
+		return c.name.Length > 0 || c.transform.parent == null ? c.name : c.transform.parent.name;
 	}
 }

@@ -266,8 +266,8 @@ public class GameController : MonoBehaviour
 
         // Transitions are declared in this order so the guarded shotgun route is considered before
         // the plain over route for the same Play signal.
-        wait.CreateTransition(GameSignals.Play, over);
         wait.CreateTransition(GameSignals.Play, shotgunOver, guardCondition: () => PowerLevel >= 1f);
+        wait.CreateTransition(GameSignals.Play, over);
 
 		wait.CreateTransition(GameSignals.Stumped, stumpedOut);
 		wait.CreateTransition(GameSignals.LBW, lbwOut);

@@ -229,6 +229,7 @@ public class SwipeGesture : MonoBehaviour
 	{
 		if(UserInput.Down())
 		{
+			down = UserInput.Position();
 			SendTouch(SwipeGestureType.TouchDown);
 		}
 		

@@ -139,7 +139,7 @@ public class TopDownShooterTarget : MonoBehaviour
 
 		// The aim plane follows the originator's height minus the offset, so the target rests at
 		// ground level under a raised shooter.
-		reticulePlane.distance = (origionator == null ? 0 : origionator.transform.position.y) - origionatorPlaneOffset;
+		reticulePlane.distance = origionatorPlaneOffset - (origionator == null ? 0 : origionator.transform.position.y);
 
 		float dist = 0;
 		// Rays parallel to or away from the plane leave the target where it was.

@@ -40,6 +40,7 @@ public class WidgetProgressBar : Widget
 		progressSize.x = Mathf.Max(_border.x * 2, progressSize.x);
 		
 		GenerateMesh(progressSize);
+		GetComponent<MeshFilter>().sharedMesh = _mesh;
 		SetTexture(_texture);
 		
 		return (_mesh != null);

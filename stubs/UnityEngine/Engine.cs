@@ -146,7 +146,8 @@ namespace UnityEngine
 		{
 			foreach(GameObject go in objects.ToArray())
 			{
-				if(!go.destroyed && go.transform.parent == null && !go.dontDestroyOnLoad)
+				// Assets (prefabs, registered resources) outlive the scene that made them.
+				if(!go.destroyed && go.transform.parent == null && !go.dontDestroyOnLoad && !go.isAsset)
 				{
 					go.DestroyNow();
 				}
@@ -451,6 +452,8 @@ namespace UnityEngine
 			Application.logCallback = null;
 			Application.loadedLevelName = "";
 			Time.timeScale = 1f;
+			Time.fixedDeltaTime = 0.02f;
+			Screen.lockCursor = false;
 			AudioListener.volume = 1f;
 			RenderSettings.Reset();
 			Physics.gravity = new Vector3(0f, -9.81f, 0f);

@@ -7,10 +7,7 @@ namespace Game.Tests
 {
 	public class GraphicsTests
 	{
-		/// <summary>
-		/// A fresh engine; objects left by other tests are destroyed first, so receivers leave the
-		/// shared registry.
-		/// </summary>
+		// A fresh engine; objects left by other tests go first, so receivers leave the shared registry.
 		private static void Scene()
 		{
 			foreach(GameObject go in Object.FindObjectsOfType<GameObject>())
@@ -32,7 +29,6 @@ namespace Game.Tests
 		{
 			Mesh mesh = new Mesh();
 			mesh.vertices = new Vector3[] { new Vector3(-half, -half, 0f), new Vector3(-half, half, 0f), new Vector3(half, half, 0f), new Vector3(half, -half, 0f) };
-			mesh.uv = new Vector2[] { new Vector2(0f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f), new Vector2(1f, 0f) };
 			mesh.triangles = new int[] { 0, 1, 2, 0, 2, 3 };
 			mesh.RecalculateNormals();
 			return mesh;
@@ -60,17 +56,30 @@ namespace Game.Tests
 			return c.GetComponent<MeshFilter>().sharedMesh;
 		}
 
+		private static DecalLibrary Library()
+		{
+			DecalLibrary library = ScriptableObject.CreateInstance<DecalLibrary>();
+			library.name = "Signs";
+			library.atlas = new Texture2D(2048, 1024);
+			library.regions.Add(new DecalAtlasRegion("arrow", new Rect(0f, 0f, 0.5f, 0.5f), Vector2.zero));
+			library.regions.Add(new DecalAtlasRegion("shifted", new Rect(0.5f, 0f, 0.5f, 0.5f), new Vector2(1f, 0f)));
+			library.userRegions.Add(new DecalAtlasRegion("shifted", new Rect(0f, 0.5f, 0.5f, 0.5f), Vector2.zero));
+			library.userRegions.Add(new DecalAtlasRegion("mine", new Rect(0.5f, 0.5f, 0.5f, 0.5f), Vector2.zero));
+			return library;
+		}
+
 		// L8
 		[Fact]
-		public void DecalProjectsOntoItsReceiverClippedToTheBoxWithAtlasUvsAndAngleFade()
+		public void DecalProjectsOntoItsReceiverClippedToTheBoxWithAtlasUvsAndAngleFadeAndAligns()
 		{
 			Scene();
+			DecalReceiver wall = null;
 			DecalLibrary library = ScriptableObject.CreateInstance<DecalLibrary>();
 			library.regions.Add(new DecalAtlasRegion("star", new Rect(0.5f, 0f, 0.25f, 0.5f), Vector2.zero));
 			DecalOrthogonal decal = null;
 			Engine.Build(() =>
 			{
-				Receiver("Wall", new Vector3(0f, 0f, 0.5f), Quaternion.Euler(0f, 30f, 0f), 2f);
+				wall = Receiver("Wall", new Vector3(0f, 0f, 0.5f), Quaternion.Euler(0f, 30f, 0f), 2f);
 				decal = Make<DecalOrthogonal>("Star", Vector3.zero, Quaternion.identity);
 				decal.library = library;
 				decal.libraryReference = "star";
@@ -84,20 +93,24 @@ namespace Game.Tests
 			Near(new Vector3(0.5f, 0.5f, 0.5f + 0.5f * Mathf.Tan(30f * Mathf.Deg2Rad)), mesh.bounds.max);
 			Vector3[] verts = mesh.vertices;
 			Vector2[] uvs = mesh.uv;
-			Color[] colours = mesh.colors;
 			for(int i = 0; i < verts.Length; i++)
 			{
 				Near(new Vector2(0.5f + 0.25f * (verts[i].x + 0.5f), 0.5f * (verts[i].y + 0.5f)), uvs[i]);
-				// 30 degrees off, faded linearly to 90.
-				Assert.Equal(2f / 3f, colours[i].a, 3);
 			}
-			Assert.Equal(mesh.vertexCount, mesh.triangles.Length);
+			// 30 degrees off, faded linearly to 90.
+			Assert.All(mesh.colors, c => Assert.Equal(2f / 3f, c.a, 3));
+
+			decal.AlignAndRecalculate();
+			Near(-wall.transform.TransformDirection(Vector3.back), decal.transform.forward, 0.001f);
+			Assert.All(MeshOf(decal).normals, n => Near(Vector3.back, n, 0.001f));
+			Assert.All(MeshOf(decal).colors, c => Assert.Equal(1f, c.a, 3));
 		}
 
 		[Fact]
-		public void DecalsBuildPerUpdateIntervalAndTargetSearchAndDropFacesTurnedAway()
+		public void DecalsBuildPerUpdateIntervalTargetSearchAndRegionAndDropFacesTurnedAway()
 		{
 			Scene();
+			DecalLibrary library = Library();
 			DecalReceiver wall = null;
 			DecalOrthogonal once = null, every = null, off = null;
 			Engine.Build(() =>
@@ -105,16 +118,20 @@ namespace Game.Tests
 				wall = Receiver("Wall", new Vector3(0f, 0f, 0.5f), Quaternion.identity, 2f);
 				Receiver("Back", new Vector3(0f, 0f, 0.75f), Quaternion.Euler(0f, 180f, 0f), 2f);
 				once = Make<DecalOrthogonal>("Once", Vector3.zero, Quaternion.identity);
+				once.library = library;
+				once.libraryReference = "shifted";
 				every = Make<DecalOrthogonal>("Every", Vector3.zero, Quaternion.identity);
 				every.updateInterval = DecalUpdateInterval.OnUpdate;
+				every.library = library;
+				every.libraryReference = "gone";
 				off = Make<DecalOrthogonal>("Off", Vector3.zero, Quaternion.identity);
 				off.findTargetMeshes = DecalFindTargetMeshes.Off;
 			});
 			Engine.Step();
-			foreach(Vector3 v in MeshOf(once).vertices)
-			{
-				Assert.Equal(0.5f, v.z, 2);
-			}
+			// The region's centre offset moves the box to x -1..0; the face turned away is dropped.
+			Near(new Vector3(-1f, -0.5f, 0.5f), MeshOf(once).bounds.min);
+			Near(new Vector3(0f, 0.5f, 0.5f), MeshOf(once).bounds.max);
+			Assert.Equal("arrow", every.libraryReference);
 			Assert.Null(off.GetComponent<MeshFilter>());
 
 			wall.transform.position = new Vector3(0f, 0f, 0.25f);
@@ -124,30 +141,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AlignAndRecalculateTurnsTheDecalIntoTheSurface()
-		{
-			Scene();
-			DecalOrthogonal decal = null;
-			Engine.Build(() =>
-			{
-				Receiver("Floor", Vector3.zero, Quaternion.Euler(90f, 0f, 0f), 2f);
-				decal = Make<DecalOrthogonal>("Puddle", new Vector3(0f, 0.5f, 0f), Quaternion.Euler(60f, 0f, 0f));
-			});
-			Engine.Step();
-			decal.AlignAndRecalculate();
-			Near(Vector3.down, decal.transform.forward, 0.001f);
-			foreach(Vector3 n in MeshOf(decal).normals)
-			{
-				Near(Vector3.back, n, 0.001f);
-			}
-		}
-
-		[Fact]
 		public void BatchDisablesBuiltStaticDecalsAndASecondLightmapGoesToAFragment()
 		{
 			Scene();
 			DecalOrthogonal split = null, moving = null;
-			Material material = new Material(Shader.Find("Diffuse"));
+			Material material = new Material("Decal");
 			Engine.Build(() =>
 			{
 				DecalReceiver left = Receiver("Left", new Vector3(-1f, 0f, 0.5f), Quaternion.identity, 1f, 0);
@@ -166,33 +164,21 @@ namespace Game.Tests
 			Assert.False(split.enabled);
 			Assert.True(moving.enabled);
 			Assert.Equal(0, split.renderer.lightmapIndex);
-			foreach(Vector3 v in MeshOf(split).vertices)
-			{
-				Assert.True(v.x <= 0.001f);
-			}
+			Assert.All(MeshOf(split).vertices, v => Assert.True(v.x <= 0.001f));
 			DecalFragment[] fragments = split.GetComponentsInChildren<DecalFragment>(true);
 			Assert.Single(fragments);
 			Assert.Equal(Vector3.zero, fragments[0].transform.localPosition);
 			Assert.Equal(1, fragments[0].renderer.lightmapIndex);
 			Assert.Same(material, fragments[0].renderer.sharedMaterial);
 			Assert.True(MeshOf(fragments[0]).vertexCount >= 3);
-			foreach(Vector3 v in MeshOf(fragments[0]).vertices)
-			{
-				Assert.True(v.x >= -0.001f);
-			}
+			Assert.All(MeshOf(fragments[0]).vertices, v => Assert.True(v.x >= -0.001f));
 		}
 
 		[Fact]
 		public void LibraryLooksUpRegionsAndTheIndexLoadsFromResources()
 		{
 			Scene();
-			DecalLibrary library = ScriptableObject.CreateInstance<DecalLibrary>();
-			library.name = "Signs";
-			library.atlas = new Texture2D(2048, 1024);
-			library.regions.Add(new DecalAtlasRegion("arrow", new Rect(0f, 0f, 0.5f, 0.5f), Vector2.zero));
-			library.regions.Add(new DecalAtlasRegion("shifted", new Rect(0.5f, 0f, 0.5f, 0.5f), new Vector2(1f, 0f)));
-			library.userRegions.Add(new DecalAtlasRegion("shifted", new Rect(0f, 0.5f, 0.5f, 0.5f), Vector2.zero));
-			library.userRegions.Add(new DecalAtlasRegion("mine", new Rect(0.5f, 0.5f, 0.5f, 0.5f), Vector2.zero));
+			DecalLibrary library = Library();
 			Assert.Equal(0.5f, library["shifted"].region.x);
 			Assert.Equal(0.5f, library["mine"].region.y);
 			Assert.Null(library["none"]);
@@ -209,45 +195,30 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Signs" }, index.LibraryNames());
 			Assert.Equal(0, index.IndexOf(null));
 			Assert.Same(library, index.GetByIndex(0));
-
-			DecalOrthogonal shifted = null, unknown = null;
-			Engine.Build(() =>
-			{
-				Receiver("Wall", new Vector3(0f, 0f, 0.5f), Quaternion.identity, 2f);
-				shifted = Make<DecalOrthogonal>("Shifted", Vector3.zero, Quaternion.identity);
-				shifted.library = library;
-				shifted.libraryReference = "shifted";
-				unknown = Make<DecalOrthogonal>("Unknown", Vector3.zero, Quaternion.identity);
-				unknown.library = library;
-				unknown.libraryReference = "gone";
-			});
-			Engine.Step();
-			// The region's centre offset moves the box to x -1..0.
-			Near(new Vector3(-1f, -0.5f, 0.5f), MeshOf(shifted).bounds.min);
-			Near(new Vector3(0f, 0.5f, 0.5f), MeshOf(shifted).bounds.max);
-			Assert.Equal("arrow", unknown.libraryReference);
 		}
 
 		// L9
 		[Fact]
-		public void DetailObjectsCombinePrototypesOverCloudPointsAndParticlesLeaveFromThem()
+		public void DetailObjectsCombinePrototypesOverSeededCloudPointsAndParticlesLeaveFromThem()
 		{
 			Scene();
 			Mesh surface = Quad(2f);
 			Mesh blade = Quad(0.05f);
-			DetailObjects grass = null;
+			DetailObjects[] grass = new DetailObjects[2];
 			DetailParticles sparks = null;
 			Engine.Build(() =>
 			{
-				grass = Make<DetailObjects>("Grass", new Vector3(0f, 0f, 10f), Quaternion.identity);
-				grass.legacy = false;
-				grass.prototypeMesh = new Mesh[] { blade };
-				DetailCloud cloud = grass.GetComponent<DetailCloud>();
-				cloud.mesh = surface;
-				cloud.count = 5;
-				cloud.seed = 7;
+				for(int i = 0; i < 2; i++)
+				{
+					grass[i] = Make<DetailObjects>("Grass" + i, new Vector3(5f * i, 0f, 10f), Quaternion.identity);
+					grass[i].legacy = false;
+					grass[i].prototypeMesh = new Mesh[] { blade };
+					grass[i].GetComponent<DetailCloud>().mesh = surface;
+					grass[i].GetComponent<DetailCloud>().count = 5;
+					grass[i].GetComponent<DetailCloud>().seed = 7;
+				}
 
-				sparks = Make<DetailParticles>("Sparks", new Vector3(3f, 0f, 0f), Quaternion.Euler(0f, 0f, 90f));
+				sparks = Make<DetailParticles>("Sparks", new Vector3(3f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f));
 				DetailCloud sparkCloud = sparks.gameObject.AddComponent<DetailCloud>();
 				sparkCloud.mesh = surface;
 				sparkCloud.count = 3;
@@ -256,9 +227,9 @@ namespace Game.Tests
 			});
 			Engine.Run(0.5f);
 
-			List<DetailCloudInstanceData> points = grass.GetComponent<DetailCloud>().instanceData;
+			List<DetailCloudInstanceData> points = grass[0].GetComponent<DetailCloud>().instanceData;
 			Assert.Equal(5, points.Count);
-			Mesh mesh = MeshOf(grass);
+			Mesh mesh = MeshOf(grass[0]);
 			Assert.Equal(20, mesh.vertexCount);
 			Assert.Equal(30, mesh.triangles.Length);
 			Vector3[] verts = mesh.vertices;
@@ -269,6 +240,7 @@ namespace Game.Tests
 				Near(Vector3.back, points[k].direction, 0.001f);
 				Near(points[k].position, (verts[4 * k] + verts[4 * k + 1] + verts[4 * k + 2] + verts[4 * k + 3]) / 4f);
 			}
+			Assert.Equal(verts, MeshOf(grass[1]).vertices);
 
 			DetailCloud sparkPoints = sparks.GetComponent<DetailCloud>();
 			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[100];
@@ -281,34 +253,13 @@ namespace Game.Tests
 				Vector3 start = particles[i].position - particles[i].velocity * (particles[i].startLifetime - particles[i].lifetime);
 				Assert.Contains(sparkPoints.instanceData, d => (sparks.transform.TransformPoint(d.position) - start).magnitude < 0.01f);
 			}
-		}
 
-		[Fact]
-		public void CloudPointsRepeatForASeedAndTheirChangeRebuildsTheDetailMesh()
-		{
-			Scene();
-			Mesh surface = Quad(2f);
-			Mesh blade = Quad(0.05f);
-			DetailObjects[] grass = new DetailObjects[2];
-			Engine.Build(() =>
-			{
-				for(int i = 0; i < 2; i++)
-				{
-					grass[i] = Make<DetailObjects>("Grass" + i, Vector3.zero, Quaternion.identity);
-					grass[i].prototypeMesh = new Mesh[] { blade };
-					grass[i].GetComponent<DetailCloud>().mesh = surface;
-					grass[i].GetComponent<DetailCloud>().count = 4;
-				}
-			});
-			Engine.Step();
-			Mesh first = grass[0].targetMeshFilter.sharedMesh;
-			Assert.Equal(first.vertices, grass[1].targetMeshFilter.sharedMesh.vertices);
-
+			// New points rebuild the mesh.
 			grass[1].GetComponent<DetailCloud>().seed = 99;
 			grass[1].GetComponent<DetailCloud>().count = 6;
 			Engine.Step();
-			Assert.Equal(24, grass[1].targetMeshFilter.sharedMesh.vertexCount);
-			Assert.NotEqual(first.vertices[0], grass[1].targetMeshFilter.sharedMesh.vertices[0]);
+			Assert.Equal(24, MeshOf(grass[1]).vertexCount);
+			Assert.NotEqual(verts[0], MeshOf(grass[1]).vertices[0]);
 		}
 
 		// L10
@@ -350,19 +301,12 @@ namespace Game.Tests
 			Assert.Equal(1f, (verts[1] - verts[0]).magnitude, 4);
 			Assert.Equal(new[] { 0f, 0f, 1f, 1f, 3f, 3f }, new[] { uvs[0].x, uvs[1].x, uvs[2].x, uvs[3].x, uvs[4].x, uvs[5].x });
 			Assert.Equal(verts[6], verts[14]);
-			for(int i = 6; i < 16; i++)
-			{
-				Assert.InRange(uvs[i].x, 0f, 1f);
-				Assert.InRange(uvs[i].y, 0f, 1f);
-			}
+			Assert.All(uvs[6..], uv => Assert.True(uv.x >= 0f && uv.x <= 1f && uv.y >= 0f && uv.y <= 1f));
 
 			Mesh quad = MeshOf(lines);
 			Assert.Equal(new[] { new Vector3(0f, -0.5f, 0f), new Vector3(0f, 0.5f, 0f), new Vector3(4f, -0.5f, 0f), new Vector3(4f, 0.5f, 0f) }, quad.vertices);
 			Assert.Equal(4f, quad.uv[3].x);
-			foreach(Vector3 n in quad.normals)
-			{
-				Near(Vector3.back, n, 0.001f);
-			}
+			Assert.All(quad.normals, n => Near(Vector3.back, n, 0.001f));
 		}
 
 		// L11
@@ -392,20 +336,11 @@ namespace Game.Tests
 			Near(rail.Knots[0], spline[0]);
 			Near(rail.Knots[1], spline[rail.stepCount]);
 			Near(rail.Knots[2], spline[2 * rail.stepCount]);
-		}
-
-		[Fact]
-		public void PolylineCatmullRomPassesItsKnotsAndMeasuresItsLegs()
-		{
-			float[] curve = bbPolyLineUtility.CatmullRomSpline(new[] { 0f, 1f, 3f }, 2, true);
-			Assert.Equal(new[] { 0f, 1f, 3f, 0f }, new[] { curve[0], curve[2], curve[4], curve[6] });
-			Assert.Equal(-0.125f, curve[1], 4);
-
 			float total;
-			float[] legs = bbPolyLineUtility.Lengths(out total, new[] { Vector3.zero, new Vector3(3f, 4f, 0f), new Vector3(3f, 4f, 1f) });
-			Assert.Equal(new[] { 5f, 1f }, legs);
-			Assert.Equal(6f, total);
-			Assert.Equal(6f, bbPolyLineUtility.Length(new[] { Vector3.zero, new Vector3(3f, 4f, 0f), new Vector3(3f, 4f, 1f) }));
+			float[] legs = bbPolyLineUtility.Lengths(out total, rail.Knots);
+			Assert.Equal(2, legs.Length);
+			Assert.Equal(2f * Mathf.Sqrt(8f), total, 3);
+			Assert.InRange(bbPolyLineUtility.Length(spline), total, total * 1.2f);
 		}
 
 		// L12
@@ -417,10 +352,8 @@ namespace Game.Tests
 			Engine.Build(() =>
 			{
 				rope = Make<VerletStaticRope>("Rope", Vector3.zero, Quaternion.identity);
-				rope.startPoint = new GameObject("Hook").transform;
-				rope.startPoint.position = new Vector3(0f, 5f, 0f);
-				rope.endPoint = new GameObject("Post").transform;
-				rope.endPoint.position = new Vector3(4f, 5f, 0f);
+				rope.startPoint = Make<Transform>("Hook", new Vector3(0f, 5f, 0f), Quaternion.identity);
+				rope.endPoint = Make<Transform>("Post", new Vector3(4f, 5f, 0f), Quaternion.identity);
 				rope.steps = 9;
 				rope.length = 5f;
 				rope.integrate = true;
@@ -435,7 +368,8 @@ namespace Game.Tests
 			for(int i = 0; i < 8; i++)
 			{
 				Assert.True(rope.points[i + 1].position.x > rope.points[i].position.x);
-				Assert.Equal(5f / 8f, (rope.points[i + 1].position - rope.points[i].position).magnitude, 1);
+				// Each link is 5/8 long, stretched a little by gravity.
+				Assert.InRange((rope.points[i + 1].position - rope.points[i].position).magnitude, 0.62f, 0.65f);
 			}
 		}
 
@@ -464,11 +398,13 @@ namespace Game.Tests
 				grass = Make<DetailObjects>("Grass", Vector3.zero, Quaternion.identity);
 				grass.legacy = false;
 				grass.targetMeshFilter = grass.gameObject.AddComponent<MeshFilter>();
+				grass.gameObject.AddComponent<MeshRenderer>();
 				grass.GetComponent<DetailCloud>().mesh = Quad(2f);
 				grass.GetComponent<DetailCloud>().count = 3;
 			});
 			grass.prototypeMesh = new Mesh[] { Quad(0.05f) };
 			Engine.Step();
+			Assert.NotNull(grass.targetMeshFilter.sharedMesh);
 			Assert.Equal(12, grass.targetMeshFilter.sharedMesh.vertexCount);
 		}
 

@@ -1,0 +1,661 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	/// <summary>L15-L19, L23: touch input, scene helpers, console, analytics and data assets in small scenes.</summary>
+	public class ComponentTests
+	{
+		/// <summary>Notes the messages scene objects send it.</summary>
+		public class Receiver : MonoBehaviour
+		{
+			public static readonly List<string> got = new List<string>();
+
+			private void Ping() { got.Add(name + " Ping"); }
+			private void Ping(object argument) { got.Add(name + " Ping " + argument); }
+			private void OnDecendantTriggerEnter(Collider other) { got.Add(name + " Enter " + other.name); }
+		}
+
+		/// <summary>An HTTP listener on a free loopback port: answers one request "ok" and keeps its request line.</summary>
+		private sealed class Listener : IDisposable
+		{
+			private readonly TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
+			private readonly Task<string> request;
+			public readonly string url;
+
+			public Listener()
+			{
+				tcp.Start();
+				url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port;
+				request = Task.Run(async () =>
+				{
+					using(TcpClient client = await tcp.AcceptTcpClientAsync())
+					{
+						NetworkStream stream = client.GetStream();
+						StreamReader reader = new StreamReader(stream);
+						string line = await reader.ReadLineAsync();
+						while(!string.IsNullOrEmpty(await reader.ReadLineAsync()))
+						{
+						}
+						byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+						await stream.WriteAsync(reply, 0, reply.Length);
+						return line;
+					}
+				});
+			}
+
+			public string RequestLine()
+			{
+				Assert.True(request.Wait(5000));
+				return request.Result;
+			}
+
+			public void Dispose()
+			{
+				tcp.Stop();
+			}
+		}
+
+		private readonly List<string> log = new List<string>();
+
+		public ComponentTests()
+		{
+			// The project's singletons outlive a reset; destroyed, they read as null again.
+			for(GameObject[] live = Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = Object.FindObjectsOfType<GameObject>())
+			{
+				foreach(GameObject go in live)
+				{
+					Object.DestroyImmediate(go.transform.root.gameObject);
+				}
+			}
+			Engine.Reset();
+			Engine.printLog = false;
+			UnityEngine.Random.seed = 5;
+			Receiver.got.Clear();
+			GA.API.Design.events.Clear();
+		}
+
+		private static T Make<T>(string name, Component parent = null) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			if(parent != null)
+			{
+				go.transform.parent = parent.transform;
+			}
+			return go.AddComponent<T>();
+		}
+
+		private static Material Mat(string name)
+		{
+			return new Material("") { name = name };
+		}
+
+		/// <summary>Finger 0 on the screen for one frame.</summary>
+		private static void Touch(TouchPhase phase, float x, float y)
+		{
+			Engine.SetTouches(new Touch(0, new Vector2(x, y), Vector2.zero, phase));
+			Engine.Step();
+		}
+
+		/// <summary>Down, held still for a while, moved, up and lifted.</summary>
+		private static void Swipe(float x0, float y0, float x1, float y1, float hold = 0f)
+		{
+			Touch(TouchPhase.Began, x0, y0);
+			Engine.SetTouches(new Touch(0, new Vector2(x0, y0), Vector2.zero, TouchPhase.Stationary));
+			Engine.Run(hold);
+			Touch(TouchPhase.Moved, x1, y1);
+			Touch(TouchPhase.Ended, x1, y1);
+			Engine.SetTouches();
+			Engine.Step();
+		}
+
+		private SwipeGesture SwipeScene(Camera camera = null)
+		{
+			SwipeGesture swipe = null;
+			Engine.Build(() =>
+			{
+				swipe = Make<SwipeGesture>("Swipe");
+				swipe.camera = camera ?? Make<Camera>("UICamera");
+				swipe.zones.Add(new SwipeGesture.SwipeZone { name = "BatZone", activeArea = new Rect(0f, 0f, 0.5f, 1f) });
+				swipe.zones.Add(new SwipeGesture.SwipeZone { name = "MoveZone", activeArea = new Rect(0.5f, 0f, 0.5f, 1f) });
+			});
+			swipe.AddCallback(t => log.Add("all " + t));
+			swipe.AddCallback("BatZone", t => log.Add("bat " + t));
+			swipe.AddCallback("MoveZone", (t, down, up) => log.Add("move " + t + " " + down.x));
+			return swipe;
+		}
+
+		[Fact]
+		public void L15_ASwipeIsRecognisedInTheZoneItStartsInAndATrailFollowsIt()
+		{
+			Camera camera = null;
+			SwipeTrail trail = null;
+			Engine.Build(() =>
+			{
+				camera = Make<Camera>("UICamera");
+				camera.orthographic = true;
+				ObjectFactory factory = Make<ObjectFactory>("Factory");
+				GameObject prefab = Engine.MakeAsset(new GameObject("SwipeTrail"));
+				factory.factoryPrototypes.Add(new ObjectFactory.ObjectFactoryPrototype(prefab));
+				SwipeTrail proto = prefab.AddComponent<SwipeTrail>();
+				proto.line = prefab.AddComponent<LineRenderer>();
+				proto.uiCamera = camera;
+			});
+			SwipeGesture swipe = SwipeScene(camera);
+			Engine.Build(() => Make<SwipeTrailController>("Trails").swipe = swipe);
+			swipe.target = Make<Receiver>("Batter").gameObject;
+			swipe.rightMessage = "Ping";
+			swipe.includeTouchCount = true;
+
+			Touch(TouchPhase.Began, 100f, 300f);
+			Touch(TouchPhase.Moved, 160f, 310f);
+			trail = Object.FindObjectOfType<SwipeTrail>();
+			Vector3[] line = (Vector3[])typeof(LineRenderer).GetField("_positions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(trail.line);
+			Assert.True(Vector3.Distance(camera.ScreenToWorldPoint(new Vector3(100f, 300f, 0f)) + Vector3.forward, line[0]) < 1e-4f);
+			Assert.True(Vector3.Distance(camera.ScreenToWorldPoint(new Vector3(160f, 310f, 0f)) + Vector3.forward, line[line.Length - 1]) < 1e-4f);
+			Touch(TouchPhase.Moved, 700f, 320f);
+			Touch(TouchPhase.Ended, 700f, 320f);
+			Engine.SetTouches();
+			Engine.Step();
+			Assert.Equal(new[] { "all TouchDown", "bat TouchDown", "all SwipeRight", "bat SwipeRight", "all TouchUp", "bat TouchUp" }, log);
+			Assert.Equal(new[] { "Batter Ping 1" }, Receiver.got);
+			Assert.True(trail.gameObject.activeSelf);
+			Engine.Run(0.8f);
+			Assert.False(trail.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void L15_UserInputReadsTouchesBySlotAndByIdAndTracksTheMouse()
+		{
+			Engine.SetTouches(new Touch(3, new Vector2(10f, 20f), new Vector2(1f, 2f), TouchPhase.Began), new Touch(5, new Vector2(30f, 40f), new Vector2(3f, 4f), TouchPhase.Ended));
+			Engine.Step();
+			Assert.Equal(2, UserInput.Touches());
+			Assert.True(UserInput.Down() && !UserInput.Stay() && UserInput.Up(1) && !UserInput.Down(2));
+			Assert.Equal(new Vector3(30f, 40f, 0f), UserInput.Position(1));
+			Assert.Equal(Vector3.zero, UserInput.Position(2));
+			Assert.Equal(new Vector3(3f, 4f, 0f), UserInput.DeltaByID(5));
+			Assert.Equal(new Vector3(10f, 20f, 0f), UserInput.PositionByID(3));
+			Assert.Equal(Vector3.zero, UserInput.PositionByID(9));
+			Assert.Equal(Vector3.zero, UserInput.DeltaByID(9));
+			Assert.False(UserInput.HasTouch(9));
+			Assert.Equal(new List<int> { 3 }, UserInput.GetDownIds());
+			Assert.Equal(new List<int> { 5 }, UserInput.GetUpIds());
+			Engine.SetMousePosition(new Vector3(100f, 50f, 0f));
+			UserInput mouse = UserInput.Instance;
+			Engine.SetMousePosition(new Vector3(130f, 90f, 0f));
+			Engine.Step();
+			Assert.Equal(new Vector3(30f, 40f, 0f), mouse.deltaPosition);
+		}
+
+		[Fact]
+		public void L15_EachSwipeAndTheTapAreToldApartAndSlowOrMiddlingStrokesAreNot()
+		{
+			SwipeGesture swipe = SwipeScene();
+			swipe.zones.Clear();
+			swipe.target = Make<Receiver>("Batter").gameObject;
+			swipe.upMessage = swipe.downMessage = swipe.leftMessage = swipe.rightMessage = swipe.tapMessage = "Ping";
+			Swipe(500f, 400f, 700f, 420f);
+			Swipe(500f, 400f, 300f, 380f);
+			Swipe(500f, 400f, 520f, 600f);
+			Swipe(500f, 400f, 480f, 200f);
+			Swipe(500f, 400f, 505f, 400f);
+			Assert.Equal(new[] { "all SwipeRight", "all SwipeLeft", "all SwipeUp", "all SwipeDown", "all Tap" }, log.FindAll(s => !s.StartsWith("all Touch")));
+			Assert.Equal(5, Receiver.got.Count);
+			// Past maxSwipeTime a long stroke is no swipe; between the tap and swipe thresholds, neither.
+			log.Clear();
+			Swipe(500f, 400f, 800f, 400f, 0.6f);
+			Swipe(500f, 400f, 550f, 400f);
+			Assert.DoesNotContain(log, s => !s.StartsWith("all Touch"));
+			// Outside activeRect only the zones hear it.
+			swipe.useFullScreen = false;
+			swipe.activeRect = new Rect(0.5f, 0f, 0.5f, 1f);
+			log.Clear();
+			Swipe(100f, 400f, 300f, 400f);
+			Swipe(600f, 400f, 800f, 400f);
+			Assert.Equal(new[] { "all TouchDown", "all TouchUp", "all TouchDown", "all SwipeRight", "all TouchUp" }, log);
+		}
+
+		[Fact]
+		public void L15_Slip_ATouchDownGoesToTheZoneWhereThisTouchStarts()
+		{
+			SwipeScene();
+			Swipe(100f, 300f, 100f, 300f);
+			log.Clear();
+			Touch(TouchPhase.Began, 800f, 300f);
+			Assert.Equal(new[] { "all TouchDown", "move TouchDown 800" }, log);
+		}
+
+		[Fact]
+		public void L16_MessagesOnStartAndTriggerReachTheirReceiversAndTheTriggerDestructs()
+		{
+			Receiver door = null;
+			Collider sensor = null, ball = null;
+			TriggerMessage gate = null;
+			InitializationMessage hello = null;
+			Engine.Build(() =>
+			{
+				door = Make<Receiver>("Door");
+				sensor = Make<Collider>("Sensor", door);
+				sensor.gameObject.AddComponent<TriggerAncestors>();
+				hello = Make<InitializationMessage>("Lamp", door);
+				hello.delivery = bbMessageDelivery.SendMessageUpwards;
+				hello.message = "Ping";
+				hello.messageParameter = "ready";
+				gate = Make<TriggerMessage>("Gate");
+				gate.triggers = new[] { new TriggerMessage.TriggerInfo { delivery = bbMessageDelivery.SendMessage, receiver = door.gameObject, message = "Ping" } };
+				ball = Make<Collider>("Ball");
+			});
+			Assert.Empty(Receiver.got);
+			Engine.Step();
+			Assert.Null(door.GetComponentInChildren<InitializationMessage>());
+			Engine.Raise(sensor.gameObject, "OnTriggerEnter", ball);
+			Engine.Raise(gate.gameObject, "OnCollisionEnter", new Collision(ball.gameObject));
+			Engine.Raise(gate.gameObject, "OnTriggerEnter", ball);
+			Engine.Step();
+			Assert.Equal(new[] { "Door Ping ready", "Door Enter Ball", "Door Ping" }, Receiver.got);
+			Assert.True(gate == null);
+		}
+
+		[Fact]
+		public void L16_InitializationMessagesFireOnTheirEventOnceAndForwardingFollowsItsSettings()
+		{
+			Receiver root = null;
+			TriggerAncestors lone = null, self = null;
+			Engine.Build(() =>
+			{
+				root = Make<Receiver>("Root");
+				foreach(bbInitializationEvent when in new[] { bbInitializationEvent.Start, bbInitializationEvent.Awake, bbInitializationEvent.OnEnable })
+				{
+					InitializationMessage m = root.gameObject.AddComponent<InitializationMessage>();
+					m.initialization = when;
+					m.delivery = bbMessageDelivery.BroadcastMessage;
+					m.message = "Ping";
+					m.messageParameter = when.ToString();
+				}
+				InitializationMessage quiet = Make<InitializationMessage>("Quiet", root);
+				quiet.delivery = bbMessageDelivery.None;
+				self = Make<TriggerAncestors>("Self", Make<Receiver>("Far"));
+				self.sendThis = true;
+				self.parent = root.gameObject;
+				self.gameObject.AddComponent<Collider>();
+				lone = Make<TriggerAncestors>("Lone");
+			});
+			Assert.Equal(new[] { "Root Ping Awake", "Root Ping OnEnable" }, Receiver.got);
+			Engine.Step();
+			root.gameObject.SetActive(false);
+			root.gameObject.SetActive(true);
+			Assert.Empty(root.GetComponentsInChildren<InitializationMessage>());
+			Engine.Raise(self.gameObject, "OnTriggerEnter", lone.gameObject.AddComponent<Collider>());
+			Assert.Equal(new[] { "Root Ping Awake", "Root Ping OnEnable", "Root Ping Start", "Root Enter Self" }, Receiver.got);
+			Assert.False(lone.enabled);
+		}
+
+		[Fact]
+		public void L16_TriggerMessageDestructsPerModeAndOnlyOnItsEvent()
+		{
+			Receiver target = Make<Receiver>("Target");
+			Func<bbDestructMode, TriggerMessage> make = mode =>
+			{
+				TriggerMessage t = Make<TriggerMessage>(mode.ToString());
+				t.triggerMode = bbPhysicsEvent.OnCollisionExit;
+				t.destructMode = mode;
+				t.triggers = new[] { new TriggerMessage.TriggerInfo { delivery = bbMessageDelivery.SendMessage, receiver = target.gameObject, message = "Ping" } };
+				return t;
+			};
+			TriggerMessage behaviour = make(bbDestructMode.DestroyBehaviour), disable = make(bbDestructMode.DisableBehaviour), none = make(bbDestructMode.None);
+			GameObject kept = behaviour.gameObject;
+			foreach(TriggerMessage t in new[] { behaviour, disable, none, none })
+			{
+				Engine.Raise(t.gameObject, "OnCollisionEnter", null);
+				Engine.Raise(t.gameObject, "OnCollisionExit", null);
+			}
+			Engine.Step();
+			Assert.Equal(4, Receiver.got.Count);
+			Assert.True(behaviour == null && kept != null);
+			Assert.False(disable.enabled);
+			Assert.True(none.enabled);
+			TriggerMessage empty = make(bbDestructMode.DestroyGameObject);
+			empty.triggers = null;
+			empty.Trigger();
+			Engine.Step();
+			Assert.True(empty != null);
+		}
+
+		[Fact]
+		public void L16_Slip_DisableGameObjectModesDeactivateTheObjectAndRecursivelyItsChildren()
+		{
+			TriggerMessage one = Make<TriggerMessage>("One"), all = Make<TriggerMessage>("All");
+			Transform oneChild = Make<Transform>("Child", one), allChild = Make<Transform>("Child", all);
+			one.destructMode = bbDestructMode.DisableGameObject;
+			all.destructMode = bbDestructMode.DisableGameObjectRecursive;
+			one.triggers = all.triggers = new TriggerMessage.TriggerInfo[0];
+			one.Trigger();
+			all.Trigger();
+			Assert.False(one.gameObject.activeSelf);
+			Assert.True(oneChild.gameObject.activeSelf);
+			Assert.False(all.gameObject.activeSelf);
+			Assert.False(allChild.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void L16_SignBoardLightsTheBulbOfTheBowledAreaAndATapTurnsItOff()
+		{
+			SignBoard board = null;
+			SwipeGesture swipe = SwipeScene();
+			swipe.zones.Add(new SwipeGesture.SwipeZone { name = "SignBoard", activeArea = new Rect(0f, 0f, 1f, 1f) });
+			Engine.Build(() =>
+			{
+				Make<ZacController>("Batter").enabled = false;
+				board = Make<SignBoard>("Board");
+				board.swipe = swipe;
+				board.activeColor = Color.yellow;
+				board.inactiveColor = Color.black;
+				foreach(Area area in new[] { Area.MiddleLeft, Area.MiddleCenter, Area.MiddleRight })
+				{
+					MeshRenderer bulb = Make<MeshRenderer>(area.ToString(), board);
+					bulb.material = Mat("bulb");
+					board.bulbs.Add(new SignBoard.SignBoardBulb { activeArea = area, renderer = bulb });
+				}
+			});
+			Engine.Run(0.7f);
+			BowlEvent bowl = (BowlEvent)RuntimeHelpers.GetUninitializedObject(typeof(BowlEvent));
+			bowl.axis = 1;
+			MessageBowl.Send(bowl);
+			Engine.Run(0.3f);
+			Assert.Equal(new[] { Color.black, Color.black, Color.yellow }, board.bulbs.ConvertAll(b => b.renderer.material.color));
+			Swipe(500f, 400f, 500f, 400f);
+			Assert.False(board.enabled);
+			bowl.lane = 2;
+			MessageBowl.Send(bowl);
+			Engine.Run(0.3f);
+			Assert.Equal(new[] { Color.black, Color.black, Color.black }, board.bulbs.ConvertAll(b => b.renderer.material.color));
+		}
+
+		[Fact]
+		public void L16_SpinMotionTurnsByItsModeStopsAndResumes()
+		{
+			SpinMotion fan = null, sign = null;
+			Engine.Build(() =>
+			{
+				fan = Make<SpinMotion>("Fan");
+				fan.speed = 90f;
+				sign = Make<SpinMotion>("Sign");
+				sign.speed = 45f;
+				sign.spinType = SpinType.Absolute;
+			});
+			Engine.Step();
+			float start = fan.transform.eulerAngles.y;
+			Engine.Run(1f);
+			Assert.InRange(fan.transform.eulerAngles.y - start, 89.9f, 90.1f);
+			Assert.True(Quaternion.Angle(Quaternion.AngleAxis(Time.time * 45f, Vector3.up), sign.transform.rotation) < 0.01f);
+			fan.Stop();
+			Engine.Run(0.5f);
+			Assert.Equal(Quaternion.identity, fan.transform.rotation);
+			fan.Play();
+			fan.gameObject.SetActive(false);
+			Engine.Run(0.5f);
+			start = fan.transform.eulerAngles.y;
+			fan.gameObject.SetActive(true);
+			Engine.Run(0.5f);
+			Assert.InRange(fan.transform.eulerAngles.y - start, 44.9f, 46.6f);
+		}
+
+		[Fact]
+		public void L16_AnimationOffsetLockedPositionMaterialSwapAndAttachmentPoints()
+		{
+			Animation[] glows = new Animation[2];
+			LockAnimatedPosition locked = null;
+			MeshRenderer bat = null;
+			ZacMaterialModifier modifier = null, wrong = null;
+			Engine.Build(() =>
+			{
+				for(int i = 0; i < 2; i++)
+				{
+					glows[i] = Make<Animation>("Glow");
+					glows[i].gameObject.AddComponent<AnimationOffset>();
+				}
+				locked = Make<LockAnimatedPosition>("Sign");
+				locked.localPosition = Vector3.up;
+				bat = Make<MeshRenderer>("Bat");
+				bat.materials = new[] { Mat("wood"), Mat("grip") };
+				modifier = Make<ZacMaterialModifier>("Glove", bat);
+				wrong = Make<ZacMaterialModifier>("Pad", bat);
+				foreach(ZacMaterialModifier m in new[] { modifier, wrong })
+				{
+					m.targetRenderer = bat;
+					m.materialIndex = m == modifier ? 1 : 2;
+					m.enabledMaterial = Mat("gold");
+					m.disabledMaterial = Mat("plain");
+				}
+				Make<AttachmentPoint>("bat", Make<Transform>("Hand", bat)).gameObject.SetActive(false);
+			});
+			float a = glows[0]["GlowStrobe"].normalizedTime, b = glows[1]["GlowStrobe"].normalizedTime;
+			Assert.True(a >= 0f && a <= 1f && b >= 0f && b <= 1f && a != b);
+			BBJuice.MoveTo(locked.gameObject, Vector3.right * 5f, 1f);
+			Engine.Run(0.5f);
+			Assert.Equal(Vector3.up, locked.transform.localPosition);
+			Assert.Equal(new[] { "wood (Instance)", "gold (Instance)" }, Array.ConvertAll(bat.materials, m => m.name));
+			modifier.enabled = false;
+			Assert.Equal("plain (Instance)", bat.materials[1].name);
+			Assert.Equal(2, bat.materials.Length);
+			Assert.Equal("Hand", AttachmentPoint.Find(bat.gameObject, "bat").parent.name);
+			Assert.Null(AttachmentPoint.Find(bat.gameObject, "Hand"));
+		}
+
+		[Fact]
+		public void L16_MecanimStatesCallsEnterExitUpdateAndTimedCallbacks()
+		{
+			Animator animator = null;
+			MecanimStates states = null, loose = null;
+			Engine.Build(() =>
+			{
+				animator = Make<Animator>("Batter");
+				animator.runtimeAnimatorController = new AnimatorController("Bat", new AnimatorLayer("Base Layer",
+					new AnimatorState("idle", 1f, true, new AnimatorTransition("swing", new AnimatorCondition("swing", AnimatorConditionMode.Trigger))),
+					new AnimatorState("swing", 0.5f, false, new AnimatorTransition("idle", 1f))));
+				states = animator.gameObject.AddComponent<MecanimStates>();
+				states.animator = animator;
+				loose = Make<MecanimStates>("Loose");
+			});
+			Assert.False(loose.enabled);
+			int swing = Animator.StringToHash("Base Layer.swing");
+			states.Listen("Base Layer.swing", 0, x => log.Add("enter once"));
+			states.ListenPersistent(swing, 0, x => log.Add("enter"));
+			states.Listen(swing, 0, true, MecanimStateEvent.Exit, x => log.Add("exit"));
+			states.Listen(swing, 0, false, MecanimStateEvent.Update, x => log.Add("update"));
+			states.Listen(swing, 1, x => log.Add("no such layer"));
+			states.AddEvent(swing, 0, 0.25f, () => log.Add("quarter"));
+			for(int round = 0; round < 2; round++)
+			{
+				Engine.Step();
+				animator.SetTrigger("swing");
+				Engine.Run(0.7f);
+			}
+			Assert.Equal(new[] { "enter once", "enter", "update", "quarter", "exit", "enter", "exit" }, log);
+		}
+
+		[Fact]
+		public void L17_ConsoleKeepsTheLastLogLinesAndTogglesItsButtonBar()
+		{
+			Console console = null;
+			Engine.Build(() => (console = Make<Console>("Console")).maxLogs = 3);
+			foreach(string line in new[] { "one", "two", "three", "Skipping profile frame." })
+			{
+				Debug.Log(line);
+			}
+			Debug.LogWarning("four");
+			Assert.Equal(new[] { "two", "three", "four" }, console.logs.ConvertAll(l => l.logString));
+			Assert.Equal(LogType.Warning, console.logs[2].type);
+			Engine.SetKey(KeyCode.BackQuote, true);
+			Engine.Run(0.1f);
+			Assert.True(console.showConsoleButton);
+			Touch[] five = new Touch[5];
+			for(int i = 0; i < 5; i++)
+			{
+				five[i] = new Touch(i, Vector2.zero, Vector2.zero, i == 4 ? TouchPhase.Began : TouchPhase.Stationary);
+			}
+			Engine.SetTouches(five);
+			Engine.Step();
+			Assert.False(console.showConsoleButton);
+			five[4].phase = TouchPhase.Stationary;
+			Engine.SetTouches(five);
+			Engine.Step();
+			Engine.SetTouches(five[0], five[1], five[2], new Touch(3, Vector2.zero, Vector2.zero, TouchPhase.Began));
+			Engine.Step();
+			Assert.False(console.showConsoleButton);
+			console.enabled = false;
+			Debug.Log("five");
+			Assert.Equal(3, console.logs.Count);
+		}
+
+		[Fact]
+		public void L18_AnalyticsManagerSendsTheActionToItsHostAndCallsBack()
+		{
+			using(Listener server = new Listener())
+			{
+				AnalyticsManager analytics = null;
+				Engine.Build(() =>
+				{
+					analytics = Make<AnalyticsManager>("Analytics");
+					analytics.gameId = "zba";
+					analytics.host = server.url;
+				});
+				WWW done = null;
+				analytics.SendAction(w => done = w, AnalyticsManager.Action.PlayerScored, "six runs", 6);
+				for(int i = 0; i < 500 && done == null; i++)
+				{
+					Engine.Step();
+					Thread.Sleep(10);
+				}
+				Assert.Equal("GET /action.php?g=zba&a=PlayerScored&l=six+runs&v=6 HTTP/1.1", server.RequestLine());
+				Assert.Equal("ok", done.text);
+				Assert.Null(done.error);
+			}
+		}
+
+		[Fact]
+		public void L18_AnalyticsUtilitySendsWhileEnabledToItsUrl()
+		{
+			using(Listener server = new Listener())
+			{
+				bbAnalyticsUtility.url = server.url;
+				bbAnalyticsUtility.gameID = "zba";
+				bbAnalyticsUtility.enabled = false;
+				bbAnalyticsUtility.Send("Off", "", "0");
+				bbAnalyticsUtility.enabled = true;
+				bbAnalyticsUtility.Send("Bowl", "over 1", "6");
+				Assert.Equal("GET /action.php?g=zba&a=Bowl&l=over+1&v=6 HTTP/1.1", server.RequestLine());
+				Assert.Equal(server.url + "/", bbAnalyticsUtility.url);
+			}
+		}
+
+		[Fact]
+		public void L19_TheAnalyticsExampleScoresTargetsAndEndsOnTheFloor()
+		{
+			GameObject ball = null, paddle = null, marker = null, target = null, wall = null, floor = null;
+			GA_ExampleHighScore.Score = GA_ExampleHighScore.HighScore = 0;
+			Engine.Build(() =>
+			{
+				ball = Make<Rigidbody>("Ball").gameObject;
+				ball.transform.position = new Vector3(0f, 5f, 0f);
+				ball.AddComponent<GA_ExampleBall>().Speed = 2f;
+				paddle = Make<Rigidbody>("Paddle").gameObject;
+				paddle.AddComponent<GA_ExampleController>().Speed = 3f;
+				marker = Make<GA_ExampleMoveWithPlayer>("Marker").gameObject;
+				marker.GetComponent<GA_ExampleMoveWithPlayer>().Player = paddle;
+				target = Make<Rigidbody>("Target1").gameObject;
+				target.AddComponent<GA_ExampleTarget>();
+				wall = Make<GA_ExampleWall>("Wall").gameObject;
+				floor = Make<GA_ExampleFloor>("Floor").gameObject;
+				foreach(GameObject go in new[] { target, wall, floor })
+				{
+					go.AddComponent<MeshRenderer>().material = Mat("plain");
+				}
+				foreach(GameObject go in new[] { ball, paddle, target })
+				{
+					go.rigidbody.useGravity = false;
+				}
+			});
+			Engine.SetAxis("Horizontal", 1f);
+			Engine.Run(1f);
+			Assert.Equal(new[] { Color.yellow, Color.gray, Color.red }, Array.ConvertAll(new[] { target, wall, floor }, g => g.renderer.material.color));
+			Assert.InRange(ball.transform.position.y, 3f, 3.1f);
+			Assert.InRange(paddle.transform.position.x, 1f, 5f);
+			Assert.Equal(paddle.transform.position + new Vector3(0f, 0.5f, 0f), marker.transform.position);
+			Assert.True(target.rigidbody.angularVelocity.z > 0f);
+			Engine.Raise(target, "OnCollisionEnter", new Collision(ball));
+			Engine.Raise(target, "OnCollisionEnter", new Collision(ball));
+			Assert.Equal(Color.green, target.renderer.material.color);
+			Engine.Run(0.6f);
+			Engine.Raise(target, "OnCollisionEnter", new Collision(ball));
+			Engine.Raise(floor, "OnCollisionEnter", new Collision(paddle));
+			Assert.Equal(20, GA_ExampleHighScore.Score);
+			Vector3 end = ball.transform.position;
+			Engine.Raise(floor, "OnCollisionEnter", new Collision(ball));
+			Engine.Step();
+			Assert.True(ball == null);
+			Assert.Equal(new[] { "Score:Target1", "Score:Target1", "GameOver" }, GA.API.Design.events.ConvertAll(e => e.name));
+			Assert.Equal(new float?[] { 10f, 10f, 20f }, GA.API.Design.events.ConvertAll(e => e.value));
+			Assert.Equal(end, GA.API.Design.events[2].position);
+			Assert.Equal(20, GA_ExampleHighScore.HighScore);
+			Assert.Equal(0, GA_ExampleHighScore.Score);
+		}
+
+		[Fact]
+		public void L21_Slip_ALeadingSpaceStillGivesALowerCaseFirstWord()
+		{
+			Assert.Equal("bigRedBox", " big red box".ToCamelCase());
+		}
+
+		[Fact]
+		public void L23_RetroBuilderListsItsLevelsAndCopiesTheList()
+		{
+			RetroBuilder build = ScriptableObject.CreateInstance<RetroBuilder>();
+			Assert.Empty(build.LevelNames);
+			GameObject menu = Engine.MakeAsset(new GameObject("MainMenu")), game = Engine.MakeAsset(new GameObject("GameScene"));
+			build.scenes = new[] { new RetroBuilder.LevelObject { Level = menu }, null, new RetroBuilder.LevelObject(), new RetroBuilder.LevelObject { Level = game, enabled = true } };
+			Assert.Equal(new List<string> { "MainMenu", "GameScene" }, build.LevelNames);
+			RetroBuilder copy = ScriptableObject.CreateInstance<RetroBuilder>();
+			copy.Copy(build);
+			copy.scenes[0] = null;
+			Object.DestroyImmediate(game);
+			Assert.Equal(new List<string> { "MainMenu" }, build.LevelNames);
+			Assert.Empty(copy.LevelNames);
+		}
+
+		[Fact]
+		public void L23_ResourceCollectorAndVersionInfoLoadFromResources()
+		{
+			Object.DestroyImmediate(ResourceCollector.collector);
+			Object.DestroyImmediate(VersionInfo.Instance);
+			Assert.Null(ResourceCollector.collector);
+			Assert.Equal("", VersionInfo.BundleVersion);
+			ResourceCollector collector = ScriptableObject.CreateInstance<ResourceCollector>();
+			collector.resources.Add(new ResourceCollector.Resource(new GameObject("MainCamera", typeof(Camera))));
+			collector.resources.Add(new ResourceCollector.Resource(Mat("pitch")));
+			Engine.RegisterResource("resourceCollector", collector);
+			VersionInfo version = ScriptableObject.CreateInstance<VersionInfo>();
+			version.bundleVersion = "1.2.0";
+			version.buildDate = "2014-05-01";
+			Engine.RegisterResource("versionInfo", version);
+			Assert.Same(collector, ResourceCollector.collector);
+			ResourceCollector.Resource camera = ResourceCollector.collector.resources[0];
+			Assert.Equal(new[] { "MainCamera", "GameObject" }, new[] { camera.name, camera.type });
+			Assert.Equal(new List<string> { "Transform", "Camera" }, camera.subResources.ConvertAll(r => r.type));
+			Assert.Equal("Material", collector.resources[1].type);
+			Assert.Null(collector.resources[1].subResources);
+			Assert.Equal(new[] { "1.2.0", "2014-05-01" }, new[] { VersionInfo.BundleVersion, VersionInfo.BuildDate });
+		}
+	}
+}
