@@ -190,7 +190,12 @@ public static class Assets
 		{
 			Prefab<Transform>(factory, name);
 		}
-		factory.factoryPrototypes.FindAll(p => p.name == "ballBounceOnPitch" || p.name == "machineFire" || p.name == "ballHitEffect" || p.name == "pneumaticPuff" || p.name == "bombHit").ForEach(p => p.category = 1);
+		// Categories: the batter, the wickets and the swipe trail stay (0); balls and their markers
+		// go at a reset (1, "World"); effects go at a new game (2, "Effects").
+		foreach(ObjectFactory.ObjectFactoryPrototype prototype in factory.factoryPrototypes)
+		{
+			prototype.category = prototype.name.StartsWith("CricketBall") || prototype.name == "BowlingIndicator" || prototype.name == "ballBounceOnPitch" ? 1 : prototype.name == "Zac" || prototype.name == "Wickets" || prototype.name == "SwipeTrail" ? 0 : 2;
+		}
 	}
 
 	private static T Prefab<T>(ObjectFactory factory, string name) where T : Component

@@ -102,6 +102,11 @@ public static class Program
 			case "wait":
 				Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
 				break;
+			case "state":
+				System.Console.WriteLine("  ts=" + Time.timeScale + " paused=" + GameController.Paused + " machine=" + (GameController.Instance != null ? GameController.Instance.currentMachine.bowlHsm.ToString() + GameController.Instance.currentMachine.Ready() + GameController.Instance.currentMachine.transform.position : "") + " hudwait=" + (HudController.Instance != null ? HudController.Instance.Ready() : false));
+				if(ZacController.Instance != null && ZacController.Instance.animator != null) System.Console.WriteLine("  zac=" + ZacController.Instance.animator.GetCurrentAnimatorStateInfo(0).nameHash + " idle=" + ZacHash.Idle + " shot=" + ZacController.Instance.animator.GetInteger("shot") + " me=" + ZacController.Instance.mecanimStates.enabled + " active=" + ZacController.Instance.animator.gameObject.activeInHierarchy + " en=" + ZacController.Instance.animator.enabled);
+				System.Console.WriteLine("  t=" + Time.time + " bowl=" + (BowlEvent.current != null ? BowlEvent.current.bowlTime + " lane=" + BowlEvent.current.lane + " axis=" + BowlEvent.current.axis + " b=" + BowlEvent.current.bounceDirection + " area=" + BowlEvent.current.ballArea : "-") + " ball=" + (CricketBall.currentBall != null));
+				break;
 			case "dump":
 				foreach(GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 				{
@@ -156,15 +161,15 @@ public static class Program
 
 	/// <summary>
 	/// Prints each screen (a top-level object holding widgets) shown or hidden, each visible label
-	/// whose text is new, each visible bar whose fill changed, each camera whose fade changed, and
-	/// each label hidden while its screen stays up.
+	/// whose text is new, each visible bar or toggle whose value changed, each camera whose fade
+	/// changed, and each label hidden (or the part of the screen hiding it) while its screen stays up.
 	/// </summary>
 	public static void PrintScreen()
 	{
 		HashSet<Component> seen = new HashSet<Component>();
 		foreach(Transform screen in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			if(screen.parent == null && screen.childCount > 0 && screen.GetComponents<Component>().Length == 1)
+			if(screen.parent == null && screen.GetComponents<Component>().Length == 1)
 			{
 				Show(seen, screen, "shown");
 			}
@@ -183,10 +188,15 @@ public static class Program
 				Show(seen, sprite, "fill " + sprite.fillAmount.ToString("0.00"));
 			}
 		}
+		foreach(UIToggle toggle in UnityEngine.Object.FindObjectsOfType<UIToggle>())
+		{
+			Show(seen, toggle, toggle.value ? "on" : "off");
+		}
 		foreach(CameraFade.Overlay overlay in UnityEngine.Object.FindObjectsOfType<CameraFade.Overlay>())
 		{
 			Show(seen, overlay, overlay.color.a > 0.99f ? "faded out" : overlay.color.a < 0.01f ? "faded in" : "fading " + overlay.color.a.ToString("0.00"));
 		}
+		HashSet<Transform> hidden = new HashSet<Transform>();
 		foreach(Component c in new List<Component>(shown.Keys))
 		{
 			if(!seen.Contains(c))
@@ -194,7 +204,16 @@ public static class Program
 				shown.Remove(c);
 				if(c != null && (c is Transform || (c is UILabel && c.transform.root.gameObject.activeInHierarchy && c.transform.root != c.transform)))
 				{
-					System.Console.WriteLine("  [" + Name(c) + "] hidden");
+					// A label hidden with a part of its screen is told as that part hidden.
+					Transform part = c.transform;
+					for(Transform t = c.transform; t != null; t = t.parent)
+					{
+						part = t.gameObject.activeSelf ? part : t;
+					}
+					if(hidden.Add(part))
+					{
+						System.Console.WriteLine("  [" + Name(part) + "] hidden");
+					}
 				}
 			}
 		}

@@ -71,7 +71,7 @@ public static class Scenes
 		SwipeGesture swipe = Swipe(uiCamera, "Fullscreen", "BatZone", "MoveZone");
 
 		ObjectFactory factory = Make<ObjectFactory>("ObjectFactory");
-		factory.categories = new List<string> { "World", "Effects" };
+		factory.categories = new List<string> { "Scene", "World", "Effects" };
 		Assets.GamePrefabs(factory, uiCamera);
 
 		Pitch pitch = Make<Pitch>("Pitch");

@@ -526,7 +526,7 @@ public class RegistrySound : MonoBehaviour
 	{
 		this.loops = loops;
 		// Any count other than 1 loops the source; the counter then stops it after that many passes.
-		//MUT
+		audio.loop = loops != 1;
 		// Restarts the curves and takes a new loop-counter license, superseding earlier counters.
 		Initialize();
 

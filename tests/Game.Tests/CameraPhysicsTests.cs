@@ -35,6 +35,14 @@ namespace Game.Tests
 			Assert.True((expected - actual).magnitude <= tolerance, $"expected ({expected.x}, {expected.y}, {expected.z}), got ({actual.x}, {actual.y}, {actual.z})");
 		}
 
+		/// <summary>Holds an axis at a value for some frames, then lets it go.</summary>
+		private static void Hold(string axis, float value, int frames)
+		{
+			Engine.SetAxis(axis, value);
+			Engine.Run(frames * Engine.frameStep);
+			Engine.SetAxis(axis, 0f);
+		}
+
 		private static void Press(string button)
 		{
 			Engine.SetButton(button, true);
@@ -84,9 +92,10 @@ namespace Game.Tests
 			Engine.Step();
 			Engine.Step();
 			Assert.True(lopsided.rigidbody.angularVelocity.z > 0f);
-			Engine.Run(15f);
-			Near(new Vector3(0f, -5f, 0f), deep.transform.position);
+			Engine.Run(1f);
 			Assert.Equal(stone.velocity, dry.rigidbody.velocity);
+			Engine.Run(14f);
+			Near(new Vector3(0f, -5f, 0f), deep.transform.position);
 			Near(new Vector3(10f, 0f, 0f), heavy.transform.position, 0.01f);
 		}
 
@@ -105,17 +114,11 @@ namespace Game.Tests
 			Engine.Step();
 			Assert.True(Screen.lockCursor);
 			Assert.Equal(new[] { "cursor True" }, probe.log);
-			Engine.SetAxis("Vertical", 1f);
-			Engine.Run(1f);
+			Hold("Vertical", 1f, 60);
 			Near(new Vector3(0f, 0f, 8f), fly.transform.position);
-			Engine.SetAxis("Vertical", 0f);
-			Engine.SetAxis("Mouse X", 1f);
-			Engine.Run(10 * Engine.frameStep);
-			Engine.SetAxis("Mouse X", 0f);
+			Hold("Mouse X", 1f, 10);
 			Near(Quaternion.Euler(0f, 40f, 0f) * Vector3.forward, fly.cursorDirection);
-			Engine.SetAxis("Mouse ScrollWheel", 0.1f);
-			Engine.Step();
-			Engine.SetAxis("Mouse ScrollWheel", 0f);
+			Hold("Mouse ScrollWheel", 0.1f, 1);
 			Engine.Run(3f);
 			Assert.True(Quaternion.Euler(0f, 40f, 0f) == fly.transform.rotation);
 			// heightStep 40 x 0.1 eased out at speed 8.
@@ -125,8 +128,7 @@ namespace Game.Tests
 			Assert.False(Screen.lockCursor);
 			Assert.Equal(new[] { "cursor True", "cursor False" }, probe.log);
 			Vector3 parked = fly.transform.position;
-			Engine.SetAxis("Horizontal", 1f);
-			Engine.Run(1f);
+			Hold("Horizontal", 1f, 60);
 			Assert.Equal(parked, fly.transform.position);
 		}
 
@@ -146,11 +148,9 @@ namespace Game.Tests
 			Engine.Step();
 			Assert.True(Screen.lockCursor);
 			// Yaw wraps into 0..360 and pitch stops at the look limit.
-			Engine.SetAxis("Mouse X", -10f);
-			Engine.Step();
+			Hold("Mouse X", -10f, 1);
 			Near(Quaternion.Euler(0f, 320f, 0f) * Vector3.forward, fly.cursorDirection);
-			Engine.SetAxis("Mouse Y", 100f);
-			Engine.Step();
+			Hold("Mouse Y", 100f, 1);
 			Near(Vector3.up, fly.cursorDirection);
 			cursorLock.enabled = false;
 			Assert.False(Screen.lockCursor);
@@ -196,14 +196,10 @@ namespace Game.Tests
 			Assert.Equal(new[] { -10f, 40f }, new[] { orbit.bearingAngle, orbit.declinationAngle });
 			Assert.Equal(Quaternion.Euler(40f, -10f, 0f), orbit.transform.rotation);
 			// Pan along the bearing.
-			Engine.SetAxis("Horizontal", 1f);
-			Engine.Run(1f);
-			Engine.SetAxis("Horizontal", 0f);
+			Hold("Horizontal", 1f, 60);
 			Near(Quaternion.Euler(0f, -10f, 0f) * Vector3.right * 50f, orbit.orbitPosition, 0.01f);
 			// A scroll notch, then a pinch spreading two fingers from 100 to 160 pixels apart.
-			Engine.SetAxis("Mouse ScrollWheel", 0.1f);
-			Engine.Step();
-			Engine.SetAxis("Mouse ScrollWheel", 0f);
+			Hold("Mouse ScrollWheel", 0.1f, 1);
 			Assert.Equal(15f, orbit.orbitDistance);
 			Engine.SetTouches(new Touch(0, new Vector2(462f, 384f), Vector2.zero, TouchPhase.Began), new Touch(1, new Vector2(562f, 384f), Vector2.zero, TouchPhase.Began));
 			Engine.Step();
@@ -331,7 +327,8 @@ namespace Game.Tests
 				view.transform.position = position;
 				Vector3 low = view.WorldToViewportPoint(tilt * points[0]);
 				Vector3 high = view.WorldToViewportPoint(tilt * points[1]);
-				Assert.Equal(1f, points[0].x < 0f ? high.x - low.x : high.y - low.y, 4);
+				bool wide = points[0].x < 0f;
+				Assert.Equal(new[] { 0f, 1f }, new[] { (float)Math.Round(wide ? low.x : low.y, 4), (float)Math.Round(wide ? high.x : high.y, 4) });
 			}
 			Vector3 empty;
 			Assert.False(bbCameraUtility.FrameWorldPoints(out empty, tilt, 60f, 1f, 0f));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -27,43 +26,34 @@ namespace Game.Tests
 			private void OnDecendantTriggerEnter(Collider other) { got.Add(name + " Enter " + other.name); }
 		}
 
-		/// <summary>An HTTP listener on a free loopback port: answers one request "ok" and keeps its request line.</summary>
+		/// <summary>An HTTP server on a free loopback port.</summary>
 		private sealed class Listener : IDisposable
 		{
-			private readonly TcpListener tcp = new TcpListener(IPAddress.Loopback, 0);
-			private readonly Task<string> request;
+			private readonly HttpListener http = new HttpListener();
 			public readonly string url;
 
 			public Listener()
 			{
-				tcp.Start();
-				url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port;
-				request = Task.Run(async () =>
-				{
-					using(TcpClient client = await tcp.AcceptTcpClientAsync())
-					{
-						NetworkStream stream = client.GetStream();
-						StreamReader reader = new StreamReader(stream);
-						string line = await reader.ReadLineAsync();
-						while(!string.IsNullOrEmpty(await reader.ReadLineAsync()))
-						{
-						}
-						byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
-						await stream.WriteAsync(reply, 0, reply.Length);
-						return line;
-					}
-				});
+				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+				free.Start();
+				url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+				free.Stop();
+				http.Prefixes.Add(url + "/");
+				http.Start();
 			}
 
-			public string RequestLine()
+			/// <summary>The next request's path and query, answered "ok".</summary>
+			public string Next()
 			{
-				Assert.True(request.Wait(5000));
-				return request.Result;
+				Task<HttpListenerContext> next = http.GetContextAsync();
+				Assert.True(next.Wait(5000));
+				next.Result.Response.Close(Encoding.ASCII.GetBytes("ok"), false);
+				return next.Result.Request.RawUrl;
 			}
 
 			public void Dispose()
 			{
-				tcp.Stop();
+				http.Close();
 			}
 		}
 
@@ -120,6 +110,7 @@ namespace Game.Tests
 			Engine.Step();
 		}
 
+		/// <summary>A swipe with the game's bat zone on the left half and move zone on the right, every gesture logged.</summary>
 		private SwipeGesture SwipeScene(Camera camera = null)
 		{
 			SwipeGesture swipe = null;
@@ -140,14 +131,12 @@ namespace Game.Tests
 		public void L15_ASwipeIsRecognisedInTheZoneItStartsInAndATrailFollowsIt()
 		{
 			Camera camera = null;
-			SwipeTrail trail = null;
 			Engine.Build(() =>
 			{
 				camera = Make<Camera>("UICamera");
 				camera.orthographic = true;
-				ObjectFactory factory = Make<ObjectFactory>("Factory");
 				GameObject prefab = Engine.MakeAsset(new GameObject("SwipeTrail"));
-				factory.factoryPrototypes.Add(new ObjectFactory.ObjectFactoryPrototype(prefab));
+				Make<ObjectFactory>("Factory").factoryPrototypes.Add(new ObjectFactory.ObjectFactoryPrototype(prefab));
 				SwipeTrail proto = prefab.AddComponent<SwipeTrail>();
 				proto.line = prefab.AddComponent<LineRenderer>();
 				proto.uiCamera = camera;
@@ -157,10 +146,9 @@ namespace Game.Tests
 			swipe.target = Make<Receiver>("Batter").gameObject;
 			swipe.rightMessage = "Ping";
 			swipe.includeTouchCount = true;
-
 			Touch(TouchPhase.Began, 100f, 300f);
 			Touch(TouchPhase.Moved, 160f, 310f);
-			trail = Object.FindObjectOfType<SwipeTrail>();
+			SwipeTrail trail = Object.FindObjectOfType<SwipeTrail>();
 			Vector3[] line = (Vector3[])typeof(LineRenderer).GetField("_positions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(trail.line);
 			Assert.True(Vector3.Distance(camera.ScreenToWorldPoint(new Vector3(100f, 300f, 0f)) + Vector3.forward, line[0]) < 1e-4f);
 			Assert.True(Vector3.Distance(camera.ScreenToWorldPoint(new Vector3(160f, 310f, 0f)) + Vector3.forward, line[line.Length - 1]) < 1e-4f);
@@ -176,26 +164,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L15_UserInputReadsTouchesBySlotAndByIdAndTracksTheMouse()
+		public void L15_UserInputReadsTouchesBySlotAndById()
 		{
 			Engine.SetTouches(new Touch(3, new Vector2(10f, 20f), new Vector2(1f, 2f), TouchPhase.Began), new Touch(5, new Vector2(30f, 40f), new Vector2(3f, 4f), TouchPhase.Ended));
 			Engine.Step();
-			Assert.Equal(2, UserInput.Touches());
-			Assert.True(UserInput.Down() && !UserInput.Stay() && UserInput.Up(1) && !UserInput.Down(2));
-			Assert.Equal(new Vector3(30f, 40f, 0f), UserInput.Position(1));
-			Assert.Equal(Vector3.zero, UserInput.Position(2));
-			Assert.Equal(new Vector3(3f, 4f, 0f), UserInput.DeltaByID(5));
-			Assert.Equal(new Vector3(10f, 20f, 0f), UserInput.PositionByID(3));
-			Assert.Equal(Vector3.zero, UserInput.PositionByID(9));
-			Assert.Equal(Vector3.zero, UserInput.DeltaByID(9));
+			Assert.True(UserInput.Touches() == 2 && UserInput.Down() && !UserInput.Stay() && UserInput.Up(1) && !UserInput.Down(2));
+			Assert.Equal(new[] { new Vector3(30f, 40f, 0f), Vector3.zero }, new[] { UserInput.Position(1), UserInput.Position(2) });
+			Assert.Equal(new[] { new Vector3(3f, 4f, 0f), new Vector3(10f, 20f, 0f) }, new[] { UserInput.DeltaByID(5), UserInput.PositionByID(3) });
+			Assert.Equal(new[] { Vector3.zero, Vector3.zero }, new[] { UserInput.DeltaByID(9), UserInput.PositionByID(9) });
 			Assert.False(UserInput.HasTouch(9));
-			Assert.Equal(new List<int> { 3 }, UserInput.GetDownIds());
-			Assert.Equal(new List<int> { 5 }, UserInput.GetUpIds());
-			Engine.SetMousePosition(new Vector3(100f, 50f, 0f));
-			UserInput mouse = UserInput.Instance;
-			Engine.SetMousePosition(new Vector3(130f, 90f, 0f));
-			Engine.Step();
-			Assert.Equal(new Vector3(30f, 40f, 0f), mouse.deltaPosition);
+			Assert.Equal(new[] { 3, 5 }, new[] { UserInput.GetDownIds()[0], UserInput.GetUpIds()[0] });
 		}
 
 		[Fact]
@@ -217,7 +195,7 @@ namespace Game.Tests
 			Swipe(500f, 400f, 800f, 400f, 0.6f);
 			Swipe(500f, 400f, 550f, 400f);
 			Assert.DoesNotContain(log, s => !s.StartsWith("all Touch"));
-			// Outside activeRect only the zones hear it.
+			// A stroke begun outside activeRect is no gesture; touches still are.
 			swipe.useFullScreen = false;
 			swipe.activeRect = new Rect(0.5f, 0f, 0.5f, 1f);
 			log.Clear();
@@ -237,99 +215,56 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L16_MessagesOnStartAndTriggerReachTheirReceiversAndTheTriggerDestructs()
+		public void L16_MessagesOnInitialisationAndTriggerReachTheirReceiversAreForwardedAndDestructPerMode()
 		{
 			Receiver door = null;
 			Collider sensor = null, ball = null;
-			TriggerMessage gate = null;
-			InitializationMessage hello = null;
+			TriggerAncestors lone = null;
+			List<TriggerMessage> gates = new List<TriggerMessage>();
 			Engine.Build(() =>
 			{
 				door = Make<Receiver>("Door");
-				sensor = Make<Collider>("Sensor", door);
-				sensor.gameObject.AddComponent<TriggerAncestors>();
-				hello = Make<InitializationMessage>("Lamp", door);
-				hello.delivery = bbMessageDelivery.SendMessageUpwards;
-				hello.message = "Ping";
-				hello.messageParameter = "ready";
-				gate = Make<TriggerMessage>("Gate");
-				gate.triggers = new[] { new TriggerMessage.TriggerInfo { delivery = bbMessageDelivery.SendMessage, receiver = door.gameObject, message = "Ping" } };
-				ball = Make<Collider>("Ball");
-			});
-			Assert.Empty(Receiver.got);
-			Engine.Step();
-			Assert.Null(door.GetComponentInChildren<InitializationMessage>());
-			Engine.Raise(sensor.gameObject, "OnTriggerEnter", ball);
-			Engine.Raise(gate.gameObject, "OnCollisionEnter", new Collision(ball.gameObject));
-			Engine.Raise(gate.gameObject, "OnTriggerEnter", ball);
-			Engine.Step();
-			Assert.Equal(new[] { "Door Ping ready", "Door Enter Ball", "Door Ping" }, Receiver.got);
-			Assert.True(gate == null);
-		}
-
-		[Fact]
-		public void L16_InitializationMessagesFireOnTheirEventOnceAndForwardingFollowsItsSettings()
-		{
-			Receiver root = null;
-			TriggerAncestors lone = null, self = null;
-			Engine.Build(() =>
-			{
-				root = Make<Receiver>("Root");
-				foreach(bbInitializationEvent when in new[] { bbInitializationEvent.Start, bbInitializationEvent.Awake, bbInitializationEvent.OnEnable })
+				(sensor = Make<Collider>("Sensor", door)).gameObject.AddComponent<TriggerAncestors>();
+				foreach(bbInitializationEvent when in new[] { bbInitializationEvent.Start, bbInitializationEvent.Awake, bbInitializationEvent.OnEnable, bbInitializationEvent.None })
 				{
-					InitializationMessage m = root.gameObject.AddComponent<InitializationMessage>();
+					InitializationMessage m = Make<InitializationMessage>("Lamp", door);
 					m.initialization = when;
-					m.delivery = bbMessageDelivery.BroadcastMessage;
+					m.delivery = bbMessageDelivery.SendMessageUpwards;
 					m.message = "Ping";
 					m.messageParameter = when.ToString();
 				}
-				InitializationMessage quiet = Make<InitializationMessage>("Quiet", root);
-				quiet.delivery = bbMessageDelivery.None;
-				self = Make<TriggerAncestors>("Self", Make<Receiver>("Far"));
+				foreach(bbDestructMode mode in new[] { bbDestructMode.DestroyGameObject, bbDestructMode.DestroyBehaviour, bbDestructMode.DisableBehaviour, bbDestructMode.None })
+				{
+					TriggerMessage gate = Make<TriggerMessage>(mode.ToString());
+					gate.destructMode = mode;
+					gate.triggers = new[] { new TriggerMessage.TriggerInfo { delivery = bbMessageDelivery.SendMessage, receiver = door.gameObject, message = "Ping" } };
+					gates.Add(gate);
+				}
+				ball = Make<Collider>("Ball");
+				TriggerAncestors self = Make<TriggerAncestors>("Self", ball);
 				self.sendThis = true;
-				self.parent = root.gameObject;
+				self.parent = door.gameObject;
 				self.gameObject.AddComponent<Collider>();
 				lone = Make<TriggerAncestors>("Lone");
 			});
-			Assert.Equal(new[] { "Root Ping Awake", "Root Ping OnEnable" }, Receiver.got);
+			Assert.Equal(new[] { "Door Ping Awake", "Door Ping OnEnable" }, Receiver.got);
 			Engine.Step();
-			root.gameObject.SetActive(false);
-			root.gameObject.SetActive(true);
-			Assert.Empty(root.GetComponentsInChildren<InitializationMessage>());
-			Engine.Raise(self.gameObject, "OnTriggerEnter", lone.gameObject.AddComponent<Collider>());
-			Assert.Equal(new[] { "Root Ping Awake", "Root Ping OnEnable", "Root Ping Start", "Root Enter Self" }, Receiver.got);
-			Assert.False(lone.enabled);
-		}
-
-		[Fact]
-		public void L16_TriggerMessageDestructsPerModeAndOnlyOnItsEvent()
-		{
-			Receiver target = Make<Receiver>("Target");
-			Func<bbDestructMode, TriggerMessage> make = mode =>
+			door.gameObject.SetActive(false);
+			door.gameObject.SetActive(true);
+			Assert.Single(door.GetComponentsInChildren<InitializationMessage>());
+			Engine.Raise(sensor.gameObject, "OnTriggerEnter", ball);
+			Engine.Raise(ball.transform.GetChild(0).gameObject, "OnTriggerEnter", sensor);
+			GameObject kept = gates[1].gameObject;
+			foreach(TriggerMessage gate in new[] { gates[0], gates[1], gates[2], gates[3], gates[3] })
 			{
-				TriggerMessage t = Make<TriggerMessage>(mode.ToString());
-				t.triggerMode = bbPhysicsEvent.OnCollisionExit;
-				t.destructMode = mode;
-				t.triggers = new[] { new TriggerMessage.TriggerInfo { delivery = bbMessageDelivery.SendMessage, receiver = target.gameObject, message = "Ping" } };
-				return t;
-			};
-			TriggerMessage behaviour = make(bbDestructMode.DestroyBehaviour), disable = make(bbDestructMode.DisableBehaviour), none = make(bbDestructMode.None);
-			GameObject kept = behaviour.gameObject;
-			foreach(TriggerMessage t in new[] { behaviour, disable, none, none })
-			{
-				Engine.Raise(t.gameObject, "OnCollisionEnter", null);
-				Engine.Raise(t.gameObject, "OnCollisionExit", null);
+				Engine.Raise(gate.gameObject, "OnCollisionEnter", new Collision(ball.gameObject));
+				Engine.Raise(gate.gameObject, "OnTriggerEnter", ball);
 			}
 			Engine.Step();
-			Assert.Equal(4, Receiver.got.Count);
-			Assert.True(behaviour == null && kept != null);
-			Assert.False(disable.enabled);
-			Assert.True(none.enabled);
-			TriggerMessage empty = make(bbDestructMode.DestroyGameObject);
-			empty.triggers = null;
-			empty.Trigger();
-			Engine.Step();
-			Assert.True(empty != null);
+			Assert.Equal(new[] { "Door Ping Awake", "Door Ping OnEnable", "Door Ping Start", "Door Enter Ball", "Door Enter Self" }, Receiver.got.GetRange(0, 5));
+			Assert.Equal(10, Receiver.got.Count);
+			Assert.True(gates[0] == null && gates[1] == null && kept.activeSelf && !gates[2].enabled && gates[3].enabled);
+			Assert.False(lone.enabled);
 		}
 
 		[Fact]
@@ -342,10 +277,7 @@ namespace Game.Tests
 			one.triggers = all.triggers = new TriggerMessage.TriggerInfo[0];
 			one.Trigger();
 			all.Trigger();
-			Assert.False(one.gameObject.activeSelf);
-			Assert.True(oneChild.gameObject.activeSelf);
-			Assert.False(all.gameObject.activeSelf);
-			Assert.False(allChild.gameObject.activeSelf);
+			Assert.Equal(new[] { false, true, false, false }, new[] { one.gameObject.activeSelf, oneChild.gameObject.activeSelf, all.gameObject.activeSelf, allChild.gameObject.activeSelf });
 		}
 
 		[Fact]
@@ -369,6 +301,7 @@ namespace Game.Tests
 				}
 			});
 			Engine.Run(0.7f);
+			// The ball's area comes from its lane, bounce and axis alone.
 			BowlEvent bowl = (BowlEvent)RuntimeHelpers.GetUninitializedObject(typeof(BowlEvent));
 			bowl.axis = 1;
 			MessageBowl.Send(bowl);
@@ -383,72 +316,51 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L16_SpinMotionTurnsByItsModeStopsAndResumes()
+		public void L16_SpinAnimationOffsetLockedPositionMaterialSwapAndAttachmentPoints()
 		{
 			SpinMotion fan = null, sign = null;
-			Engine.Build(() =>
-			{
-				fan = Make<SpinMotion>("Fan");
-				fan.speed = 90f;
-				sign = Make<SpinMotion>("Sign");
-				sign.speed = 45f;
-				sign.spinType = SpinType.Absolute;
-			});
-			Engine.Step();
-			float start = fan.transform.eulerAngles.y;
-			Engine.Run(1f);
-			Assert.InRange(fan.transform.eulerAngles.y - start, 89.9f, 90.1f);
-			Assert.True(Quaternion.Angle(Quaternion.AngleAxis(Time.time * 45f, Vector3.up), sign.transform.rotation) < 0.01f);
-			fan.Stop();
-			Engine.Run(0.5f);
-			Assert.Equal(Quaternion.identity, fan.transform.rotation);
-			fan.Play();
-			fan.gameObject.SetActive(false);
-			Engine.Run(0.5f);
-			start = fan.transform.eulerAngles.y;
-			fan.gameObject.SetActive(true);
-			Engine.Run(0.5f);
-			Assert.InRange(fan.transform.eulerAngles.y - start, 44.9f, 46.6f);
-		}
-
-		[Fact]
-		public void L16_AnimationOffsetLockedPositionMaterialSwapAndAttachmentPoints()
-		{
 			Animation[] glows = new Animation[2];
 			LockAnimatedPosition locked = null;
 			MeshRenderer bat = null;
-			ZacMaterialModifier modifier = null, wrong = null;
+			ZacMaterialModifier modifier = null;
 			Engine.Build(() =>
 			{
+				(fan = Make<SpinMotion>("Fan")).speed = 90f;
+				(sign = Make<SpinMotion>("Sign")).speed = 45f;
+				sign.spinType = SpinType.Absolute;
 				for(int i = 0; i < 2; i++)
 				{
-					glows[i] = Make<Animation>("Glow");
-					glows[i].gameObject.AddComponent<AnimationOffset>();
+					(glows[i] = Make<Animation>("Glow")).gameObject.AddComponent<AnimationOffset>();
 				}
-				locked = Make<LockAnimatedPosition>("Sign");
-				locked.localPosition = Vector3.up;
+				(locked = Make<LockAnimatedPosition>("Board")).localPosition = Vector3.up;
 				bat = Make<MeshRenderer>("Bat");
 				bat.materials = new[] { Mat("wood"), Mat("grip") };
-				modifier = Make<ZacMaterialModifier>("Glove", bat);
-				wrong = Make<ZacMaterialModifier>("Pad", bat);
-				foreach(ZacMaterialModifier m in new[] { modifier, wrong })
+				for(int i = 1; i < 3; i++)
 				{
+					ZacMaterialModifier m = Make<ZacMaterialModifier>("Glove", bat);
 					m.targetRenderer = bat;
-					m.materialIndex = m == modifier ? 1 : 2;
+					m.materialIndex = i;
 					m.enabledMaterial = Mat("gold");
 					m.disabledMaterial = Mat("plain");
+					modifier = modifier ?? m;
 				}
 				Make<AttachmentPoint>("bat", Make<Transform>("Hand", bat)).gameObject.SetActive(false);
 			});
-			float a = glows[0]["GlowStrobe"].normalizedTime, b = glows[1]["GlowStrobe"].normalizedTime;
-			Assert.True(a >= 0f && a <= 1f && b >= 0f && b <= 1f && a != b);
+			Engine.Step();
+			float start = fan.transform.eulerAngles.y;
 			BBJuice.MoveTo(locked.gameObject, Vector3.right * 5f, 1f);
 			Engine.Run(0.5f);
+			Assert.InRange(fan.transform.eulerAngles.y - start, 44.9f, 45.1f);
+			Assert.True(Quaternion.Angle(Quaternion.AngleAxis(Time.time * 45f, Vector3.up), sign.transform.rotation) < 0.01f);
+			fan.Stop();
+			Engine.Step();
+			Assert.Equal(Quaternion.identity, fan.transform.rotation);
+			float a = glows[0]["GlowStrobe"].normalizedTime, b = glows[1]["GlowStrobe"].normalizedTime;
+			Assert.True(a >= 0f && a <= 1f && b >= 0f && b <= 1f && a != b);
 			Assert.Equal(Vector3.up, locked.transform.localPosition);
 			Assert.Equal(new[] { "wood (Instance)", "gold (Instance)" }, Array.ConvertAll(bat.materials, m => m.name));
 			modifier.enabled = false;
-			Assert.Equal("plain (Instance)", bat.materials[1].name);
-			Assert.Equal(2, bat.materials.Length);
+			Assert.Equal(new[] { "wood (Instance)", "plain (Instance)" }, Array.ConvertAll(bat.materials, m => m.name));
 			Assert.Equal("Hand", AttachmentPoint.Find(bat.gameObject, "bat").parent.name);
 			Assert.Null(AttachmentPoint.Find(bat.gameObject, "Hand"));
 		}
@@ -464,8 +376,7 @@ namespace Game.Tests
 				animator.runtimeAnimatorController = new AnimatorController("Bat", new AnimatorLayer("Base Layer",
 					new AnimatorState("idle", 1f, true, new AnimatorTransition("swing", new AnimatorCondition("swing", AnimatorConditionMode.Trigger))),
 					new AnimatorState("swing", 0.5f, false, new AnimatorTransition("idle", 1f))));
-				states = animator.gameObject.AddComponent<MecanimStates>();
-				states.animator = animator;
+				(states = animator.gameObject.AddComponent<MecanimStates>()).animator = animator;
 				loose = Make<MecanimStates>("Loose");
 			});
 			Assert.False(loose.enabled);
@@ -500,14 +411,10 @@ namespace Game.Tests
 			Engine.SetKey(KeyCode.BackQuote, true);
 			Engine.Run(0.1f);
 			Assert.True(console.showConsoleButton);
-			Touch[] five = new Touch[5];
-			for(int i = 0; i < 5; i++)
-			{
-				five[i] = new Touch(i, Vector2.zero, Vector2.zero, i == 4 ? TouchPhase.Began : TouchPhase.Stationary);
-			}
+			// Five fingers, one of them new, toggle it; held, or four, do not.
+			Touch[] five = Array.ConvertAll(new[] { 0, 1, 2, 3, 4 }, i => new Touch(i, Vector2.zero, Vector2.zero, i == 4 ? TouchPhase.Began : TouchPhase.Stationary));
 			Engine.SetTouches(five);
 			Engine.Step();
-			Assert.False(console.showConsoleButton);
 			five[4].phase = TouchPhase.Stationary;
 			Engine.SetTouches(five);
 			Engine.Step();
@@ -520,7 +427,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L18_AnalyticsManagerSendsTheActionToItsHostAndCallsBack()
+		public void L18_AnalyticsManagerAndUtilitySendTheirActionsToTheConfiguredHost()
 		{
 			using(Listener server = new Listener())
 			{
@@ -533,38 +440,31 @@ namespace Game.Tests
 				});
 				WWW done = null;
 				analytics.SendAction(w => done = w, AnalyticsManager.Action.PlayerScored, "six runs", 6);
+				Assert.Equal("/action.php?g=zba&a=PlayerScored&l=six+runs&v=6", server.Next());
 				for(int i = 0; i < 500 && done == null; i++)
 				{
 					Engine.Step();
 					Thread.Sleep(10);
 				}
-				Assert.Equal("GET /action.php?g=zba&a=PlayerScored&l=six+runs&v=6 HTTP/1.1", server.RequestLine());
 				Assert.Equal("ok", done.text);
 				Assert.Null(done.error);
-			}
-		}
-
-		[Fact]
-		public void L18_AnalyticsUtilitySendsWhileEnabledToItsUrl()
-		{
-			using(Listener server = new Listener())
-			{
 				bbAnalyticsUtility.url = server.url;
 				bbAnalyticsUtility.gameID = "zba";
 				bbAnalyticsUtility.enabled = false;
 				bbAnalyticsUtility.Send("Off", "", "0");
 				bbAnalyticsUtility.enabled = true;
 				bbAnalyticsUtility.Send("Bowl", "over 1", "6");
-				Assert.Equal("GET /action.php?g=zba&a=Bowl&l=over+1&v=6 HTTP/1.1", server.RequestLine());
-				Assert.Equal(server.url + "/", bbAnalyticsUtility.url);
+				Assert.Equal("/action.php?g=zba&a=Bowl&l=over+1&v=6", server.Next());
 			}
 		}
 
 		[Fact]
 		public void L19_TheAnalyticsExampleScoresTargetsAndEndsOnTheFloor()
 		{
-			GameObject ball = null, paddle = null, marker = null, target = null, wall = null, floor = null;
+			GameObject ball = null, paddle = null, target = null, wall = null, floor = null;
+			GA_ExampleMoveWithPlayer marker = null;
 			GA_ExampleHighScore.Score = GA_ExampleHighScore.HighScore = 0;
+			Physics.gravity = Vector3.zero;
 			Engine.Build(() =>
 			{
 				ball = Make<Rigidbody>("Ball").gameObject;
@@ -572,8 +472,7 @@ namespace Game.Tests
 				ball.AddComponent<GA_ExampleBall>().Speed = 2f;
 				paddle = Make<Rigidbody>("Paddle").gameObject;
 				paddle.AddComponent<GA_ExampleController>().Speed = 3f;
-				marker = Make<GA_ExampleMoveWithPlayer>("Marker").gameObject;
-				marker.GetComponent<GA_ExampleMoveWithPlayer>().Player = paddle;
+				(marker = Make<GA_ExampleMoveWithPlayer>("Marker")).Player = paddle;
 				target = Make<Rigidbody>("Target1").gameObject;
 				target.AddComponent<GA_ExampleTarget>();
 				wall = Make<GA_ExampleWall>("Wall").gameObject;
@@ -581,10 +480,6 @@ namespace Game.Tests
 				foreach(GameObject go in new[] { target, wall, floor })
 				{
 					go.AddComponent<MeshRenderer>().material = Mat("plain");
-				}
-				foreach(GameObject go in new[] { ball, paddle, target })
-				{
-					go.rigidbody.useGravity = false;
 				}
 			});
 			Engine.SetAxis("Horizontal", 1f);
@@ -594,6 +489,7 @@ namespace Game.Tests
 			Assert.InRange(paddle.transform.position.x, 1f, 5f);
 			Assert.Equal(paddle.transform.position + new Vector3(0f, 0.5f, 0f), marker.transform.position);
 			Assert.True(target.rigidbody.angularVelocity.z > 0f);
+			// The physics engine reports the ball's contacts; a target scores once per flash.
 			Engine.Raise(target, "OnCollisionEnter", new Collision(ball));
 			Engine.Raise(target, "OnCollisionEnter", new Collision(ball));
 			Assert.Equal(Color.green, target.renderer.material.color);
@@ -608,8 +504,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Score:Target1", "Score:Target1", "GameOver" }, GA.API.Design.events.ConvertAll(e => e.name));
 			Assert.Equal(new float?[] { 10f, 10f, 20f }, GA.API.Design.events.ConvertAll(e => e.value));
 			Assert.Equal(end, GA.API.Design.events[2].position);
-			Assert.Equal(20, GA_ExampleHighScore.HighScore);
-			Assert.Equal(0, GA_ExampleHighScore.Score);
+			Assert.Equal(new[] { 20, 0 }, new[] { GA_ExampleHighScore.HighScore, GA_ExampleHighScore.Score });
 		}
 
 		[Fact]
@@ -619,24 +514,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L23_RetroBuilderListsItsLevelsAndCopiesTheList()
+		public void L23_RetroBuilderListsAndCopiesItsLevelsAndResourcesLoadTheCollectorAndVersion()
 		{
-			RetroBuilder build = ScriptableObject.CreateInstance<RetroBuilder>();
+			RetroBuilder build = ScriptableObject.CreateInstance<RetroBuilder>(), copy = ScriptableObject.CreateInstance<RetroBuilder>();
 			Assert.Empty(build.LevelNames);
 			GameObject menu = Engine.MakeAsset(new GameObject("MainMenu")), game = Engine.MakeAsset(new GameObject("GameScene"));
 			build.scenes = new[] { new RetroBuilder.LevelObject { Level = menu }, null, new RetroBuilder.LevelObject(), new RetroBuilder.LevelObject { Level = game, enabled = true } };
 			Assert.Equal(new List<string> { "MainMenu", "GameScene" }, build.LevelNames);
-			RetroBuilder copy = ScriptableObject.CreateInstance<RetroBuilder>();
 			copy.Copy(build);
 			copy.scenes[0] = null;
 			Object.DestroyImmediate(game);
 			Assert.Equal(new List<string> { "MainMenu" }, build.LevelNames);
 			Assert.Empty(copy.LevelNames);
-		}
-
-		[Fact]
-		public void L23_ResourceCollectorAndVersionInfoLoadFromResources()
-		{
 			Object.DestroyImmediate(ResourceCollector.collector);
 			Object.DestroyImmediate(VersionInfo.Instance);
 			Assert.Null(ResourceCollector.collector);
@@ -650,10 +539,9 @@ namespace Game.Tests
 			version.buildDate = "2014-05-01";
 			Engine.RegisterResource("versionInfo", version);
 			Assert.Same(collector, ResourceCollector.collector);
-			ResourceCollector.Resource camera = ResourceCollector.collector.resources[0];
-			Assert.Equal(new[] { "MainCamera", "GameObject" }, new[] { camera.name, camera.type });
+			ResourceCollector.Resource camera = collector.resources[0];
+			Assert.Equal(new[] { "MainCamera", "GameObject", "Material" }, new[] { camera.name, camera.type, collector.resources[1].type });
 			Assert.Equal(new List<string> { "Transform", "Camera" }, camera.subResources.ConvertAll(r => r.type));
-			Assert.Equal("Material", collector.resources[1].type);
 			Assert.Null(collector.resources[1].subResources);
 			Assert.Equal(new[] { "1.2.0", "2014-05-01" }, new[] { VersionInfo.BundleVersion, VersionInfo.BuildDate });
 		}

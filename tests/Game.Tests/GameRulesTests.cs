@@ -206,8 +206,9 @@ namespace Game.Tests
 		{
 			for(float t = 0f; !done(); t += Engine.frameStep)
 			{
-				Assert.True(t < seconds, "timed out" + (Engine.exceptions.Count > 0 ? ": " + Engine.exceptions[0] : ""));
+				Assert.True(t < seconds, "timed out");
 				Engine.Step();
+				Assert.True(Engine.exceptions.Count == 0, Engine.exceptions.Count > 0 ? Engine.exceptions[0].ToString() : "");
 			}
 		}
 
@@ -277,7 +278,6 @@ namespace Game.Tests
 			Swipe(Vector2.down);
 			Assert.Equal(1, GameController.Wickets);
 			Assert.Equal(6, GameController.Runs);
-			Assert.Empty(Engine.exceptions);
 		}
 
 		[Fact]
@@ -300,7 +300,6 @@ namespace Game.Tests
 			Assert.Equal(1, Posted(GameEvents.Stumped));
 			Assert.Equal(0, Posted(GameEvents.LBW));
 			Assert.True(GameController.OverWickets[2]);
-			Assert.Empty(Engine.exceptions);
 		}
 
 		[Fact]
@@ -357,14 +356,15 @@ namespace Game.Tests
 		[Fact]
 		public void EachBallIsAimedWithItsOwnAimTime()
 		{
-			// A plain over, then a shotgun over.
-			Scene(2, 1);
+			// A plain over, a shotgun over, a plain over.
+			Scene(3, 1);
 			Play(1);
 			Await(GameEvents.WaitForInput, 2);
 			GameController.PowerLevel = 1f;
 			Play(2);
-			Await(GameEvents.Bowled, 2);
-			Assert.Equal(new[] { 1f, 0.1f }, aimTimes);
+			Play(3);
+			Await(GameEvents.Bowled, 3);
+			Assert.Equal(new[] { 1f, 0.1f, 1f }, aimTimes);
 		}
 
 		[Fact]
