@@ -51,6 +51,7 @@ public static class Program
 			}
 		}
 		ZBAProfileController.profiles = null;
+		UnityEngine.Random.seed = 0;
 		foreach(Type type in new Type[] { typeof(Messenger), typeof(BBJuice), typeof(ObjectFactory), typeof(GameController) })
 		{
 			foreach(string name in new string[] { "appClosing", "paused" })
@@ -102,10 +103,29 @@ public static class Program
 			case "wait":
 				Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
 				break;
+			case "now":
+				System.Console.WriteLine("  NOW t=" + Time.time.ToString("R"));
+				break;
 			case "state":
 				System.Console.WriteLine("  ts=" + Time.timeScale + " paused=" + GameController.Paused + " machine=" + (GameController.Instance != null ? GameController.Instance.currentMachine.bowlHsm.ToString() + GameController.Instance.currentMachine.Ready() + GameController.Instance.currentMachine.transform.position : "") + " hudwait=" + (HudController.Instance != null ? HudController.Instance.Ready() : false));
 				if(ZacController.Instance != null && ZacController.Instance.animator != null) System.Console.WriteLine("  zac=" + ZacController.Instance.animator.GetCurrentAnimatorStateInfo(0).nameHash + " idle=" + ZacHash.Idle + " shot=" + ZacController.Instance.animator.GetInteger("shot") + " me=" + ZacController.Instance.mecanimStates.enabled + " active=" + ZacController.Instance.animator.gameObject.activeInHierarchy + " en=" + ZacController.Instance.animator.enabled);
 				System.Console.WriteLine("  t=" + Time.time + " bowl=" + (BowlEvent.current != null ? BowlEvent.current.bowlTime + " lane=" + BowlEvent.current.lane + " axis=" + BowlEvent.current.axis + " b=" + BowlEvent.current.bounceDirection + " area=" + BowlEvent.current.ballArea : "-") + " ball=" + (CricketBall.currentBall != null));
+				break;
+			case "until":
+				bool hit = false;
+				string which = "";
+				Dictionary<string, int> signals = new Dictionary<string, int> { { "bowled", GameEvents.Bowled }, { "input", GameEvents.WaitForInput }, { "continue", GameEvents.ContinueOut }, { "gameover", GameEvents.GameOver } };
+				List<KeyValuePair<int, Action<MessageSignal>>> hs = new List<KeyValuePair<int, Action<MessageSignal>>>();
+				foreach(KeyValuePair<string, int> kv in signals)
+				{
+					string n = kv.Key;
+					Action<MessageSignal> h = m => { if(!hit) { hit = true; which = n; } };
+					Messenger.Listen(kv.Value, h);
+					hs.Add(new KeyValuePair<int, Action<MessageSignal>>(kv.Value, h));
+				}
+				for(int i = 0; i < 6000 && !hit; i++) Engine.Step();
+				foreach(var kv in hs) Messenger.RemoveListener(kv.Key, kv.Value);
+				System.Console.WriteLine("  EVENT " + which + " t=" + Time.time.ToString("R") + (which == "bowled" ? " bowl=" + BowlEvent.current.bowlTime.ToString("R") + " area=" + BowlEvent.current.ballArea + " aim=" + GameController.AimTime + " lane=" + BowlEvent.current.lane + " axis=" + BowlEvent.current.axis + " b=" + BowlEvent.current.bounceDirection : ""));
 				break;
 			case "dump":
 				foreach(GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())

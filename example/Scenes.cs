@@ -49,6 +49,12 @@ public static class Scenes
 			widget.layout = parts.Length > 2 ? "0.00" : "0";
 			Fill(widget, widget.transform, parts[1] + ".");
 		}
+		ui.uiMainMenu.newCard.text = "NEW!";
+		ui.uiMainMenu.newUnlock.text = "NEW!";
+		ui.uiUpgradeScreen.newItem.text = "NEW!";
+		ui.uiUpgradeScreen.upgradeButtonPrototype.newItem.text = "NEW";
+		ui.uiUpgradeScreen.machineButtonPrototype.newItem.text = "NEW";
+		ui.uiPlayerCardListMenu.cardListObject.newItem.text = "NEW";
 		UIToggle toggle = ui.uiOptionsMenu.tutorialToggle;
 		TutorialToggle tutorial = toggle.gameObject.AddComponent<TutorialToggle>();
 		tutorial.toggle = toggle;
@@ -111,7 +117,7 @@ public static class Scenes
 		hud.gameCamera = gameCamera;
 		hud.swipe = swipe;
 		GameObject ball = new GameObject("ballIndicator");
-		ball.AddComponent<UILabel>();
+		Make<UILabel>("label", ball.transform);
 		hud.inPlay.ballIndicatorPrototype = ball;
 		hud.pickACard.callbacks = new UIButtonCallback[] { Make<UIButtonCallback>("card1"), Make<UIButtonCallback>("card2"), Make<UIButtonCallback>("card3") };
 		Fill(hud, null);
@@ -121,6 +127,7 @@ public static class Scenes
 			card.transform.parent = hud.pickACard.root.transform;
 		}
 		hud.inPlay.power.transform.parent = Make<Transform>("powerMeter", hud.inPlay.power.transform.parent);
+		hud.bowledOut.tapToContinue.text = "Tap to continue";
 	}
 
 	private static Camera UICamera(string name)

@@ -49,8 +49,9 @@ namespace UnityEngine
 			{
 				return destroyed;
 			}
+			// As ==: a destroyed object still equals itself (so lists can remove it), and other destroyed objects.
 			Object o = other as Object;
-			return o != null && ReferenceEquals(this, o) && !destroyed;
+			return o != null && this == o;
 		}
 
 		public override int GetHashCode()

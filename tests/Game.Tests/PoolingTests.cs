@@ -337,7 +337,6 @@ namespace Game.Tests
 			});
 			Engine.Step();
 			Assert.True(spawner == null);
-			for(int i = 0; i < grove.transform.childCount; i++) System.Console.WriteLine("CHILD " + grove.transform.GetChild(i).name + " " + (grove.transform.GetChild(i).gameObject == null) + " " + string.Join(",", System.Array.ConvertAll(grove.transform.GetChild(i).gameObject.GetComponents<Component>(), c => c.GetType().Name)));
 			Assert.Equal(1, grove.transform.childCount);
 			GameObject tree = grove.transform.GetChild(0).gameObject;
 			Assert.Equal("Oak(Clone)", tree.name);
