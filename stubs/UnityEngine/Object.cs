@@ -51,7 +51,7 @@ namespace UnityEngine
 			}
 			// As ==: a destroyed object still equals itself (so lists can remove it), and other destroyed objects.
 			Object o = other as Object;
-			return o != null && this == o;
+			return (object)o != null && this == o;
 		}
 
 		public override int GetHashCode()

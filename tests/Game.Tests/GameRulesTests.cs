@@ -54,6 +54,8 @@ namespace Game.Tests
 				}
 				BallIndicator indicator = Prefab<BallIndicator>(factory, "BowlingIndicator");
 				indicator.graphic = indicator.transform;
+				// The batter leaves idle to wait (shot -2), to be out (out 1) or for a stroke (shot 0 and
+				// up), and comes back to it; the machine's layer 1 plays "Shot" while shot is set.
 				Prefab<Animator>(factory, "Zac").runtimeAnimatorController = new AnimatorController("Zac", new AnimatorLayer("Base Layer",
 					new AnimatorState("idle", 1f, true, Go("waiting", "shot", -2f), Go("out", "out", 1f), new AnimatorTransition("stroke", new AnimatorCondition("shot", AnimatorConditionMode.Greater, -0.5f))),
 					new AnimatorState("waiting", 1f, true, Go("idle", "shot", -1f)),
@@ -319,7 +321,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FullPowerPlaysAShotgunOverWhoseEndEndsTheLastOver()
+		public void AtFullPowerTheLastOverIsAShotgunOverThatEndsTheGame()
 		{
 			Scene(1, 1);
 			Await(GameEvents.WaitForInput, 1);
