@@ -238,8 +238,8 @@ public static class Assets
 		machine.axisProbabilities = new List<float> { 0.3f, 0.5f, 0.2f };
 		machine.bounceProbabilities = new List<float> { 0.25f, 0.5f, 0.25f };
 		float level = type == MachineType.Boss ? 0.5f : 1f - 0.15f * ((int)type % 3);
-		machine.hitZone = new HitZone(1f) { earlyRange = -1f, lateRange = 1f };
-		float[] tiers = { 0.9f, 0.6f, 0.35f, 0.15f };
+		machine.hitZone = new HitZone(1f) { earlyRange = -0.7f, lateRange = 0.9f };
+		float[] tiers = { 0.9f, 0.65f, 0.4f, 0.2f };
 		for(int i = 0; i < 4; i++)
 		{
 			machine.hitZone.early[i] = tiers[i] * level;

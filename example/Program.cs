@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
@@ -104,7 +105,7 @@ public static class Program
 				Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
 				break;
 			case "now":
-				System.Console.WriteLine("  NOW t=" + Time.time.ToString("R"));
+				System.Console.WriteLine("  NOW t=" + Time.realtimeSinceStartup.ToString("R"));
 				break;
 			case "state":
 				System.Console.WriteLine("  ts=" + Time.timeScale + " paused=" + GameController.Paused + " machine=" + (GameController.Instance != null ? GameController.Instance.currentMachine.bowlHsm.ToString() + GameController.Instance.currentMachine.Ready() + GameController.Instance.currentMachine.transform.position : "") + " hudwait=" + (HudController.Instance != null ? HudController.Instance.Ready() : false));
@@ -114,18 +115,19 @@ public static class Program
 			case "until":
 				bool hit = false;
 				string which = "";
+				float when = 0f;
 				Dictionary<string, int> signals = new Dictionary<string, int> { { "bowled", GameEvents.Bowled }, { "input", GameEvents.WaitForInput }, { "continue", GameEvents.ContinueOut }, { "gameover", GameEvents.GameOver } };
 				List<KeyValuePair<int, Action<MessageSignal>>> hs = new List<KeyValuePair<int, Action<MessageSignal>>>();
 				foreach(KeyValuePair<string, int> kv in signals)
 				{
 					string n = kv.Key;
-					Action<MessageSignal> h = m => { if(!hit) { hit = true; which = n; } };
+					Action<MessageSignal> h = m => { if(!hit) { hit = true; which = n; when = Time.realtimeSinceStartup; } };
 					Messenger.Listen(kv.Value, h);
 					hs.Add(new KeyValuePair<int, Action<MessageSignal>>(kv.Value, h));
 				}
 				for(int i = 0; i < 6000 && !hit; i++) Engine.Step();
 				foreach(var kv in hs) Messenger.RemoveListener(kv.Key, kv.Value);
-				System.Console.WriteLine("  EVENT " + which + " t=" + Time.time.ToString("R") + (which == "bowled" ? " bowl=" + BowlEvent.current.bowlTime.ToString("R") + " area=" + BowlEvent.current.ballArea + " aim=" + GameController.AimTime + " lane=" + BowlEvent.current.lane + " axis=" + BowlEvent.current.axis + " b=" + BowlEvent.current.bounceDirection : ""));
+				System.Console.WriteLine("  EVENT " + which + " t=" + when.ToString("R") + (which == "bowled" ? " bowl=" + when.ToString("R") + " area=" + BowlEvent.current.ballArea + " aim=" + GameController.AimTime + " lane=" + BowlEvent.current.lane + " axis=" + BowlEvent.current.axis + " b=" + BowlEvent.current.bounceDirection : ""));
 				break;
 			case "dump":
 				foreach(GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
@@ -181,8 +183,9 @@ public static class Program
 
 	/// <summary>
 	/// Prints each screen (a top-level object holding widgets) shown or hidden, each visible label
-	/// whose text is new, each visible bar or toggle whose value changed, each camera whose fade
-	/// changed, and each label hidden (or the part of the screen hiding it) while its screen stays up.
+	/// whose text is new (without the UI kit's colour tags), each visible bar or toggle whose value
+	/// changed, each camera whose fade changed, and each label hidden (or the part of the screen
+	/// hiding it) while its screen stays up.
 	/// </summary>
 	public static void PrintScreen()
 	{
@@ -198,7 +201,7 @@ public static class Program
 		{
 			if(label.isVisible && label.text.Length > 0)
 			{
-				Show(seen, label, label.text.Replace("\n", " "));
+				Show(seen, label, Regex.Replace(label.text, @"\[([0-9a-fA-F]{6}|-)\]", "").Replace("\n", " "));
 			}
 		}
 		foreach(UISprite sprite in UnityEngine.Object.FindObjectsOfType<UISprite>())

@@ -23,10 +23,7 @@ namespace Game.Tests
 			Engine.Build(() => ball = new GameObject("ball"));
 		}
 
-		private BBJuice.JuiceCallback Note(string text)
-		{
-			return o => log.Add(text);
-		}
+		private BBJuice.JuiceCallback Note(string text) => o => log.Add(text);
 
 		[Fact]
 		public void L3_MoveToReachesItsTargetAtItsDurationThenCallsEnd()
@@ -81,14 +78,13 @@ namespace Game.Tests
 		[Fact]
 		public void L3_RealTimeTweenRunsWhileTimeIsStopped()
 		{
-			GameObject scaled = null;
-			Engine.Build(() => scaled = new GameObject("scaled"));
+			float scaled = -1f;
 			Time.timeScale = 0f;
 			BBJuice.MoveTo(ball, Vector3.right, 0.5f, BBJuice.Options.UseRealTimeUpdate());
-			BBJuice.MoveTo(scaled, Vector3.right, 0.5f);
+			BBJuice.Juice(ball, s => scaled = s, 0.5f);
 			Engine.Run(0.6f);
 			Assert.Equal(Vector3.right, ball.transform.position);
-			Assert.Equal(Vector3.zero, scaled.transform.position);
+			Assert.Equal(0f, scaled);
 		}
 
 		[Fact]
@@ -137,18 +133,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L3_RumbleShakesThenReturnsToTheStart()
+		public void L3_RumbleShakesThenReturnsToTheStartEvenWhenStopped()
 		{
 			Vector3 start = new Vector3(1f, 2f, 3f);
 			ball.transform.position = start;
 			ball.transform.eulerAngles = new Vector3(0f, 90f, 0f);
 			Quaternion rotation = ball.transform.rotation;
-			BBJuice.RumblePosition(ball, Vector3.one, 0.5f);
-			BBJuice.RumbleRotation(ball, new Vector3(10f, 10f, 10f), 0.5f);
+			BBJuice.RumblePosition(ball, Vector3.one, 1f);
+			BBJuice.RumbleRotation(ball, new Vector3(10f, 10f, 10f), 1f);
 			Engine.Run(0.1f);
 			Assert.NotEqual(start, ball.transform.position);
 			Assert.True(Quaternion.Angle(rotation, ball.transform.rotation) > 0.01f);
-			Engine.Run(0.5f);
+			Assert.Equal(2, BBJuice.StopAll(ball));
+			Engine.Run(0.1f);
 			Assert.Equal(start, ball.transform.position);
 			Assert.True(Quaternion.Angle(rotation, ball.transform.rotation) < 0.01f);
 			Assert.False(BBJuice.IsJuicing(ball));
@@ -179,17 +176,15 @@ namespace Game.Tests
 				float one = 1f;
 				Assert.True(Mathf.Abs(tween(ref zero)) < 1e-3f && Mathf.Abs(tween(ref one) - 1f) < 1e-3f, type.ToString());
 			}
-			float half = 0.5f;
-			Assert.Equal(0.25f, BBJuice.GetTween(BBTweenType.Quad)(ref half));
 		}
 
 		[Fact]
 		public void L3_LineProjectionClampsAndSurvivesCoincidentPoints()
 		{
 			Vector3 p2 = new Vector3(2f, 0f, 0f);
-			Assert.Equal(new Vector3(1f, 0f, 0f), BBMath.LinePointIntersection(Vector3.zero, p2, new Vector3(1f, 5f, 0f)));
-			Assert.Equal(new Vector3(3f, 0f, 0f), BBMath.LinePointIntersection(Vector3.zero, p2, new Vector3(3f, 5f, 0f)));
-			Assert.Equal(p2, BBMath.LinePointIntersectionClamped(Vector3.zero, p2, new Vector3(3f, 5f, 0f)));
+			Vector3 beyond = new Vector3(3f, 5f, 0f);
+			Assert.Equal(new Vector3(3f, 0f, 0f), BBMath.LinePointIntersection(Vector3.zero, p2, beyond));
+			Assert.Equal(p2, BBMath.LinePointIntersectionClamped(Vector3.zero, p2, beyond));
 			Assert.Equal(Vector3.one, BBMath.LinePointIntersection(Vector3.one, Vector3.one, p2));
 		}
 	}

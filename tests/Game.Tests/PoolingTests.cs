@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -10,10 +11,10 @@ namespace Game.Tests
 	/// L6 object pooling (ObjectFactory and its spawn handlers) and L7 named spawning (ObjectRegistry,
 	/// RegisterObjectSpawner, SpawnOnce), on prefab assets in a scene's factory.
 	/// </summary>
-	public class PoolingTests : IDisposable
+	public class PoolingTests
 	{
 		private static readonly List<string> events = new List<string>();
-		private ObjectRegistry registry;
+		private static ObjectRegistry registry;
 
 		public PoolingTests()
 		{
@@ -25,16 +26,12 @@ namespace Game.Tests
 					Object.DestroyImmediate(go.transform.root.gameObject);
 				}
 			}
+			// The first registry enabled stays the registry until it is destroyed.
+			Object.DestroyImmediate(registry);
 			Engine.Reset();
 			Engine.printLog = false;
 			UnityEngine.Random.seed = 7;
 			events.Clear();
-		}
-
-		/// <summary>The first registry enabled stays the registry until it is destroyed.</summary>
-		public void Dispose()
-		{
-			Object.DestroyImmediate(registry);
 		}
 
 		/// <summary>A pooled object's script: notes its spawns, recycles and variant messages.</summary>
@@ -47,16 +44,14 @@ namespace Game.Tests
 		}
 
 		/// <summary>A scene with a factory whose categories are "World" and "Effects"; fill adds its prototypes.</summary>
-		private static ObjectFactory Scene(Action<ObjectFactory> fill)
+		private static void Scene(Action<ObjectFactory> fill)
 		{
-			ObjectFactory factory = null;
 			Engine.Build(() =>
 			{
-				factory = new GameObject("Factory").AddComponent<ObjectFactory>();
+				ObjectFactory factory = new GameObject("Factory").AddComponent<ObjectFactory>();
 				factory.categories = new List<string> { "World", "Effects" };
 				fill(factory);
 			});
-			return factory;
 		}
 
 		/// <summary>A prefab asset carrying a Probe, made a prototype of the factory.</summary>
@@ -74,11 +69,14 @@ namespace Game.Tests
 			return ObjectFactory.Prefetch(name, variant).Spawn();
 		}
 
-		private ObjectRegistry Registry(params ObjectRegistry.ObjectRegister[] registers)
+		/// <summary>An enabled registry asset given one register of the prototypes as variants.</summary>
+		private static ObjectRegistry.ObjectRegister Registry(string name, params ObjectFactory.ObjectFactoryPrototype[] prototypes)
 		{
+			ObjectRegistry.ObjectRegister register = new ObjectRegistry.ObjectRegister(name);
+			register.variants = Array.ConvertAll(prototypes, p => new ObjectRegistry.ObjectVariant(p.gameObject));
 			registry = ScriptableObject.CreateInstance<ObjectRegistry>();
-			registry.registers = registers;
-			return registry;
+			registry.registers = new[] { register };
+			return register;
 		}
 
 		[Fact]
@@ -189,31 +187,29 @@ namespace Game.Tests
 		[Fact]
 		public void L6_AtMaxCountEachBehaviourRecyclesTheOldestOrYoungestStopsOrIgnoresIt()
 		{
-			string[] names = { "Oldest", "Youngest", "Stop", "Ignore" };
-			ObjectFactory.MaxCountBehaviour[] behaviours = { ObjectFactory.MaxCountBehaviour.RecycleOldest, ObjectFactory.MaxCountBehaviour.RecycleYoungest, ObjectFactory.MaxCountBehaviour.StopSpawning, ObjectFactory.MaxCountBehaviour.IgnoreMaxCount };
+			ObjectFactory.MaxCountBehaviour[] behaviours = (ObjectFactory.MaxCountBehaviour[])Enum.GetValues(typeof(ObjectFactory.MaxCountBehaviour));
 			Scene(f =>
 			{
-				for(int i = 0; i < names.Length; i++)
+				foreach(ObjectFactory.MaxCountBehaviour behaviour in behaviours)
 				{
-					ObjectFactory.ObjectFactoryPrototype prototype = Prefab(f, names[i]);
+					ObjectFactory.ObjectFactoryPrototype prototype = Prefab(f, behaviour.ToString());
 					prototype.maxCount = 2;
-					prototype.maxCountBehaviour = behaviours[i];
+					prototype.maxCountBehaviour = behaviour;
 				}
 			});
 			Dictionary<string, GameObject[]> spawned = new Dictionary<string, GameObject[]>();
-			foreach(string name in names)
+			foreach(ObjectFactory.MaxCountBehaviour behaviour in behaviours)
 			{
-				GameObject older = Spawn(name);
+				GameObject older = Spawn(behaviour.ToString());
 				Engine.Step();
-				GameObject younger = Spawn(name);
+				GameObject younger = Spawn(behaviour.ToString());
 				Engine.Step();
-				spawned[name] = new[] { older, younger, Spawn(name) };
+				spawned[behaviour.ToString()] = new[] { older, younger, Spawn(behaviour.ToString()) };
 			}
-			Assert.Same(spawned["Oldest"][0], spawned["Oldest"][2]);
-			Assert.Same(spawned["Youngest"][1], spawned["Youngest"][2]);
-			Assert.Null(spawned["Stop"][2]);
-			Assert.NotNull(spawned["Ignore"][2]);
-			Assert.Equal(3, new HashSet<GameObject>(spawned["Ignore"]).Count);
+			Assert.Same(spawned["RecycleOldest"][0], spawned["RecycleOldest"][2]);
+			Assert.Same(spawned["RecycleYoungest"][1], spawned["RecycleYoungest"][2]);
+			Assert.Null(spawned["StopSpawning"][2]);
+			Assert.Equal(3, new HashSet<GameObject>(spawned["IgnoreMaxCount"]).Count);
 		}
 
 		[Fact]
@@ -282,17 +278,14 @@ namespace Game.Tests
 			Assert.Equal(0.7f, cloth.tearFactor);
 		}
 
-		private static ObjectRegistry.ObjectVariant Variant(ObjectFactory.ObjectFactoryPrototype prototype, int id = -1)
-		{
-			return new ObjectRegistry.ObjectVariant(prototype.gameObject) { variantId = id };
-		}
-
 		[Fact]
 		public void L7_TheRegistrySpawnsANameOrItsVariantAndSendsTheVariantMessage()
 		{
 			ObjectFactory.ObjectFactoryPrototype oak = null, pine = null;
 			Scene(f => { oak = Prefab(f, "Oak"); pine = Prefab(f, "Pine"); });
-			Registry(new ObjectRegistry.ObjectRegister("Tree") { variants = new[] { Variant(oak), Variant(pine, 7) }, variantMessage = "SetVariant" });
+			ObjectRegistry.ObjectRegister tree = Registry("Tree", oak, pine);
+			tree.variants[1].variantId = 7;
+			tree.variantMessage = "SetVariant";
 			Assert.Equal(new List<string> { "Oak", "Pine" }, ObjectRegistry.GetVariantNames("Tree"));
 			events.Clear();
 			Assert.Equal("Oak(Clone)", ObjectRegistry.Spawn("Tree", 0).name);
@@ -309,9 +302,10 @@ namespace Game.Tests
 		{
 			ObjectFactory.ObjectFactoryPrototype oak = null, rock = null;
 			Scene(f => { oak = Prefab(f, "Oak"); rock = Prefab(f, "Rock"); });
-			Registry(new ObjectRegistry.ObjectRegister("Tree") { variants = new[] { Variant(oak) } });
+			ObjectRegistry.ObjectRegister tree = Registry("Tree", oak);
 			Assert.Equal(1, ObjectRegistry.GetVariantCount("Tree"));
-			registry.registers = new[] { registry.registers[0], new ObjectRegistry.ObjectRegister("Stone") { variants = new[] { Variant(rock) } } };
+			ObjectRegistry.ObjectRegister stone = new ObjectRegistry.ObjectRegister("Stone") { variants = new[] { new ObjectRegistry.ObjectVariant(rock.gameObject) } };
+			registry.registers = new[] { tree, stone };
 			Assert.Equal("Rock(Clone)", ObjectRegistry.Spawn("Stone").name);
 		}
 
@@ -320,7 +314,7 @@ namespace Game.Tests
 		{
 			ObjectFactory.ObjectFactoryPrototype oak = null;
 			Scene(f => oak = Prefab(f, "Oak"));
-			Registry(new ObjectRegistry.ObjectRegister("Tree") { variants = new[] { Variant(oak) } });
+			Registry("Tree", oak);
 			GameObject grove = null;
 			RegisterObjectSpawner spawner = null;
 			Engine.Build(() =>
@@ -348,41 +342,36 @@ namespace Game.Tests
 		public void L7_SpawnOnceInstantiatesAfterItsDelayThenDestructsPerItsMode()
 		{
 			GameObject rock = Engine.MakeAsset(new GameObject("Rock"));
-			SpawnOnce later = null, now = null, disabled = null;
+			bbDestructMode[] modes = { bbDestructMode.DestroyGameObject, bbDestructMode.DestroyBehaviour, bbDestructMode.DisableBehaviour };
+			SpawnOnce[] onces = new SpawnOnce[modes.Length];
 			Engine.Build(() =>
 			{
-				later = new GameObject("Later").AddComponent<SpawnOnce>();
-				now = new GameObject("Now").AddComponent<SpawnOnce>();
-				disabled = new GameObject("Disabled").AddComponent<SpawnOnce>();
-				foreach(SpawnOnce once in new[] { later, now, disabled })
+				for(int i = 0; i < modes.Length; i++)
 				{
-					once.origional = rock;
-					once.delay = once == now ? 0f : 0.5f;
+					onces[i] = new GameObject(modes[i].ToString()).AddComponent<SpawnOnce>();
+					onces[i].origional = rock;
+					onces[i].delay = i == 1 ? 0f : 0.5f;
+					onces[i].destructMode = modes[i];
+					onces[i].transform.position = new Vector3(i, 0f, 0f);
 				}
-				now.destructMode = bbDestructMode.DestroyBehaviour;
-				disabled.destructMode = bbDestructMode.DisableBehaviour;
-				later.transform.position = new Vector3(1f, 0f, 0f);
 			});
-			foreach(SpawnOnce once in new[] { later, now, disabled })
-			{
-				once.Spawn();
-			}
-			GameObject laterObject = later.gameObject, nowObject = now.gameObject;
-			later.transform.position = Vector3.zero;
-			later.Spawn();
+			GameObject[] holders = Array.ConvertAll(onces, once => once.gameObject);
+			Array.ForEach(onces, once => once.Spawn());
+			onces[0].transform.position = new Vector3(5f, 0f, 0f);
+			onces[0].Spawn();
 			Engine.Run(0.4f);
-			Assert.Single(Rocks());
-			Assert.True(now == null && nowObject != null);
+			Assert.Equal(new[] { 1f }, RockPlaces());
+			Assert.True(onces[1] == null && holders[1] != null);
 			Engine.Run(0.2f);
-			Assert.Equal(3, Rocks().Count);
-			Assert.Contains(new Vector3(1f, 0f, 0f), Rocks().ConvertAll(r => r.transform.position));
-			Assert.True(laterObject == null);
-			Assert.False(disabled.enabled);
+			Assert.Equal(new[] { 0f, 1f, 2f }, RockPlaces());
+			Assert.True(holders[0] == null);
+			Assert.False(onces[2].enabled);
 		}
 
-		private static List<GameObject> Rocks()
+		/// <summary>Where the live copies of "Rock" stand along x, in order.</summary>
+		private static float[] RockPlaces()
 		{
-			return new List<GameObject>(Object.FindObjectsOfType<GameObject>()).FindAll(go => go.name == "Rock(Clone)");
+			return Object.FindObjectsOfType<GameObject>().Where(go => go.name == "Rock(Clone)").Select(go => go.transform.position.x).OrderBy(x => x).ToArray();
 		}
 	}
 }

@@ -70,7 +70,10 @@ namespace Game.Tests
 			return new SoundRegistry.SoundRegister { name = name, channel = channel, clips = new List<AudioClip> { Clip(name, 0.25f) } };
 		}
 
-		/// <summary>A listener and a loader handing over a registry with a "hit" and a "music" register of 0.25 s clips.</summary>
+		/// <summary>
+		/// A listener and a loader handing over a registry with a "hit" and a "music" register of 0.25 s
+		/// clips: a whole number of frames, as RegistrySound's loop counter sees a wrap only when the clock lands on 0.
+		/// </summary>
 		private void Registry()
 		{
 			SoundRegistry registry = ScriptableObject.CreateInstance<SoundRegistry>();

@@ -65,7 +65,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L21_ReferencesAndValuesAreTellApart()
+		public void L21_ReferencesAndValuesAreToldApart()
 		{
 			string ball = "ball";
 			string sameText = new string("ball".ToCharArray());
