@@ -14,11 +14,7 @@ namespace Game.Tests
 
 		public JuiceTests()
 		{
-			// The BBJuice and RealTime singletons outlive a reset; destroyed, they are made afresh.
-			foreach(GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go.transform.root.gameObject);
-			}
+			// A reset destroys the last test's singletons; they are made afresh on first use.
 			Engine.Reset();
 			Engine.Build(() => ball = new GameObject("ball"));
 		}
@@ -167,7 +163,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L3_EveryTweenTypeStartsAtZeroAndEndsAtOne()
+		public void L3_EveryTweenTypeRunsFromZeroToOneAndLinesProjectSafely()
 		{
 			foreach(BBTweenType type in Enum.GetValues(typeof(BBTweenType)))
 			{
@@ -176,11 +172,7 @@ namespace Game.Tests
 				float one = 1f;
 				Assert.True(Mathf.Abs(tween(ref zero)) < 1e-3f && Mathf.Abs(tween(ref one) - 1f) < 1e-3f, type.ToString());
 			}
-		}
-
-		[Fact]
-		public void L3_LineProjectionClampsAndSurvivesCoincidentPoints()
-		{
+			// BBMath's projection onto a line: unclamped, clamped to the segment, and safe on coincident points.
 			Vector3 p2 = new Vector3(2f, 0f, 0f);
 			Vector3 beyond = new Vector3(3f, 5f, 0f);
 			Assert.Equal(new Vector3(3f, 0f, 0f), BBMath.LinePointIntersection(Vector3.zero, p2, beyond));

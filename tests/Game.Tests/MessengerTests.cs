@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -16,11 +15,7 @@ namespace Game.Tests
 
 		public MessengerTests()
 		{
-			// The Messenger singleton outlives a reset; destroyed, it is made afresh with no listeners.
-			foreach(GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go.transform.root.gameObject);
-			}
+			// A reset destroys the last test's singletons; they are made afresh on first use.
 			Engine.Reset();
 		}
 
