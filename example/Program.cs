@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -40,9 +41,10 @@ public static class Program
 
 	/// <summary>
 	/// A second start in the same process (tests) begins as a new process would: no objects left
-	/// over, and the game's statics back at their starting values.
+	/// over, the clock at 0, the random sequence from its start, and the game's statics that
+	/// earlier runs change back at their starting values.
 	/// </summary>
-	private static void NewProcess()
+	public static void NewProcess()
 	{
 		for(GameObject[] live = UnityEngine.Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = UnityEngine.Object.FindObjectsOfType<GameObject>())
 		{
@@ -51,22 +53,37 @@ public static class Program
 				UnityEngine.Object.DestroyImmediate(go.transform.root.gameObject);
 			}
 		}
-		ZBAProfileController.profiles = null;
-		UnityEngine.Random.seed = 0;
-		foreach(Type type in new Type[] { typeof(Messenger), typeof(BBJuice), typeof(ObjectFactory), typeof(GameController) })
+		foreach(string name in new string[] { "time", "realtimeSinceStartup", "fixedTime", "deltaTime", "unscaledDeltaTime", "frameCount" })
 		{
-			foreach(string name in new string[] { "appClosing", "paused" })
+			PropertyInfo property = typeof(Time).GetProperty(name);
+			property.SetValue(null, property.PropertyType == typeof(int) ? (object)0 : 0f);
+		}
+		UnityEngine.Random.seed = 0;
+		Engine.printLog = true;
+		// The tuning values as the game ships them, read from a fresh copy of its assembly.
+		AssemblyLoadContext fresh = new AssemblyLoadContext("fresh", true);
+		Type panel = fresh.LoadFromAssemblyPath(typeof(GameControlPanel).Assembly.Location).GetType("GameControlPanel");
+		GameControlPanel.values = new Dictionary<string, float>((Dictionary<string, float>)panel.GetField("values").GetValue(null));
+		fresh.Unload();
+		object[] statics =
+		{
+			typeof(Messenger), "appClosing", false, typeof(BBJuice), "appClosing", false, typeof(ObjectFactory), "appClosing", false,
+			typeof(ObjectFactory), "proxies", null, typeof(GameController), "paused", false, typeof(VersionInfo), "_instance", null,
+			typeof(ZBAProfileController), "profiles", null, typeof(BowlEvent), "current", null, typeof(CricketBall), "currentBall", null,
+			typeof(TutorialInfo), "current", null,
+		};
+		for(int i = 0; i < statics.Length; i += 3)
+		{
+			FieldInfo field = null;
+			for(Type type = (Type)statics[i]; field == null && type != null; type = type.BaseType)
 			{
-				FieldInfo field = type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
-				if(field != null)
-				{
-					field.SetValue(null, false);
-				}
+				field = type.GetField((string)statics[i + 1], BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 			}
+			field.SetValue(null, statics[i + 2]);
 		}
 	}
 
-	/// <summary>Runs one command line: click NAME, swipe up|down|left|right, tap, key NAME, wait SECONDS.</summary>
+	/// <summary>Runs one command line: click NAME[#N], swipe up|down|left|right, tap, key NAME, wait SECONDS; "#" starts a comment.</summary>
 	public static void Command(string line)
 	{
 		string[] words = line.Trim().Split(new char[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -103,37 +120,6 @@ public static class Program
 				break;
 			case "wait":
 				Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
-				break;
-			case "now":
-				System.Console.WriteLine("  NOW t=" + Time.realtimeSinceStartup.ToString("R"));
-				break;
-			case "state":
-				System.Console.WriteLine("  ts=" + Time.timeScale + " paused=" + GameController.Paused + " machine=" + (GameController.Instance != null ? GameController.Instance.currentMachine.bowlHsm.ToString() + GameController.Instance.currentMachine.Ready() + GameController.Instance.currentMachine.transform.position : "") + " hudwait=" + (HudController.Instance != null ? HudController.Instance.Ready() : false));
-				if(ZacController.Instance != null && ZacController.Instance.animator != null) System.Console.WriteLine("  zac=" + ZacController.Instance.animator.GetCurrentAnimatorStateInfo(0).nameHash + " idle=" + ZacHash.Idle + " shot=" + ZacController.Instance.animator.GetInteger("shot") + " me=" + ZacController.Instance.mecanimStates.enabled + " active=" + ZacController.Instance.animator.gameObject.activeInHierarchy + " en=" + ZacController.Instance.animator.enabled);
-				System.Console.WriteLine("  t=" + Time.time + " bowl=" + (BowlEvent.current != null ? BowlEvent.current.bowlTime + " lane=" + BowlEvent.current.lane + " axis=" + BowlEvent.current.axis + " b=" + BowlEvent.current.bounceDirection + " area=" + BowlEvent.current.ballArea : "-") + " ball=" + (CricketBall.currentBall != null));
-				break;
-			case "until":
-				bool hit = false;
-				string which = "";
-				float when = 0f;
-				Dictionary<string, int> signals = new Dictionary<string, int> { { "bowled", GameEvents.Bowled }, { "input", GameEvents.WaitForInput }, { "continue", GameEvents.ContinueOut }, { "gameover", GameEvents.GameOver } };
-				List<KeyValuePair<int, Action<MessageSignal>>> hs = new List<KeyValuePair<int, Action<MessageSignal>>>();
-				foreach(KeyValuePair<string, int> kv in signals)
-				{
-					string n = kv.Key;
-					Action<MessageSignal> h = m => { if(!hit) { hit = true; which = n; when = Time.realtimeSinceStartup; } };
-					Messenger.Listen(kv.Value, h);
-					hs.Add(new KeyValuePair<int, Action<MessageSignal>>(kv.Value, h));
-				}
-				for(int i = 0; i < 6000 && !hit; i++) Engine.Step();
-				foreach(var kv in hs) Messenger.RemoveListener(kv.Key, kv.Value);
-				System.Console.WriteLine("  EVENT " + which + " t=" + when.ToString("R") + (which == "bowled" ? " bowl=" + when.ToString("R") + " area=" + BowlEvent.current.ballArea + " aim=" + GameController.AimTime + " lane=" + BowlEvent.current.lane + " axis=" + BowlEvent.current.axis + " b=" + BowlEvent.current.bounceDirection : ""));
-				break;
-			case "dump":
-				foreach(GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
-				{
-					System.Console.WriteLine("  obj " + go.name + " <- " + (go.transform.parent != null ? go.transform.parent.name : "") + (go.GetComponent<UILabel>() != null ? " label '" + go.GetComponent<UILabel>().text + "' vis=" + go.GetComponent<UILabel>().isVisible : ""));
-				}
 				break;
 			default:
 				System.Console.WriteLine("unknown command " + words[0]);
@@ -182,17 +168,17 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Prints each screen (a top-level object holding widgets) shown or hidden, each visible label
+	/// Prints each screen or panel (a bare object holding widgets) shown or hidden, each visible label
 	/// whose text is new (without the UI kit's colour tags), each visible bar or toggle whose value
-	/// changed, each camera whose fade changed, and each label hidden (or the part of the screen
-	/// hiding it) while its screen stays up.
+	/// changed, each camera whose fade changed, and each of these hidden (or the part of the screen
+	/// hiding it).
 	/// </summary>
 	public static void PrintScreen()
 	{
 		HashSet<Component> seen = new HashSet<Component>();
 		foreach(Transform screen in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			if(screen.parent == null && screen.GetComponents<Component>().Length == 1)
+			if(screen.GetComponents<Component>().Length == 1 && (screen.parent == null || screen.parent.GetComponents<Component>().Length == 1))
 			{
 				Show(seen, screen, "shown");
 			}
@@ -225,18 +211,15 @@ public static class Program
 			if(!seen.Contains(c))
 			{
 				shown.Remove(c);
-				if(c != null && (c is Transform || (c is UILabel && c.transform.root.gameObject.activeInHierarchy && c.transform.root != c.transform)))
+				// A widget hidden with a part of its screen is told as that part hidden, once.
+				Transform part = c != null ? c.transform : null;
+				for(Transform t = part; t != null; t = t.parent)
 				{
-					// A label hidden with a part of its screen is told as that part hidden.
-					Transform part = c.transform;
-					for(Transform t = c.transform; t != null; t = t.parent)
-					{
-						part = t.gameObject.activeSelf ? part : t;
-					}
-					if(hidden.Add(part))
-					{
-						System.Console.WriteLine("  [" + Name(part) + "] hidden");
-					}
+					part = t.gameObject.activeSelf ? part : t;
+				}
+				if(part != null && (part.parent == null || part.parent.gameObject.activeInHierarchy) && hidden.Add(part))
+				{
+					System.Console.WriteLine("  [" + Name(part) + "] hidden");
 				}
 			}
 		}

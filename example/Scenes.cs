@@ -121,12 +121,18 @@ public static class Scenes
 		hud.inPlay.ballIndicatorPrototype = ball;
 		hud.pickACard.callbacks = new UIButtonCallback[] { Make<UIButtonCallback>("card1"), Make<UIButtonCallback>("card2"), Make<UIButtonCallback>("card3") };
 		Fill(hud, null);
+		Nest(hud.pause, "main:pauseContent", "options:pauseContent", "achievements:pauseContent", "help:pauseContent", "continueGame:pauseContent", "resetGame:pauseContent", "quitGame:pauseContent",
+			"showOptions:main", "showAchievements:main", "showHelp:main", "optionsBack:options", "achievementsBack:achievements", "helpBack:help",
+			"tutorialPanel:tutorialContent", "tutorialOverlay:tutorialContent", "tutorialTitle:tutorialContent", "tutorialDescription:tutorialContent");
+		Nest(hud.bounty, "bountyMessage:bounty");
+		Nest(hud.play, "bountyTitle:bounty", "bountyMessage:bounty");
+		Nest(hud.pickACard, "playerName:card", "playerPortrait:card");
 		ball.transform.parent = hud.inPlay.root.transform;
 		foreach(UIButtonCallback card in hud.pickACard.callbacks)
 		{
 			card.transform.parent = hud.pickACard.root.transform;
 		}
-		hud.inPlay.power.transform.parent = Make<Transform>("powerMeter", hud.inPlay.power.transform.parent);
+		hud.inPlay.power.transform.parent = Make<Transform>("inPlay.powerMeter", hud.inPlay.power.transform.parent);
 		hud.bowledOut.tapToContinue.text = "Tap to continue";
 	}
 
@@ -184,15 +190,29 @@ public static class Scenes
 			setup(prefab);
 		}
 		Fill(prefab, prefab.transform);
-		foreach(string pair in nested)
+		Nest(prefab, nested);
+		return prefab;
+	}
+
+	/// <summary>
+	/// "field:holder" puts a field's object under another field's object, or under the child of
+	/// that name.
+	/// </summary>
+	public static void Nest(object target, params string[] pairs)
+	{
+		foreach(string pair in pairs)
 		{
 			string[] parts = pair.Split(':');
-			Component child = (Component)typeof(T).GetField(parts[0]).GetValue(prefab);
-			FieldInfo field = typeof(T).GetField(parts[1]);
-			object holder = field != null ? field.GetValue(prefab) : prefab.transform.Find(parts[1]);
-			child.transform.parent = holder is GameObject go ? go.transform : ((Component)holder).transform;
+			FieldInfo field = target.GetType().GetField(parts[1]);
+			object child = target.GetType().GetField(parts[0]).GetValue(target);
+			object holder = field != null ? field.GetValue(target) : ((Component)target).transform.Find(parts[1]);
+			Of(child).parent = Of(holder);
 		}
-		return prefab;
+	}
+
+	private static Transform Of(object o)
+	{
+		return o is GameObject go ? go.transform : ((Component)o).transform;
 	}
 
 	/// <summary>

@@ -76,7 +76,7 @@ public class UpgradeButton : MonoBehaviour
 		bool isLocked = !ZBAProfileController.CurrentProfile.IsModifierUnlocked((int)modifierSubType);
 
 		UpgradeItem item = GlobalObject<ZBAProfileController>.Instance.upgradeItems.Find(u => u.subType == modifierSubType);
-		texture.mainTexture = item.image;
+		texture.mainTexture = item != null ? item.image : null;
 
 		// display unlock count; "-" stands for an upgrade with no matching bounty.
 		BountyRegister.BountyItem bounty = GlobalObject<BountyRegister>.Instance.unlockBounties.Find(b => b.reward == BountyReward.Equipment && b.equipmentType == modifierSubType);
