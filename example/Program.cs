@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Loader;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -30,57 +28,12 @@ public static class Program
 	/// <summary>Resets the engine with preferences kept in the given file, registers everything and loads the main menu.</summary>
 	public static void Start(string prefsPath)
 	{
-		NewProcess();
 		Engine.Reset(prefsPath);
 		shown.Clear();
 		Scenes.Register();
 		Engine.LoadScene("MainMenu");
 		Engine.Run(1f);
 		PrintScreen();
-	}
-
-	/// <summary>
-	/// A second start in the same process (tests) begins as a new process would: no objects left
-	/// over, the clock at 0, the random sequence from its start, and the game's statics that
-	/// earlier runs change back at their starting values.
-	/// </summary>
-	public static void NewProcess()
-	{
-		for(GameObject[] live = UnityEngine.Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = UnityEngine.Object.FindObjectsOfType<GameObject>())
-		{
-			foreach(GameObject go in live)
-			{
-				UnityEngine.Object.DestroyImmediate(go.transform.root.gameObject);
-			}
-		}
-		foreach(string name in new string[] { "time", "realtimeSinceStartup", "fixedTime", "deltaTime", "unscaledDeltaTime", "frameCount" })
-		{
-			PropertyInfo property = typeof(Time).GetProperty(name);
-			property.SetValue(null, property.PropertyType == typeof(int) ? (object)0 : 0f);
-		}
-		UnityEngine.Random.seed = 0;
-		Engine.printLog = true;
-		// The tuning values as the game ships them, read from a fresh copy of its assembly.
-		AssemblyLoadContext fresh = new AssemblyLoadContext("fresh", true);
-		Type panel = fresh.LoadFromAssemblyPath(typeof(GameControlPanel).Assembly.Location).GetType("GameControlPanel");
-		GameControlPanel.values = new Dictionary<string, float>((Dictionary<string, float>)panel.GetField("values").GetValue(null));
-		fresh.Unload();
-		object[] statics =
-		{
-			typeof(Messenger), "appClosing", false, typeof(BBJuice), "appClosing", false, typeof(ObjectFactory), "appClosing", false,
-			typeof(ObjectFactory), "proxies", null, typeof(GameController), "paused", false, typeof(VersionInfo), "_instance", null,
-			typeof(ZBAProfileController), "profiles", null, typeof(BowlEvent), "current", null, typeof(CricketBall), "currentBall", null,
-			typeof(TutorialInfo), "current", null,
-		};
-		for(int i = 0; i < statics.Length; i += 3)
-		{
-			FieldInfo field = null;
-			for(Type type = (Type)statics[i]; field == null && type != null; type = type.BaseType)
-			{
-				field = type.GetField((string)statics[i + 1], BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-			}
-			field.SetValue(null, statics[i + 2]);
-		}
 	}
 
 	/// <summary>Runs one command line: click NAME[#N], swipe up|down|left|right, tap, key NAME, wait SECONDS; "#" starts a comment.</summary>

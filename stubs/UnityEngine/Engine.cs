@@ -419,7 +419,7 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		/// <summary>Forgets every object (they read as destroyed), scene, asset, preference and input state; PlayerPrefs kept in the given file, or in memory.</summary>
+		/// <summary>Starts over as a new process: forgets every object (they read as destroyed), scene, asset, preference and input state, and the clock and random sequence start again; PlayerPrefs kept in the given file, or in memory.</summary>
 		public static void Reset(string prefsPath = null)
 		{
 			foreach(GameObject go in objects)
@@ -453,6 +453,11 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f;
+			Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.fixedTime = 0f;
+			Time.frameCount = 0;
+			levelLoadTime = 0f;
+			Random.seed = 0;
+			printLog = true;
 			Screen.lockCursor = false;
 			AudioListener.volume = 1f;
 			RenderSettings.Reset();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
@@ -26,7 +27,7 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			System.Console.SetOut(console);
-			Program.NewProcess();
+			NewProcess();
 			Engine.Reset();
 			File.Delete(prefs);
 		}
@@ -40,6 +41,7 @@ namespace Game.Tests
 		private string Play(string session, string stop = null)
 		{
 			screen.GetStringBuilder().Clear();
+			NewProcess();
 			Program.Start(prefs);
 			foreach(string line in File.ReadLines(Session(session)))
 			{
@@ -52,6 +54,37 @@ namespace Game.Tests
 			}
 			Assert.Empty(Engine.exceptions);
 			return screen.ToString();
+		}
+
+		/// <summary>
+		/// A second start in the same process (tests) begins as a new process would: no objects left
+		/// over, and the game's statics that earlier runs change back at their starting values.
+		/// </summary>
+		private static void NewProcess()
+		{
+			for(GameObject[] live = UnityEngine.Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = UnityEngine.Object.FindObjectsOfType<GameObject>())
+			{
+				foreach(GameObject go in live)
+				{
+					UnityEngine.Object.DestroyImmediate(go.transform.root.gameObject);
+				}
+			}
+			object[] statics =
+			{
+				typeof(Messenger), "appClosing", false, typeof(BBJuice), "appClosing", false, typeof(ObjectFactory), "appClosing", false,
+				typeof(ObjectFactory), "proxies", null, typeof(GameController), "paused", false, typeof(VersionInfo), "_instance", null,
+				typeof(ZBAProfileController), "profiles", null, typeof(BowlEvent), "current", null, typeof(CricketBall), "currentBall", null,
+				typeof(TutorialInfo), "current", null,
+			};
+			for(int i = 0; i < statics.Length; i += 3)
+			{
+				FieldInfo field = null;
+				for(Type type = (Type)statics[i]; field == null && type != null; type = type.BaseType)
+				{
+					field = type.GetField((string)statics[i + 1], BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+				}
+				field.SetValue(null, statics[i + 2]);
+			}
 		}
 
 		private static int Count(string text, string part)
@@ -172,6 +205,7 @@ namespace Game.Tests
 
 			File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"bails\":0", "\"bails\":9"));
 			screen.GetStringBuilder().Clear();
+			NewProcess();
 			Program.Start(prefs);
 			Assert.Contains("Profile [Profile00] has been tampered with", screen.ToString());
 			Assert.DoesNotContain("[bails]", screen.ToString());

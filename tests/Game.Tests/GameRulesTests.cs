@@ -10,12 +10,19 @@ namespace Game.Tests
 	/// <summary>
 	/// The match rules, played in a whole game scene: the player's swipes go in as touches.
 	/// </summary>
-	public class GameRulesTests
+	public class GameRulesTests : IDisposable
 	{
+		private readonly Dictionary<string, float> settings = new Dictionary<string, float>(GameControlPanel.values);
 		private GameController game;
 		private readonly List<BowlingMachine> machines = new List<BowlingMachine>();
 		private readonly Dictionary<int, int> posted = new Dictionary<int, int>();
 		private readonly List<float> aimTimes = new List<float>();
+
+		/// <summary>The game's settings as it ships them, for the tests that follow.</summary>
+		public void Dispose()
+		{
+			GameControlPanel.values = settings;
+		}
 
 		/// <summary>
 		/// A fresh engine with the game scene: machines of types 0.., all unlocked; every hit within
