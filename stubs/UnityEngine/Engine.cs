@@ -419,9 +419,17 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		/// <summary>Starts over as a new process: forgets every object (they read as destroyed), scene, asset, preference and input state, and the clock and random sequence start again; PlayerPrefs kept in the given file, or in memory.</summary>
+		/// <summary>Starts over as a new process: destroys the live objects, forgets every other object (they read as destroyed), scene, asset, preference and input state, and the clock and random sequence start again; PlayerPrefs kept in the given file, or in memory.</summary>
 		public static void Reset(string prefsPath = null)
 		{
+			// Live objects go as a scene unload takes them (OnDisable, OnDestroy), which may leave new ones.
+			for(List<GameObject> live = SceneObjects(); live.Count > 0; live = SceneObjects())
+			{
+				foreach(GameObject go in live)
+				{
+					go.transform.root.gameObject.DestroyNow();
+				}
+			}
 			foreach(GameObject go in objects)
 			{
 				go.destroyed = true;

@@ -62,13 +62,6 @@ namespace Game.Tests
 		/// </summary>
 		private static void NewProcess()
 		{
-			for(GameObject[] live = UnityEngine.Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = UnityEngine.Object.FindObjectsOfType<GameObject>())
-			{
-				foreach(GameObject go in live)
-				{
-					UnityEngine.Object.DestroyImmediate(go.transform.root.gameObject);
-				}
-			}
 			object[] statics =
 			{
 				typeof(Messenger), "appClosing", false, typeof(BBJuice), "appClosing", false, typeof(ObjectFactory), "appClosing", false,

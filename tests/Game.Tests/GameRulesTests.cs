@@ -30,14 +30,6 @@ namespace Game.Tests
 		/// </summary>
 		private void Scene(int overs, int overBalls, int wickets = 3, int machineCount = 1, BallType ball = BallType.Standard)
 		{
-			// The project's singletons outlive a reset; destroyed, they read as null again.
-			for(GameObject[] live = Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = Object.FindObjectsOfType<GameObject>())
-			{
-				foreach(GameObject go in live)
-				{
-					Object.DestroyImmediate(go.transform.root.gameObject);
-				}
-			}
 			Engine.Reset();
 			Engine.printLog = false;
 			UnityEngine.Random.seed = 7;

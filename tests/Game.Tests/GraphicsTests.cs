@@ -10,10 +10,6 @@ namespace Game.Tests
 		// A fresh engine; objects left by other tests go first, so receivers leave the shared registry.
 		private static void Scene()
 		{
-			foreach(GameObject go in Object.FindObjectsOfType<GameObject>())
-			{
-				Object.DestroyImmediate(go.transform.root.gameObject);
-			}
 			Engine.Reset();
 		}
 

@@ -18,14 +18,6 @@ namespace Game.Tests
 
 		public PoolingTests()
 		{
-			// The factory's static lists outlive a reset; destroyed, their objects leave them.
-			for(GameObject[] live = Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = Object.FindObjectsOfType<GameObject>())
-			{
-				foreach(GameObject go in live)
-				{
-					Object.DestroyImmediate(go.transform.root.gameObject);
-				}
-			}
 			// The first registry enabled stays the registry until it is destroyed.
 			Object.DestroyImmediate(registry);
 			Engine.Reset();

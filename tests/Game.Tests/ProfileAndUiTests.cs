@@ -17,14 +17,6 @@ namespace Game.Tests
 		/// </summary>
 		private void Setup(params BountyRegister.BountyItem[] unlocks)
 		{
-			// The project's singletons outlive a reset; destroyed, they read as null again.
-			for(GameObject[] live = Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = Object.FindObjectsOfType<GameObject>())
-			{
-				foreach(GameObject go in live)
-				{
-					Object.DestroyImmediate(go.transform.root.gameObject);
-				}
-			}
 			Engine.Reset();
 			ZBAProfileController.profiles = null;
 			Engine.Build(() =>

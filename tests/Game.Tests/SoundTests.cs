@@ -16,14 +16,13 @@ namespace Game.Tests
 
 		public SoundTests()
 		{
-			Clear();
 			Engine.Reset();
 			Engine.printLog = false;
 			// Rate limits count from the start of play.
 			Engine.Run(1f);
 		}
 
-		/// <summary>The sound singletons outlive a reset; destroyed, they read as null again.</summary>
+		/// <summary>The scene's objects go, as at a scene load; the sound singletons destroyed read as null again.</summary>
 		private static void Clear()
 		{
 			for(GameObject[] live = Object.FindObjectsOfType<GameObject>(); live.Length > 0; live = Object.FindObjectsOfType<GameObject>())
