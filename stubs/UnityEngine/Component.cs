@@ -201,8 +201,6 @@ namespace UnityEngine
 		internal bool started;
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			Coroutine coroutine = new Coroutine(this, routine);
@@ -211,60 +209,12 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			IEnumerator routine = null;
-			Messages.Invoke(this, methodName, value == null ? null : new object[] { value }, r => routine = r as IEnumerator);
-			return routine != null ? StartCoroutine(routine) : null;
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			foreach(Coroutine c in coroutines.ToArray())
-			{
-				if(c.methodName == methodName)
-				{
-					c.Stop();
-				}
-			}
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach(Coroutine c in coroutines.ToArray())
-			{
-				if(c.routine == routine)
-				{
-					c.Stop();
-				}
-			}
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if(routine != null)
-			{
-				routine.Stop();
-			}
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach(Coroutine c in coroutines.ToArray())
 			{
 				c.Stop();
 			}
-		}
-
-		public void Invoke(string methodName, float time)
-		{
-			StartCoroutine(Delayed(methodName, time));
-		}
-
-		private IEnumerator Delayed(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Messages.Invoke(this, methodName, null);
 		}
 
 		internal override void Sleep()

@@ -45,7 +45,6 @@ namespace UnityEngine
 	{
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator routine;
-		internal readonly string methodName;
 		internal bool done;
 		private object waitingOn;
 		private float resumeAt;
@@ -56,7 +55,6 @@ namespace UnityEngine
 		{
 			this.owner = owner;
 			this.routine = routine;
-			methodName = routine.GetType().Name.Split('>')[0].TrimStart('<');
 		}
 
 		/// <summary>

@@ -17,7 +17,6 @@ namespace UnityEngine
 		private static AsyncOperation pendingOperation;
 		private static float fixedAccumulator;
 		internal static int fixedSteps;
-		internal static float levelLoadTime;
 
 		/// <summary>The fixed length of a frame, in seconds.</summary>
 		public static float frameStep = 1f / 60f;
@@ -160,7 +159,6 @@ namespace UnityEngine
 			}
 			Application.loadedLevelName = name;
 			Application.loadedLevel = sceneOrder.IndexOf(name);
-			levelLoadTime = Time.time;
 			Build(build);
 			foreach(GameObject go in SceneObjects())
 			{
@@ -186,7 +184,6 @@ namespace UnityEngine
 		public static void Step()
 		{
 			Time.frameCount++;
-			Time.unscaledDeltaTime = frameStep;
 			Time.realtimeSinceStartup += frameStep;
 			Time.deltaTime = frameStep * Time.timeScale;
 			Time.time += Time.deltaTime;
@@ -207,7 +204,6 @@ namespace UnityEngine
 			{
 				fixedAccumulator -= Time.fixedDeltaTime;
 				fixedSteps++;
-				Time.fixedTime += Time.fixedDeltaTime;
 				Send("FixedUpdate");
 				foreach(Component c in LiveComponents())
 				{
@@ -359,11 +355,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void SetMouseButton(int button, bool held)
-		{
-			SetKey(KeyCode.Mouse0 + button, held);
-		}
-
 		public static void SetAxis(string name, float value)
 		{
 			Input.axes[name] = value;
@@ -461,9 +452,8 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f;
-			Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.fixedTime = 0f;
+			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0f;
 			Time.frameCount = 0;
-			levelLoadTime = 0f;
 			Random.seed = 0;
 			printLog = true;
 			Screen.lockCursor = false;

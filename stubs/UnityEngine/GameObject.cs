@@ -104,12 +104,6 @@ namespace UnityEngine
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
 
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if(value == activeSelf)
@@ -126,15 +120,6 @@ namespace UnityEngine
 			{
 				Activate();
 			}
-		}
-
-		public void SetActiveRecursively(bool value)
-		{
-			foreach(Transform child in _transform.children.ToArray())
-			{
-				child.gameObject.SetActiveRecursively(value);
-			}
-			SetActive(value);
 		}
 
 		/// <summary>

@@ -10,12 +10,9 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
-		public static float timeSinceLevelLoad { get { return time - Engine.levelLoadTime; } }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static int renderedFrameCount { get { return frameCount; } }
 	}
@@ -65,10 +62,6 @@ namespace UnityEngine
 		public static float GetStreamProgressForLevel(string name)
 		{
 			return 1f;
-		}
-
-		public static void Quit()
-		{
 		}
 	}
 
@@ -129,10 +122,6 @@ namespace UnityEngine
 		}
 
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
-		{
-		}
-
-		public static void Break()
 		{
 		}
 	}
@@ -305,10 +294,7 @@ namespace UnityEngine
 		LeftShift = 304,
 		RightControl = 305,
 		LeftControl = 306,
-		Menu = 319,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Mouse2 = 325
+		Menu = 319
 	}
 
 	public static class Input
@@ -320,8 +306,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool anyKey { get { return keys.Count > 0 || buttons.Count > 0; } }
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || buttonsDown.Count > 0; } }
 
 		public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
 		public static int touchCount { get { return currentTouches.Length; } }
@@ -329,38 +313,15 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 
 		public static bool GetButton(string name) { return buttons.Contains(name); }
 		public static bool GetButtonDown(string name) { return buttonsDown.Contains(name); }
 		public static bool GetButtonUp(string name) { return buttonsUp.Contains(name); }
 
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-
 		public static float GetAxis(string name)
 		{
 			float v;
 			return axes.TryGetValue(name, out v) ? v : 0f;
-		}
-
-		public static float GetAxisRaw(string name)
-		{
-			return GetAxis(name);
-		}
-
-		internal static KeyCode KeyFromName(string name)
-		{
-			KeyCode key;
-			if(name.Length == 1 && char.IsLetterOrDigit(name[0]))
-			{
-				name = char.IsDigit(name[0]) ? "Alpha" + name : name.ToUpperInvariant();
-			}
-			return Enum.TryParse(name.Replace(" ", ""), true, out key) ? key : KeyCode.None;
 		}
 
 		internal static void EndFrame()
@@ -383,7 +344,6 @@ namespace UnityEngine
 		public static int width { get; internal set; } = 1024;
 		public static int height { get; internal set; } = 768;
 		public static bool lockCursor { get; set; }
-		public static bool showCursor { get; set; } = true;
 		public static int sleepTimeout { get; set; }
 	}
 	#endregion

@@ -121,26 +121,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for(Transform t = this; t != null; t = t._parent)
-			{
-				if(t == parent)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach(Transform child in children.ToArray())
-			{
-				child.parent = null;
-			}
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return children.ToArray().GetEnumerator();

@@ -7,12 +7,6 @@ namespace Game.Tests
 {
 	public class GraphicsTests
 	{
-		// A fresh engine; objects left by other tests go first, so receivers leave the shared registry.
-		private static void Scene()
-		{
-			Engine.Reset();
-		}
-
 		private static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
 		{
 			Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
@@ -68,7 +62,7 @@ namespace Game.Tests
 		[Fact]
 		public void DecalProjectsOntoItsReceiverClippedToTheBoxWithAtlasUvsAndAngleFadeAndAligns()
 		{
-			Scene();
+			Engine.Reset();
 			DecalReceiver wall = null;
 			DecalLibrary library = ScriptableObject.CreateInstance<DecalLibrary>();
 			library.regions.Add(new DecalAtlasRegion("star", new Rect(0.5f, 0f, 0.25f, 0.5f), Vector2.zero));
@@ -105,7 +99,7 @@ namespace Game.Tests
 		[Fact]
 		public void DecalsBuildPerUpdateIntervalTargetSearchAndRegionAndDropFacesTurnedAway()
 		{
-			Scene();
+			Engine.Reset();
 			DecalLibrary library = Library();
 			DecalReceiver wall = null;
 			DecalOrthogonal once = null, every = null, off = null;
@@ -139,7 +133,7 @@ namespace Game.Tests
 		[Fact]
 		public void BatchDisablesBuiltStaticDecalsAndASecondLightmapGoesToAFragment()
 		{
-			Scene();
+			Engine.Reset();
 			DecalOrthogonal split = null, moving = null;
 			Material material = new Material("Decal");
 			Engine.Build(() =>
@@ -173,7 +167,7 @@ namespace Game.Tests
 		[Fact]
 		public void LibraryLooksUpRegionsAndTheIndexLoadsFromResources()
 		{
-			Scene();
+			Engine.Reset();
 			DecalLibrary library = Library();
 			Assert.Equal(0.5f, library["shifted"].region.x);
 			Assert.Equal(0.5f, library["mine"].region.y);
@@ -197,7 +191,7 @@ namespace Game.Tests
 		[Fact]
 		public void DetailObjectsCombinePrototypesOverSeededCloudPointsAndParticlesLeaveFromThem()
 		{
-			Scene();
+			Engine.Reset();
 			Mesh surface = Quad(2f);
 			Mesh blade = Quad(0.05f);
 			DetailObjects[] grass = new DetailObjects[2];
@@ -262,7 +256,7 @@ namespace Game.Tests
 		[Fact]
 		public void SegmentRibbonsAndCameraFacingLineQuads()
 		{
-			Scene();
+			Engine.Reset();
 			SegmentRenderer ribbons = null;
 			LineSegments lines = null;
 			Engine.Build(() =>
@@ -309,7 +303,7 @@ namespace Game.Tests
 		[Fact]
 		public void RailKnotsEditAndRefreshIntoAWorldSpline()
 		{
-			Scene();
+			Engine.Reset();
 			RailController rail = null;
 			Engine.Build(() =>
 			{
@@ -343,7 +337,7 @@ namespace Game.Tests
 		[Fact]
 		public void RopeHangsBetweenItsEndsAndKeepsItsSegmentLengths()
 		{
-			Scene();
+			Engine.Reset();
 			VerletStaticRope rope = null;
 			Engine.Build(() =>
 			{
@@ -373,7 +367,7 @@ namespace Game.Tests
 		[Fact]
 		public void DecalBoundsSpanTheBoxDepthFromZeroToOne()
 		{
-			Scene();
+			Engine.Reset();
 			DecalOrthogonal decal = null;
 			Engine.Build(() =>
 			{
@@ -387,7 +381,7 @@ namespace Game.Tests
 		[Fact]
 		public void DetailPrototypesGivenAfterEnableAreBuiltOnStart()
 		{
-			Scene();
+			Engine.Reset();
 			DetailObjects grass = null;
 			Engine.Build(() =>
 			{
@@ -407,7 +401,7 @@ namespace Game.Tests
 		[Fact]
 		public void RopeFirstStepMovesPointsOnlyByGravity()
 		{
-			Scene();
+			Engine.Reset();
 			VerletStaticRope rope = null;
 			Engine.Build(() =>
 			{
