@@ -1474,13 +1474,6 @@ public class BBJuice : MonoBehaviour
         
         if (options.events != null)
         {
-            // The sort is in place on the caller's list; the forward-walking event index and the
-            // skip path both rely on this order.
-            options.events.Sort((a, b) =>
-            {
-                return a.time.CompareTo(b.time);
-            });
-            
             options.events.ForEach((e) =>
             {
 				// We want to convert absolute conditions to relative ones here, so that we can test a normalised phase value
@@ -1493,6 +1486,13 @@ public class BBJuice : MonoBehaviour
             		e.time /= duration;
             		e.absolute = false;
             	}
+            });
+            
+            // The sort is in place on the caller's list; the forward-walking event index and the
+            // skip path both rely on this order.
+            options.events.Sort((a, b) =>
+            {
+                return a.time.CompareTo(b.time);
             });
             
             nextEvent = 0;

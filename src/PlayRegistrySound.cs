@@ -40,8 +40,8 @@ public class PlayRegistrySound : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A reused object gets no second Start, so this replays unless a sound found at Awake is still
-	/// playing.
+	/// A reused object gets no second Start, so this replays unless the sound found at Awake, or the
+	/// last one played, is still playing.
 	/// </summary>
 	void OnSpawn()
 	{
@@ -57,18 +57,18 @@ public class PlayRegistrySound : MonoBehaviour {
 		switch( type )
 		{
 		case PlaySoundType.OneShot:
-			SoundRegistry.PlayOneShot( soundName.entry ).AtPoint( transform.position ).WithVolume( volume );
+			registrySound = SoundRegistry.PlayOneShot( soundName.entry ).AtPoint( transform.position ).WithVolume( volume );
 			break;
 		case PlaySoundType.OneShotOnTransform:
-			SoundRegistry.PlayOneShot( soundName.entry ).OnTransform( transform ).WithVolume( volume );
+			registrySound = SoundRegistry.PlayOneShot( soundName.entry ).OnTransform( transform ).WithVolume( volume );
 			break;
 		case PlaySoundType.LoopOnTransform:
 			// Loops follow this transform; plain Loop attaches to the listener, so it is heard
 			// regardless of position.
-			SoundRegistry.PlayLoop(	soundName.entry ).OnTransform( transform ).WithVolume( volume );
+			registrySound = SoundRegistry.PlayLoop(	soundName.entry ).OnTransform( transform ).WithVolume( volume );
 			break;
 		case PlaySoundType.Loop:
-			SoundRegistry.PlayLoop( soundName.entry ).OnListener().WithVolume( volume );
+			registrySound = SoundRegistry.PlayLoop( soundName.entry ).OnListener().WithVolume( volume );
 			break;
 		}
 	}

@@ -412,6 +412,7 @@ public class RegistrySound : MonoBehaviour
 					}
 				}
 
+				float time = source.time;
 				while( length > source.time )
 				{
 					yield return null;
@@ -420,10 +421,11 @@ public class RegistrySound : MonoBehaviour
 						yield break;
 					}
 
-					// Time returning to 0 means a loop wrapped or playback stopped, which ends
-					// this pass.
-					if( source.time == 0 )
+					// Time going back means a loop wrapped, and 0 that playback stopped, which
+					// ends this pass.
+					if( source.time == 0 || source.time < time )
 						break;
+					time = source.time;
 				}
 				
 				// A non-looping source plays one pass whatever the loop count.

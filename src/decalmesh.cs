@@ -11,8 +11,8 @@ public enum DecalUVOperation
 	Generated,
 	UseReceiverUV1,
 	UseReceiverUV2,
-	UseAtlas = Generated,
 	Constant,
+	UseAtlas = Generated,
 }
 
 public enum DecalColourOperation

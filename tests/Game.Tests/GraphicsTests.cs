@@ -194,6 +194,8 @@ namespace Game.Tests
 			Engine.Reset();
 			Mesh surface = Quad(2f);
 			Mesh blade = Quad(0.05f);
+			Vector2[] bladeUv = { Vector2.zero, Vector2.up, Vector2.one, Vector2.right };
+			blade.uv = bladeUv;
 			DetailObjects[] grass = new DetailObjects[2];
 			DetailParticles sparks = null;
 			Engine.Build(() =>
@@ -231,6 +233,8 @@ namespace Game.Tests
 				Near(points[k].position, (verts[4 * k] + verts[4 * k + 1] + verts[4 * k + 2] + verts[4 * k + 3]) / 4f);
 			}
 			Assert.Equal(verts, MeshOf(grass[1]).vertices);
+			// Constant UV operations keep the prototype's UVs.
+			Assert.Equal(bladeUv, new[] { mesh.uv[4], mesh.uv[5], mesh.uv[6], mesh.uv[7] });
 
 			DetailCloud sparkPoints = sparks.GetComponent<DetailCloud>();
 			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[100];

@@ -109,6 +109,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void L3_EventsFireInTimeOrderWhetherSecondsOrFractionsAndASkipFiresTheRest()
+		{
+			BBJuice.Juice(ball, s => { }, 2f, BBJuice.Options.EventRelative(0.4f, Note("0.8 s")).EventAbsolute(0.5f, Note("0.5 s")).CallbackEnd(Note("end")));
+			Engine.Run(0.6f);
+			Assert.Equal(new[] { "0.5 s" }, log);
+			BBJuice.SkipAll(ball);
+			Engine.Step();
+			Assert.Equal(new[] { "0.5 s", "0.8 s", "end" }, log);
+		}
+
+		[Fact]
 		public void L3_ZeroDurationAndMissingDelegateAndDestroyedObject()
 		{
 			float value = -1f;

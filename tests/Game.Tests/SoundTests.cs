@@ -66,12 +66,12 @@ namespace Game.Tests
 
 		private static SoundRegistry.SoundRegister Register(string name, RegistrySound.AudioType channel)
 		{
-			return new SoundRegistry.SoundRegister { name = name, channel = channel, clips = new List<AudioClip> { Clip(name, 0.25f) } };
+			return new SoundRegistry.SoundRegister { name = name, channel = channel, clips = new List<AudioClip> { Clip(name, 0.34f) } };
 		}
 
 		/// <summary>
-		/// A listener and a loader handing over a registry with a "hit" and a "music" register of 0.25 s
-		/// clips: a whole number of frames, as RegistrySound's loop counter sees a wrap only when the clock lands on 0.
+		/// A listener and a loader handing over a registry with a "hit" and a "music" register of 0.34 s
+		/// clips: not a whole number of frames, so a loop wraps to a remainder.
 		/// </summary>
 		private void Registry()
 		{
@@ -206,9 +206,9 @@ namespace Game.Tests
 			counted.onSoundLoopComplete = (s, n) => log.Add("loops " + n);
 			AudioSource placed = SoundRegistry.PlayLoopCountAtPoint("hit", Vector3.zero, 3, 1f);
 			placed.GetComponent<RegistrySound>().onSoundLoopComplete = (s, n) => log.Add("at point " + n);
-			Engine.Run(0.6f);
+			Engine.Run(0.9f);
 			Assert.True(counted.isPlaying && placed.isPlaying);
-			Engine.Run(0.25f);
+			Engine.Run(0.2f);
 			log.Sort(System.StringComparer.Ordinal);
 			Assert.Equal(new[] { "at point 0", "at point 1", "at point 2", "loops 0", "loops 1", "loops 2" }, log);
 			Assert.True(counted == null && placed == null);
@@ -277,6 +277,14 @@ namespace Game.Tests
 			Assert.Null(gate.GetComponentInChildren<RegistrySound>());
 			Engine.Raise(gate.gameObject, "OnTriggerEnter", jukebox.GetComponent<Collider>());
 			Assert.True(gate.GetComponentInChildren<RegistrySound>().isPlaying);
+			// Stay starts no second sound while the one played is still playing.
+			gate.triggerStay = true;
+			for(int i = 0; i < 3; i++)
+			{
+				Engine.Raise(gate.gameObject, "OnTriggerStay", jukebox.GetComponent<Collider>());
+				Engine.Step();
+			}
+			Assert.Single(gate.GetComponentsInChildren<RegistrySound>());
 		}
 
 		[Fact]
