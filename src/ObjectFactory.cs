@@ -377,6 +377,7 @@ public class ObjectFactory : MonoBehaviour {
 		// Registered under the GameObject name, so a second, different object with the same name
 		// throws on this Add.
 		objectFactories[0].prototypes.Add(prototypeGameObject.name, prototypePrefab);
+		objectFactories[0].pool.Add(prototypeGameObject.name, new List<ObjectFactoryInstance>());
 		Dirty();
 		// return our spawn request now that we have wholesale created an object factory instance
 		return SpawnBase(prototypePrefab);

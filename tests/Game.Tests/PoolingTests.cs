@@ -87,6 +87,13 @@ namespace Game.Tests
 			Assert.NotSame(first, Spawn("Ball"));
 			Assert.Null((GameObject)ObjectFactory.Prefetch("Nothing").Spawn());
 			Assert.Equal(new[] { "spawn Ball(Clone)", "recycle Ball(Clone)", "spawn Ball(Clone)", "spawn Ball(Clone)" }, events);
+			// A prefab that no factory declares is pooled by the first one.
+			GameObject stray = Engine.MakeAsset(new GameObject("Stray"));
+			GameObject strayCopy = ObjectFactory.Prefetch(stray).Spawn();
+			ObjectFactory.Recycle(strayCopy);
+			Assert.Same(strayCopy, (GameObject)ObjectFactory.Prefetch(stray).Spawn());
+			ObjectFactory.RecycleAll();
+			Assert.False(strayCopy.activeSelf);
 		}
 
 		[Fact]
