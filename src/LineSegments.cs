@@ -31,6 +31,8 @@ public class LineSegments : MonoBehaviour
 		
 		public void WriteToMesh (Mesh mesh)
 		{
+			// Cleared first: Unity checks the new vertices against the old triangles.
+			mesh.Clear();
 			mesh.vertices = vertices;
 			mesh.triangles = triangles;
 			mesh.uv = uv;

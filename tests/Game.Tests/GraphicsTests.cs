@@ -301,6 +301,17 @@ namespace Game.Tests
 			Assert.Equal(new[] { new Vector3(0f, -0.5f, 0f), new Vector3(0f, 0.5f, 0f), new Vector3(4f, -0.5f, 0f), new Vector3(4f, 0.5f, 0f) }, quad.vertices);
 			Assert.Equal(4f, quad.uv[3].x);
 			Assert.All(quad.normals, n => Near(Vector3.back, n, 0.001f));
+
+			// Enabled again with a segment fewer, the old quad goes.
+			LineSegments.Segment[] one = lines.segments;
+			lines.segments = new[] { one[0], one[0] };
+			lines.enabled = false;
+			lines.enabled = true;
+			Assert.Equal(8, MeshOf(lines).vertexCount);
+			lines.segments = one;
+			lines.enabled = false;
+			lines.enabled = true;
+			Assert.Equal(4, MeshOf(lines).vertexCount);
 		}
 
 		// L11
