@@ -273,7 +273,7 @@ public class bbPolyLineUtility
     /// </summary>
     public static Vector3[] BezierSpline(Vector3[] knots, int stepCount, bool closed)
     {
-        int knotCount = knots.Length - ((closed == true) ? (0) : (1));
+        int knotCount = knots.Length / 4;
 
         if (knotCount < 1)
         {

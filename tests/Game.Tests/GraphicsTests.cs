@@ -449,6 +449,7 @@ namespace Game.Tests
 		{
 			Vector3[] knots = { Vector3.zero, new Vector3(0f, 2f, 0f), new Vector3(4f, 2f, 0f), new Vector3(4f, 0f, 0f) };
 			Vector3[] spline = bbPolyLineUtility.BezierSpline(knots, 4, false);
+			Assert.Equal(5, spline.Length);
 			Near(knots[0], spline[0], 0.0001f);
 			Near(new Vector3(2f, 1.5f, 0f), spline[2], 0.0001f);
 			Near(knots[3], spline[4], 0.0001f);
