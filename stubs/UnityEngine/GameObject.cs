@@ -373,12 +373,17 @@ namespace UnityEngine
 			{
 				child.gameObject.DestroyNow();
 			}
-			foreach(Component c in components.ToArray())
+			// Every OnDisable runs while the object is whole, then every OnDestroy.
+			Component[] all = components.ToArray();
+			foreach(Component c in all)
 			{
 				if(wasLive)
 				{
 					c.Sleep();
 				}
+			}
+			foreach(Component c in all)
+			{
 				c.Release();
 			}
 			_transform.SetParentRaw(null);

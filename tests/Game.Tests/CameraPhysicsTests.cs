@@ -155,6 +155,12 @@ namespace Game.Tests
 			cursorLock.enabled = false;
 			Assert.False(Screen.lockCursor);
 			Assert.Equal(new[] { "cursor True", "cursor False", "cursor True", "cursor False" }, probe.log);
+			// Destroyed, it unlocks while its object is whole.
+			cursorLock.enabled = true;
+			cursorLock.LockCursor(true);
+			UnityEngine.Object.Destroy(cursorLock.gameObject);
+			Engine.Step();
+			Assert.Equal(new[] { "cursor True", "cursor False", "cursor True", "cursor False", "cursor True", "cursor False" }, probe.log);
 		}
 
 		[Fact]
