@@ -421,9 +421,9 @@ public class RegistrySound : MonoBehaviour
 						yield break;
 					}
 
-					// Time going back means a loop wrapped, and 0 that playback stopped, which
-					// ends this pass.
-					if( source.time == 0 || source.time < time )
+					// Time going back, to a loop's remainder or to 0 when playback stopped, ends
+					// this pass.
+					if( source.time < time )
 						break;
 					time = source.time;
 				}
