@@ -375,9 +375,9 @@ namespace UnityEngine
 			}
 			// Every OnDisable runs while the object is whole, then every OnDestroy.
 			Component[] all = components.ToArray();
-			foreach(Component c in all)
+			if(wasLive)
 			{
-				if(wasLive)
+				foreach(Component c in all)
 				{
 					c.Sleep();
 				}
