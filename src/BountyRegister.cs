@@ -128,7 +128,7 @@ public class BountyRegister : GlobalObject<BountyRegister>
             // TestAchievement.
             if (GameController.Runs >= 360)
             {
-                ZBAProfileController.TestAchievement("[t20360]", 200, message.metricValue);
+                ZBAProfileController.TestAchievement("[t20360]", 360, message.metricValue);
             }
 
             if (message.metricValue >= 1000)
@@ -156,9 +156,10 @@ public class BountyRegister : GlobalObject<BountyRegister>
                 delegate(BountyItem u) {
                     // Selects unlocks whose bail threshold lies in (lastBails, currentBails], so
                     // each threshold is passed once per increase. Example: bails 4 to 6 matches
-                    // Count 5 and 6 but not 4. Count is read twice; for random items each read may
-                    // return a different value.
-                    return u.requirement == BountyRequirement.Bails && u.Count <= message.currentBails && u.Count > message.lastBails;
+                    // Count 5 and 6 but not 4. Count is read once, so a random item's two bounds
+                    // test the same value.
+                    Int32 count = u.Count;
+                    return u.requirement == BountyRequirement.Bails && count <= message.currentBails && count > message.lastBails;
                 }
             );
 
@@ -195,23 +196,26 @@ public class BountyRegister : GlobalObject<BountyRegister>
                 if ((ZBAProfileController.CurrentProfile.metrics.MetricGet("overs", 0) > 10) || !ZBAProfileController.CurrentProfile.TutorialsEnabled)
                 {
                     // Only bounties whose bail minimum the profile already meets are eligible. If
-                    // none qualify, items is empty and the index lookup throws.
+                    // none qualify, no bounty is created for this over.
                     var items = this.overBounties.FindAll(o => o.MinBails <= ZBAProfileController.CurrentProfile.bails);
 
-                    // Random.Range with integers excludes the upper bound, so the index is always
-                    // within the list.
-                    this.currentOverBounty = items[UnityEngine.Random.Range(0, items.Count)];
-                    // The count is reset while the previous bounty is still set, then the new
-                    // bounty becomes current; the order matters because the setter ignores writes
-                    // when no bounty is active.
-                    this.currentOverCount = 0;
-                    this.bountyComplete = false;
+                    if (items.Count > 0)
+                    {
+                        // Random.Range with integers excludes the upper bound, so the index is
+                        // always within the list.
+                        this.currentOverBounty = items[UnityEngine.Random.Range(0, items.Count)];
+                        // The count is reset while the previous bounty is still set, then the new
+                        // bounty becomes current; the order matters because the setter ignores
+                        // writes when no bounty is active.
+                        this.currentOverCount = 0;
+                        this.bountyComplete = false;
                             
-                    // Count is read once and stored, so a random bounty keeps one fixed target for
-                    // the over.
-                    this._targetCount = this.currentOverBounty.Count;
+                        // Count is read once and stored, so a random bounty keeps one fixed target
+                        // for the over.
+                        this._targetCount = this.currentOverBounty.Count;
 
-                    created = true;
+                        created = true;
+                    }
                 }
             }
         }

@@ -381,6 +381,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnOverBountyIsOfferedOnlyOnceTheProfileHasItsBails()
+		{
+			Scene(5, 1);
+			BountyRegister.BountyItem bounty = new BountyRegister.BountyItem { name = "Singles", description = "Score {0} single{1}", requirement = BountyRequirement.Singles, reward = BountyReward.Bails };
+			typeof(BountyRegister.BountyItem).GetField("minBails", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bounty, 1);
+			GlobalObject<BountyRegister>.Instance.overBounties = new List<BountyRegister.BountyItem> { bounty };
+			GameControlPanel.values["overBountyChance"] = 1f;
+			ZBAProfileController.CurrentProfile.TutorialsEnabled = false;
+			Play(1);
+			Assert.Null(GlobalObject<BountyRegister>.Instance.currentOverBounty);
+
+			ZBAProfileController.CurrentProfile.bails = 1;
+			Until(() => GlobalObject<BountyRegister>.Instance.currentOverBounty == bounty);
+		}
+
+		[Fact]
 		public void WithoutDiffusionTheLineupKeepsTheRatingOrder()
 		{
 			// Each slot's diffusion is -1, 0 or 1, so some lineups keep the sorted order.
