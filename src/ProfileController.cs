@@ -39,7 +39,7 @@ public class ProfileController<P, T> : GlobalObject<P>
 			// 0..maxProfiles-1 yields null and the current profile stays unchanged.
 			T profile = GetProfile(value, true);
 			if(profile != null) {
-				((ProfileController<P,T>) Instance).currentProfile = profile;
+				CurrentProfile = profile;
 			}
 		}
 	}
@@ -157,6 +157,12 @@ public class ProfileController<P, T> : GlobalObject<P>
 		}
 		
 		int profileIndex = profileData.index;
+
+		// A deleted current profile stops being current first, so no save of the current profile,
+		// such as those made by the reset below, writes it back.
+		if(CurrentProfile == profileData) {
+			((ProfileController<P,T>) Instance).currentProfile = null;
+		}
 
 		PlayerPrefs.DeleteKey(ProfileName(profileIndex));
 		// The key is deleted and the object reset in place, so the same instance stays in the

@@ -114,6 +114,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void G1_ASwitchSavesTheOutgoingProfileAndADeletedCurrentOneStaysDeleted()
+		{
+			Setup();
+			ZBAProfileController.CurrentProfileIndex = 1;
+			ZBAProfileController.CurrentProfileIndex = 0;
+			// Metrics are stored with the profile's next save; profile 1 is already loaded.
+			profile.metrics.MetricAdd("games", 1f);
+			ZBAProfileController.CurrentProfileIndex = 1;
+			ZBAProfileController.profiles = null;
+			Assert.Equal(1f, ZBAProfileController.GetProfile(0).metrics.MetricGet("games", 0f));
+
+			ZBAProfileController.DeleteProfile(ZBAProfileController.CurrentProfile);
+			ZBAProfileController.CurrentProfileIndex = 0;
+			Assert.False(PlayerPrefs.HasKey("Profile01"));
+		}
+
+		[Fact]
 		public void G7_AchievementUnlocksOnceAtItsTotalAndItsWidgetShowsIt()
 		{
 			Setup();
