@@ -668,6 +668,7 @@ public class GameController : MonoBehaviour
 	void OverExit() {
         // Stop listening for the ball to be bowled.
         Messenger.RemoveListener(GameEvents.PlayerReady, HandlePlayerReady);
+        Messenger.RemoveListener(GameEvents.UIComplete, HandleUIComplete);
         Messenger.RemoveListener(GameEvents.BowlCompleted, HandleBowlCompleted);
         
         Messenger.RemoveListener(GameEvents.Stumped, HandleStumped);
@@ -766,6 +767,7 @@ public class GameController : MonoBehaviour
 	void ShotgunOverExit() {
         // Stop listening for the ball to be bowled.
         Messenger.RemoveListener(GameEvents.PlayerReady, HandlePlayerReady);
+        Messenger.RemoveListener(GameEvents.UIComplete, HandleUIComplete);
         Messenger.RemoveListener(GameEvents.BowlCompleted, HandleBowlCompleted);
         
         Messenger.RemoveListener(GameEvents.Stumped, HandleStumped);
