@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 public class Announcements : MonoBehaviour
 {
@@ -111,7 +112,7 @@ public class Announcements : MonoBehaviour
         label.transform.localPosition = prototypeLabel.transform.localPosition;
         label.transform.localRotation = prototypeLabel.transform.localRotation;
         label.transform.localScale = prototypeLabel.transform.localScale;
-        // Sort compares these names as strings, so the frame count sets label order.
+        // Sort orders these names by length, then as strings, so the frame count sets label order.
         label.name = string.Format("Ann-{0}", Time.renderedFrameCount);
         label.text = message;
         label.gameObject.SetActive(true);
@@ -129,7 +130,8 @@ public class Announcements : MonoBehaviour
 
     void Sort()
     {
-        labels.Sort(delegate (UILabel x, UILabel y){ return x.name.CompareTo(y.name); });
+        // OrderBy keeps labels of the same frame in the order they came.
+        labels = labels.OrderBy(l => l.name.Length).ThenBy(l => l.name).ToList();
         labels.ForEach(l => { Reposition(l); });
     }
 

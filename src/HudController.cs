@@ -1298,9 +1298,9 @@ public class HudController : MonoBehaviour
 
 	private void HandleEarnedBail( MessageEarnedBail message )
 	{
-		// Accumulates the difference between the message's lastBails and currentBails over the
-		// session. It is reset only in Awake.
-		earnedBails += message.lastBails - message.currentBails;
+		// Accumulates the bails earned, currentBails less lastBails, over the session. It is reset
+		// only in Awake.
+		earnedBails += message.currentBails - message.lastBails;
 	}
 
 	private void HandleEarnedCard(MessageEarnedCard message)
