@@ -29,12 +29,12 @@ public class CursorCamera : MonoBehaviour {
 		set
 		{
 			_cursorDirection = value;
-			// The pitch is taken from the look rotation's euler x, which Unity reports in 0..360,
-			// so looking upward gives a value near 360, and the clamp to lookMaxAngleX (e.g. 90)
-			// turns it into looking down.
+			// The pitch is taken from the look rotation's euler x, which the engine reports in
+			// 0..360, and brought into -180..180, so looking upward (near 360) is a small negative
+			// pitch before the clamp to the look limits.
 			_cursorRotation = Quaternion.LookRotation(_cursorDirection);
 			Vector3 v = _cursorRotation.eulerAngles;
-			_cursorAngleX = Mathf.Clamp(v.x, lookMinAngleX, lookMaxAngleX);
+			_cursorAngleX = Mathf.Clamp(Mathf.DeltaAngle(0, v.x), lookMinAngleX, lookMaxAngleX);
 			_cursorAngleY = v.y;
 		}
 	}
@@ -169,7 +169,8 @@ public class CursorCamera : MonoBehaviour {
 			_heightAccum -= move.y;			
 		}
 		
-		Move(move * (speed * Time.deltaTime));					
+		// Only the keys' movement is scaled by speed and frame time; the rise is the drained part.
+		Move(Vector3.Scale(move, new Vector3(speed * Time.deltaTime, 1, speed * Time.deltaTime)));					
 	}			
 
     #endregion

@@ -121,8 +121,8 @@ namespace Game.Tests
 			Hold("Mouse ScrollWheel", 0.1f, 1);
 			Engine.Run(3f);
 			Assert.True(Quaternion.Euler(0f, 40f, 0f) == fly.transform.rotation);
-			// heightStep 40 x 0.1 eased out at speed 8.
-			Near(new Vector3(0f, 4f * 8f / 60f, 8f), fly.transform.position);
+			// heightStep 40 x 0.1 eased out to within 0.001.
+			Near(new Vector3(0f, 4f, 8f), fly.transform.position, 0.002f);
 			Engine.SetKey(KeyCode.Escape, true);
 			Engine.Step();
 			Assert.False(Screen.lockCursor);
@@ -130,6 +130,30 @@ namespace Game.Tests
 			Vector3 parked = fly.transform.position;
 			Hold("Horizontal", 1f, 60);
 			Assert.Equal(parked, fly.transform.position);
+		}
+
+		[Fact]
+		public void L14_CursorCameraKeepsAnUpwardLookAndRisesAScrollNotchAsHighAtAnyFrameRate()
+		{
+			CursorCamera fly = Add<CursorCamera>("fly", Vector3.zero, c => c.transform.rotation = Quaternion.Euler(-10f, 0f, 0f));
+			Screen.lockCursor = true;
+			Engine.Step();
+			Near(Quaternion.Euler(-10f, 0f, 0f) * Vector3.forward, fly.cursorDirection);
+			try
+			{
+				foreach(float frame in new[] { 1f / 60f, 1f / 30f })
+				{
+					Engine.frameStep = frame;
+					float start = fly.transform.position.y;
+					Hold("Mouse ScrollWheel", 0.1f, 1);
+					Engine.Run(3f);
+					Assert.Equal(4f, fly.transform.position.y - start, 2);
+				}
+			}
+			finally
+			{
+				Engine.frameStep = 1f / 60f;
+			}
 		}
 
 		[Fact]
