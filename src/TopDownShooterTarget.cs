@@ -85,7 +85,7 @@ public class TopDownShooterTarget : MonoBehaviour
 			reticuleCamera = Camera.main;
 	}
 
-	void FixedUpdate()
+	void Update()
 	{
 		if (Screen.lockCursor)
 			UpdateMouse();

@@ -522,5 +522,23 @@ namespace Game.Tests
 			Near(new Vector3(0f, 1f, 0f), target.transform.position);
 			Assert.Equal(new[] { "lock True", "lock False" }, shooter.log);
 		}
+
+		[Fact]
+		public void L22_ClicksKeysAndMouseMovesCountOnceAFrameWhateverTheFixedStep()
+		{
+			// Physics at 25 steps a second: most frames run no fixed step.
+			Time.fixedDeltaTime = 0.04f;
+			Add<Camera>("view", new Vector3(0f, 10f, 0f), c => { c.gameObject.tag = "MainCamera"; c.transform.rotation = Quaternion.Euler(90f, 0f, 0f); });
+			TopDownShooterTarget target = Add<TopDownShooterTarget>("target", Vector3.zero);
+			Engine.Step();
+			Press("Fire1");
+			Assert.True(Screen.lockCursor);
+			// Six frames of 30 pixels each from the centre.
+			Hold("Mouse X", 1f, 6);
+			Near(new Vector3(180f / 384f * 10f * Mathf.Tan(30f * Mathf.Deg2Rad), 0f, 0f), target.transform.position);
+			Engine.SetKey(KeyCode.Escape, true);
+			Engine.Step();
+			Assert.False(Screen.lockCursor);
+		}
 	}
 }
