@@ -38,6 +38,7 @@ public class WeightedFollowCamera : MonoBehaviour
     /// </summary>
     public void Recenter()
     {                
+        orbitPositionValues = null;
         TranslateCamera();
     }
 

@@ -320,6 +320,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void L14_WeightedFollowCameraRecenterFramesTheTargetsWhereTheyAreNow()
+		{
+			Transform a = Add<Transform>("a", Vector3.zero);
+			WeightedFollowCamera follow = Add<WeightedFollowCamera>("follow", Vector3.zero, f => f.targets = new[] { new WeightedFollowCamera.CameraTarget(a, 1f) });
+			Engine.Run(0.2f);
+			a.position = new Vector3(0f, 0f, 10f);
+			follow.bearingAngle = 90f;
+			follow.Recenter();
+			Vector3 framed = a.position + Quaternion.Euler(40f, 90f, 0f) * new Vector3(0f, 0f, -10f);
+			Near(framed, follow.transform.position);
+			Engine.Step();
+			Near(framed, follow.transform.position);
+		}
+
+		[Fact]
 		public void L14_CameraFogSwapsItsFogInForItsOwnRenderOnly()
 		{
 			CameraFog foggy = Add<CameraFog>("foggy", Vector3.zero, f => { f.gameObject.AddComponent<Camera>(); f.fog = true; f.fogDensity = 0.5f; f.fogColour = Color.red; f.fogMode = FogMode.Linear; f.fogStartDistance = 2f; f.fogEndDistance = 9f; });
