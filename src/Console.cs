@@ -119,10 +119,14 @@ public class Console : MonoBehaviour
 
         if (this.enabled)
         {
-            // Logs are captured only while enabled; HandleLog also checks enabled, since the
-            // callback stays registered after the component is disabled.
+            // Logs are captured only while enabled; OnDisable unregisters the callback.
             Application.RegisterLogCallback(HandleLog);
         }
+    }
+
+    void OnDisable()
+    {
+        Application.RegisterLogCallback(null);
     }
 
     void HandleLog(string logString, string stackTrace, LogType type)

@@ -27,9 +27,8 @@ public class bbAnalyticsUtility
 		string argLabel, 
 		string argValue)
 	{
-		// A url that was never set is null, not empty, so this check does not stop the request
-		// then.
-		if (url == string.Empty)
+		// A url that was never set is null: that stops the request as an empty one does.
+		if (string.IsNullOrEmpty(url))
 			return;
 
 		if (enabled == false)

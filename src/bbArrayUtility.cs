@@ -444,7 +444,7 @@ public class bbArrayUtility<T>
 		string result = "[" + length + "]:";
 		
 		for (i=0; i<length; i++)
-			result += (i > 0 ? seperator : " ") + array[i].ToString();
+			result += (i > 0 ? seperator : " ") + array[i];
 		
 		return result;
 	}
