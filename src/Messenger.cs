@@ -344,8 +344,9 @@ public class Messenger : MonoBehaviour
 		
 		if(handledListeners != null && handledListeners.ContainsKey(messageType))
 		{
-			// Drops entries whose handler has a null Target before dispatch.
-			handledListeners[messageType].RemoveAll(s => s == null || s.handler.Target == null); //returns true if null
+			// Drops entries whose instance handler has a null Target before dispatch; a static
+			// handler has no Target and stays.
+			handledListeners[messageType].RemoveAll(s => s == null || (s.handler.Target == null && !s.handler.Method.IsStatic)); //returns true if null
 			
 			if(debug) 
 			{
@@ -394,7 +395,7 @@ public class Messenger : MonoBehaviour
 
 		if(handledListeners != null && handledListeners.ContainsKey(messageType))
 		{
-			handledListeners[messageType].RemoveAll(s => s == null || s.handler.Target == null); //returns true if null
+			handledListeners[messageType].RemoveAll(s => s == null || (s.handler.Target == null && !s.handler.Method.IsStatic)); //returns true if null
 			
 			if(debug) 
 			{

@@ -145,6 +145,24 @@ namespace Game.Tests
 			Assert.Equal(new[] { "twice", "twice" }, log);
 		}
 
+		private static readonly List<string> heard = new List<string>();
+
+		private static void Heard(MessageAnnouncement m) { heard.Add(m.message); }
+
+		private static void Heard(MessageSignal s) { heard.Add(Messenger.MessengerSignal.GetSignal(s.signal)); }
+
+		[Fact]
+		public void L2_StaticMethodsHearMessagesAndSignals()
+		{
+			heard.Clear();
+			Messenger.Listen<MessageAnnouncement>(Heard);
+			Messenger.Listen(Ping, Heard);
+			MessageAnnouncement.Send("FOUR!");
+			Messenger.Post(Ping);
+			MessageAnnouncement.Send("SIX!");
+			Assert.Equal(new[] { "FOUR!", "MessengerTests.Ping", "SIX!" }, heard);
+		}
+
 		[Fact]
 		public void L2_MetricChangeEncompassesThresholdsCrossedUpward()
 		{
