@@ -379,6 +379,11 @@ public class BBJuice : MonoBehaviour
     /// </param>
 	public static Coroutine Juice(object juiceObject, JuiceFunction juice, float duration)
 	{
+        if (Instance == null)
+        {
+            return null;
+        }
+
 		// This overload tags the juice "juice", the same default the options overload uses below.
 		return Instance.StartCoroutine(Instance.JuiceCoroutine(juiceObject, juice, duration, Options.Identifier("juice")));
 	}
@@ -1472,7 +1477,7 @@ public class BBJuice : MonoBehaviour
         int loops = options.loops;
         int nextEvent = -1;
         
-        if (options.events != null)
+        if (options.events != null && options.events.Count > 0)
         {
             options.events.ForEach((e) =>
             {

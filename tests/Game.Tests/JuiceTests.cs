@@ -120,6 +120,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void L3_AnEmptyEventListRunsTheJuiceToItsEnd()
+		{
+			BBJuiceOptions options = BBJuice.Options.CallbackEnd(Note("end"));
+			options.events = new List<BBJuiceEvent>();
+			BBJuice.MoveTo(ball, Vector3.right, 0.5f, options);
+			Engine.Run(0.6f);
+			Assert.Equal(Vector3.right, ball.transform.position);
+			Assert.Equal(new[] { "end" }, log);
+			Assert.False(BBJuice.IsJuicing(ball));
+		}
+
+		[Fact]
 		public void L3_ZeroDurationAndMissingDelegateAndDestroyedObject()
 		{
 			float value = -1f;
