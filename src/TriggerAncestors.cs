@@ -16,12 +16,13 @@ public class TriggerAncestors : MonoBehaviour
 			}
 		} else {
 				// With no parent there is no one to forward to, so the component turns itself off.
+				// Trigger callbacks still reach a disabled script, so each one tests parent too.
 				enabled = false;
 		}
 	}
 
 	void 	OnTriggerEnter(Collider other) {
-		if( !string.IsNullOrEmpty(triggerEnter) ) {
+		if( parent != null && !string.IsNullOrEmpty(triggerEnter) ) {
 			// With sendThis the receiver gets this child's collider instead of the other one.
 			parent.SendMessage( triggerEnter , sendThis ? collider : other,
 					SendMessageOptions.DontRequireReceiver );
@@ -29,14 +30,14 @@ public class TriggerAncestors : MonoBehaviour
 	}
 
 	void 	OnTriggerExit(Collider other) {
-		if( !string.IsNullOrEmpty(triggerExit) ) {
+		if( parent != null && !string.IsNullOrEmpty(triggerExit) ) {
 			parent.SendMessage( triggerExit , sendThis ? collider : other,
 					SendMessageOptions.DontRequireReceiver );
 		}
 	}
 
 	void 	OnTriggerStay(Collider other) {
-		if( !string.IsNullOrEmpty(triggerStay) ) {
+		if( parent != null && !string.IsNullOrEmpty(triggerStay) ) {
 			parent.SendMessage( triggerStay , sendThis ? collider : other,
 					SendMessageOptions.DontRequireReceiver );
 		}

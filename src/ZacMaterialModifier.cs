@@ -7,11 +7,13 @@ public class ZacMaterialModifier : MonoBehaviour {
 	public int         materialIndex;
 
 	void OnEnable() {
-		// Renderer.materials returns a copy, so the changed array must be assigned back. An index
+		// Renderer.materials returns a copy, so the changed array must be assigned back. Reading it
+		// makes the renderer's own material copies, so the one replaced is destroyed. An index
 		// outside the array is ignored.
 		Material[] materials = targetRenderer.materials;
 
 		if ( materialIndex < materials.Length && materialIndex >= 0 ) {
+			Destroy(materials[materialIndex]);
 			materials[materialIndex] = enabledMaterial;
 			targetRenderer.materials = materials;
 		}
@@ -21,6 +23,7 @@ public class ZacMaterialModifier : MonoBehaviour {
 		Material[] materials = targetRenderer.materials;
 
 		if ( materialIndex < materials.Length && materialIndex >= 0 ) {
+			Destroy(materials[materialIndex]);
 			materials[materialIndex] = disabledMaterial;
 			targetRenderer.materials = materials;
 		}
