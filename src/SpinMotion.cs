@@ -76,6 +76,8 @@ public class SpinMotion : MonoBehaviour
 
 	public Coroutine Play()
 	{
+		// A spin still running, or stopped this frame, ends here so only one coroutine rotates.
+		StopAllCoroutines();
 		playing = true;
 	
 		switch(spinType)
@@ -91,9 +93,9 @@ public class SpinMotion : MonoBehaviour
 	
 	public void Stop()
 	{
-		// Resets world rotation to a stored local rotation, and clearing playRunning ends the loop
-		// on its next frame.
-		transform.rotation = originalRotation;
+		// Restores the local rotation stored at Awake, and clearing playRunning ends the loop on its
+		// next frame.
+		transform.localRotation = originalRotation;
 		playRunning = false;
 		playing = false;
 	}

@@ -358,6 +358,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void L16_SpinPlayedAgainKeepsItsSpeedAndStopRestoresTheLocalRotation()
+		{
+			SpinMotion fan = null, sign = null;
+			Engine.Build(() =>
+			{
+				Transform stand = Make<Transform>("Stand");
+				(fan = Make<SpinMotion>("Fan", stand)).speed = 90f;
+				stand.rotation = Quaternion.AngleAxis(90f, Vector3.right);
+				(sign = Make<SpinMotion>("Sign")).speed = 90f;
+			});
+			Engine.Step();
+			fan.Play();
+			sign.Stop();
+			sign.Play();
+			float a = fan.transform.localEulerAngles.y, b = sign.transform.eulerAngles.y;
+			Engine.Run(0.5f);
+			Assert.InRange(fan.transform.localEulerAngles.y - a, 44.9f, 45.1f);
+			Assert.InRange(sign.transform.eulerAngles.y - b, 44.9f, 45.1f);
+			fan.Stop();
+			Engine.Step();
+			Assert.Equal(Quaternion.identity, fan.transform.localRotation);
+		}
+
+		[Fact]
 		public void L16_MecanimStatesCallsEnterExitUpdateAndTimedCallbacks()
 		{
 			Animator animator = null;
