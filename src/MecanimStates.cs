@@ -164,8 +164,8 @@ public class MecanimStates : MonoBehaviour {
 
         if (debug)
         {
-            // Dereferencing callback.Target here throws for a static method, since its Target is
-            // null.
+            // A static method has no Target, so the anonymous label names the method's declaring
+            // type instead.
             MonoBehaviour monoBehaviour = callback.Target as MonoBehaviour;
             String s = null;
             if (monoBehaviour != null)
@@ -179,7 +179,7 @@ public class MecanimStates : MonoBehaviour {
             else
             {
                 s = String.Format("Anonymous target ({0}::{1})",
-                                  callback.Target.GetType().ToString(),
+                                  callback.Method.DeclaringType.ToString(),
                                   callback.Method.Name);
             }
 

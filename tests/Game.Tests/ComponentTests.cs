@@ -412,6 +412,29 @@ namespace Game.Tests
 			Assert.Equal(new[] { "enter once", "enter", "update", "quarter", "exit", "enter", "exit" }, log);
 		}
 
+		private static void Swung(Animator animator) { Receiver.got.Add("swung"); }
+
+		[Fact]
+		public void L16_MecanimStatesInDebugTakesAStaticCallback()
+		{
+			Animator animator = null;
+			MecanimStates states = null;
+			Engine.Build(() =>
+			{
+				animator = Make<Animator>("Batter");
+				animator.runtimeAnimatorController = new AnimatorController("Bat", new AnimatorLayer("Base Layer",
+					new AnimatorState("idle", 1f, true, new AnimatorTransition("swing", new AnimatorCondition("swing", AnimatorConditionMode.Trigger))),
+					new AnimatorState("swing", 0.5f, false, new AnimatorTransition("idle", 1f))));
+				(states = animator.gameObject.AddComponent<MecanimStates>()).animator = animator;
+			});
+			states.debug = true;
+			states.Listen("Base Layer.swing", 0, Swung);
+			Engine.Step();
+			animator.SetTrigger("swing");
+			Engine.Run(0.2f);
+			Assert.Equal(new[] { "swung" }, Receiver.got);
+		}
+
 		[Fact]
 		public void L17_ConsoleKeepsTheLastLogLinesAndTogglesItsButtonBar()
 		{
