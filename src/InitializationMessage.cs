@@ -20,6 +20,11 @@ public class InitializationMessage : MonoBehaviour
 		im.delivery = argDelivery;
 		im.message = argMessage;
 		im.messageParameter = argMessageParameter;
+		// On an active object AddComponent has already run Awake and OnEnable with the Start
+		// setting, so those events post here.
+		if( (argInitialization == bbInitializationEvent.Awake || argInitialization == bbInitializationEvent.OnEnable) && argGameObject.activeInHierarchy ) {
+			im.PostMessage();
+		}
 	}
 	
 	public void PostMessage()

@@ -260,6 +260,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void L16_AnInitializationMessageAddedByCodePostsForAwakeAndOnEnable()
+		{
+			Receiver door = null, off = null;
+			Engine.Build(() => { door = Make<Receiver>("Door"); off = Make<Receiver>("Off"); });
+			off.gameObject.SetActive(false);
+			InitializationMessage.Add(door.gameObject, bbInitializationEvent.Awake, bbMessageDelivery.SendMessage, "Ping");
+			InitializationMessage.Add(door.gameObject, bbInitializationEvent.OnEnable, bbMessageDelivery.SendMessage, "Ping", "enable");
+			InitializationMessage.Add(off.gameObject, bbInitializationEvent.OnEnable, bbMessageDelivery.SendMessage, "Ping", "later");
+			off.gameObject.SetActive(true);
+			Engine.Step();
+			Assert.Equal(new[] { "Door Ping", "Door Ping enable", "Off Ping later" }, Receiver.got);
+			Assert.Empty(door.GetComponents<InitializationMessage>());
+		}
+
+		[Fact]
 		public void L16_Slip_DisableGameObjectModesDeactivateTheObjectAndRecursivelyItsChildren()
 		{
 			TriggerMessage one = Make<TriggerMessage>("One"), all = Make<TriggerMessage>("All");
