@@ -66,9 +66,11 @@ public class GlobalObject<T>: MonoBehaviour where T : MonoBehaviour {
 	}
 	
 	protected virtual void Awake() {
-		// DontDestroyOnLoad runs before the duplicate check, so a duplicate's GameObject is also
-		// kept across loads; Destroy(this) removes only the component.
-		DontDestroyOnLoad(this.gameObject);
+		// Only the object that is or becomes the instance is kept across loads; a duplicate's
+		// GameObject goes with its scene, and Destroy(this) removes only the component.
+		if (_instance == null || _instance == this) {
+			DontDestroyOnLoad(this.gameObject);
+		}
 		ValidateInstance();
 	}
 	

@@ -26,6 +26,9 @@ namespace Game.Tests
 			private void OnDecendantTriggerEnter(Collider other) { got.Add(name + " Enter " + other.name); }
 		}
 
+		/// <summary>A scene singleton.</summary>
+		public class Keeper : GlobalObject<Keeper> { }
+
 		/// <summary>An HTTP server on a free loopback port.</summary>
 		private sealed class Listener : IDisposable
 		{
@@ -448,6 +451,19 @@ namespace Game.Tests
 			animator.SetTrigger("swing");
 			Engine.Run(0.2f);
 			Assert.Equal(new[] { "swung" }, Receiver.got);
+		}
+
+		[Fact]
+		public void L16_ASingletonsDuplicateLoadedAgainIsNotKeptAcrossLoads()
+		{
+			Engine.RegisterScene("Keep", () => Make<Keeper>("Keeper"));
+			for(int i = 0; i < 3; i++)
+			{
+				Application.LoadLevel("Keep");
+				Engine.Step();
+			}
+			Assert.Equal(2, Array.FindAll(Object.FindObjectsOfType<Transform>(), t => t.name == "Keeper").Length);
+			Assert.NotNull(Keeper.Instance);
 		}
 
 		[Fact]
