@@ -42,8 +42,9 @@ public class DecalLibrary : ScriptableObject {
 	public List<DecalAtlasRegion> Regions
 	{
 		get{
-			List<DecalAtlasRegion> allRegions = new List<DecalAtlasRegion>(regions);
-			allRegions.AddRange(userRegions);
+			List<DecalAtlasRegion> allRegions = new List<DecalAtlasRegion>();
+			if(regions != null){allRegions.AddRange(regions);}
+			if(userRegions != null){allRegions.AddRange(userRegions);}
 			return allRegions;
 		}
 	}

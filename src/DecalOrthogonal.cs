@@ -67,7 +67,7 @@ public class DecalOrthogonal : DecalBase {
     // remove any huge or useless triangles
     DecalTriangle[] t = new DecalTriangle[tris.Length];
     int count = 0;
-    Bounds b = new Bounds(Vector3.forward * 0.5f, Vector3.one); // the local box for pre-verification
+    Bounds b = new Bounds(new Vector3(CenterOffset.x * -0.5f, CenterOffset.y * 0.5f, 0.5f), Vector3.one); // the local box for pre-verification
     Bounds b2 = new Bounds(Vector3.forward * 0.5f * transform.localScale.z, transform.localScale); // the scaled box for worldspace verification
     Vector3 zero = Vector3.zero;
     foreach(DecalTriangle tri in tris)
@@ -265,8 +265,8 @@ public class DecalOrthogonal : DecalBase {
     
     for(int attempt  = 0; attempt < 20; attempt ++)
     {
-      // The mesh stays null when no receiver produced triangles.
-      if(decalMesh==null) return;
+      // The mesh stays null when no receiver produced triangles, and is empty when clipping left none.
+      if(decalMesh==null || decalMesh.vertexCount==0) return;
       Vector3[] normals = decalMesh.normals;
       Vector3 normal_sum = Vector3.zero;
       for(int n = 0; n < normals.Length; n++)

@@ -94,6 +94,12 @@ namespace Game.Tests
 			Near(-wall.transform.TransformDirection(Vector3.back), decal.transform.forward, 0.001f);
 			Assert.All(MeshOf(decal).normals, n => Near(Vector3.back, n, 0.001f));
 			Assert.All(MeshOf(decal).colors, c => Assert.Equal(1f, c.a, 3));
+
+			// With the wall out of the box, nothing is left to align to and the decal keeps its heading.
+			wall.transform.position = new Vector3(0f, 0f, 5f);
+			decal.AlignAndRecalculate();
+			Assert.Equal(0, MeshOf(decal).vertexCount);
+			Near(-wall.transform.TransformDirection(Vector3.back), decal.transform.forward, 0.001f);
 		}
 
 		[Fact]
@@ -185,6 +191,9 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Signs" }, index.LibraryNames());
 			Assert.Equal(0, index.IndexOf(null));
 			Assert.Same(library, index.GetByIndex(0));
+
+			library.Clear();
+			Assert.Equal(new[] { "shifted", "mine" }, library.Regions.ConvertAll(r => r.name));
 		}
 
 		// L9
@@ -391,6 +400,24 @@ namespace Game.Tests
 			});
 			Near(new Vector3(0f, 1f, 3f), decal.bounds.min);
 			Near(new Vector3(2f, 3f, 6f), decal.bounds.max);
+		}
+
+		[Fact]
+		public void DecalKeepsAReceiverLyingOnlyInTheOffsetPartOfItsBox()
+		{
+			Engine.Reset();
+			DecalOrthogonal decal = null;
+			Engine.Build(() =>
+			{
+				Receiver("Tile", new Vector3(-0.8f, 0f, 0.5f), Quaternion.identity, 0.15f);
+				decal = Make<DecalOrthogonal>("Shifted", Vector3.zero, Quaternion.identity);
+				decal.library = Library();
+				decal.libraryReference = "shifted";
+			});
+			Engine.Step();
+			// The region's offset (1,0) gives the box x -1..0; the tile spans x -0.95..-0.65.
+			Near(new Vector3(-0.95f, -0.15f, 0.5f), MeshOf(decal).bounds.min);
+			Near(new Vector3(-0.65f, 0.15f, 0.5f), MeshOf(decal).bounds.max);
 		}
 
 		[Fact]
