@@ -222,10 +222,10 @@ public class DetailObjects : MonoBehaviour
         }
         if (useAngleSizeFalloff && falloffAngle > 0 && angleSizeVector.sqrMagnitude > 0.0001)
         {
-            Vector2 relativeAngleSize = targetMeshFilter.transform.InverseTransformPoint(angleSizeVector);
-            // The angle in radians is divided by falloffAngle in radians. With a falloffAngle of
+            Vector3 relativeAngleSize = legacy ? targetMeshFilter.transform.InverseTransformDirection(angleSizeVector) : angleSizeVector;
+            // The angle in degrees is divided by falloffAngle in degrees. With a falloffAngle of
             // 90, a normal 45 degrees off samples the curve at 0.5.
-            transformScale *= angleSizeFalloff.Evaluate(Mathf.Acos(Vector3.Dot(normal, relativeAngleSize)) / (falloffAngle * Mathf.Deg2Rad));
+            transformScale *= angleSizeFalloff.Evaluate(Vector3.Angle(normal, relativeAngleSize) / falloffAngle);
         }
         // offset (we do offset along normals only along major axises)
         Vvec += Vector3.Scale(transformScale, normal * RandomNormalOffset);

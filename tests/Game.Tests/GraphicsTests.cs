@@ -441,6 +441,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DetailAngleFalloffSizesByTheAngleFromTheVector()
+		{
+			Engine.Reset();
+			DetailObjects[] grass = new DetailObjects[2];
+			Engine.Build(() =>
+			{
+				for(int i = 0; i < 2; i++)
+				{
+					grass[i] = Make<DetailObjects>("Grass" + i, new Vector3(5f * i, 5f, 10f), Quaternion.identity);
+					grass[i].legacy = false;
+					grass[i].prototypeMesh = new Mesh[] { Quad(0.05f) };
+					grass[i].normalTurbulence = 0.5f * i;
+					grass[i].useAngleSizeFalloff = true;
+					grass[i].angleSizeVector = Vector3.back;
+					grass[i].angleSizeFalloff = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+					grass[i].GetComponent<DetailCloud>().mesh = Quad(2f);
+					grass[i].GetComponent<DetailCloud>().count = 5;
+				}
+			});
+			Engine.Step();
+			// The points face along the vector (-Z): all five are kept, turned by turbulence or not.
+			Assert.Equal(20, MeshOf(grass[0]).vertexCount);
+			Assert.Equal(20, MeshOf(grass[1]).vertexCount);
+		}
+
+		[Fact]
 		public void RopeFirstStepMovesPointsOnlyByGravity()
 		{
 			Engine.Reset();
