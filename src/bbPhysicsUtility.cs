@@ -23,7 +23,7 @@ public class bbPhysicsUtility
         // Terms of the quadratic in the launch slope (tan of the angle): commonA*t^2 - distXZ*t +
         // commonB = 0, with commonC as its discriminant.
         float commonA = (gravity * distXZsqr) / (2f * speed * speed);
-        float commonB = commonA - targetOffset.y;
+        float commonB = commonA + targetOffset.y;
         float commonC = distXZsqr - 4f * commonA * commonB;
         float reciprocalDistXZ = 1f / distXZ;
 
@@ -42,7 +42,7 @@ public class bbPhysicsUtility
         // Taking the larger root of the quadratic gives the steeper slope. For example, distXZ 10,
         // y 0, speed 10, gravity 10 gives commonA 5 and commonC 0, so the slope is 1, which is 45
         // degrees.
-        highArc.y = (-distXZ - Mathf.Sqrt(commonC)) / (2f * commonA);
+        highArc.y = (distXZ + Mathf.Sqrt(commonC)) / (2f * commonA);
         highArc.z = targetOffset.z * reciprocalDistXZ;
         highArc.Normalize();
         return 0;
@@ -65,7 +65,7 @@ public class bbPhysicsUtility
         float distXZ = Mathf.Sqrt(distXZsqr);
 
         float commonA = (gravity * distXZsqr) / (2f * speed * speed);
-        float commonB = commonA - targetOffset.y;
+        float commonB = commonA + targetOffset.y;
         float commonC = distXZsqr - 4f * commonA * commonB;
         float reciprocalDistXZ = 1f / distXZ;
 
@@ -80,7 +80,7 @@ public class bbPhysicsUtility
 
         lowArc.x = targetOffset.x * reciprocalDistXZ;
         // The smaller root gives the flatter, faster-arriving trajectory.
-        lowArc.y = (-distXZ + Mathf.Sqrt(commonC)) / (2f * commonA);
+        lowArc.y = (distXZ - Mathf.Sqrt(commonC)) / (2f * commonA);
         lowArc.z = targetOffset.z * reciprocalDistXZ;
         lowArc.Normalize();
         return 0;
@@ -131,7 +131,7 @@ public class bbPhysicsUtility
         float distXZ = Mathf.Sqrt(distXZsqr);
 
         float commonA = (gravity * distXZsqr) / (2f * speed * speed);
-        float commonB = commonA - targetOffset.y;
+        float commonB = commonA + targetOffset.y;
         float commonC = distXZsqr - 4f * commonA * commonB;
         float reciprocalDistXZ = 1f / distXZ;
 
@@ -156,10 +156,10 @@ public class bbPhysicsUtility
         commonC = Mathf.Sqrt(commonC);
         reciprocalDistXZ = 1f / (2f * commonA);
 
-        lowArc.y = (-distXZ + commonC) * reciprocalDistXZ;
+        lowArc.y = (distXZ - commonC) * reciprocalDistXZ;
         lowArc.Normalize();
 
-        highArc.y = (-distXZ - commonC) * reciprocalDistXZ;
+        highArc.y = (distXZ + commonC) * reciprocalDistXZ;
         highArc.Normalize();
 
         return 0;

@@ -458,10 +458,10 @@ namespace Game.Tests
 			Vector3 target = new Vector3(6f, 2f, 8f);
 			float speed = 15f, g = 9.81f;
 			Vector3 low, high, lowOnly, highOnly, max;
-			// Firing vectors take gravity as its signed value, ranges and the max vector as a magnitude.
-			Assert.Equal(0, bbPhysicsUtility.ProjectileFiringVectors(out low, out high, target, speed, -g));
-			Assert.Equal(0, bbPhysicsUtility.ProjectileFiringVectorLow(out lowOnly, target, speed, -g));
-			Assert.Equal(0, bbPhysicsUtility.ProjectileFiringVectorHigh(out highOnly, target, speed, -g));
+			// Every function takes gravity as a magnitude.
+			Assert.Equal(0, bbPhysicsUtility.ProjectileFiringVectors(out low, out high, target, speed, g));
+			Assert.Equal(0, bbPhysicsUtility.ProjectileFiringVectorLow(out lowOnly, target, speed, g));
+			Assert.Equal(0, bbPhysicsUtility.ProjectileFiringVectorHigh(out highOnly, target, speed, g));
 			Near(low, lowOnly);
 			Near(high, highOnly);
 			Assert.True(high.y > low.y);
@@ -484,11 +484,11 @@ namespace Game.Tests
 		public void L21_ProjectileAimingRefusesTargetsOverheadOrOutOfRangeAndKnowsLevelGround()
 		{
 			Vector3 low, high;
-			Assert.Equal(-1, bbPhysicsUtility.ProjectileFiringVectors(out low, out high, new Vector3(0f, 5f, 0f), 10f, -10f));
-			Assert.Equal(-1, bbPhysicsUtility.ProjectileFiringVectorHigh(out high, new Vector3(0f, 5f, 0f), 10f, -10f));
+			Assert.Equal(-1, bbPhysicsUtility.ProjectileFiringVectors(out low, out high, new Vector3(0f, 5f, 0f), 10f, 10f));
+			Assert.Equal(-1, bbPhysicsUtility.ProjectileFiringVectorHigh(out high, new Vector3(0f, 5f, 0f), 10f, 10f));
 			Assert.False(bbPhysicsUtility.ProjectileFiringVectorMax(out high, new Vector3(0f, 5f, 0f), 10f, 10f));
-			Assert.Equal(1, bbPhysicsUtility.ProjectileFiringVectors(out low, out high, new Vector3(100f, 0f, 0f), 10f, -10f));
-			Assert.Equal(1, bbPhysicsUtility.ProjectileFiringVectorLow(out low, new Vector3(100f, 0f, 0f), 10f, -10f));
+			Assert.Equal(1, bbPhysicsUtility.ProjectileFiringVectors(out low, out high, new Vector3(100f, 0f, 0f), 10f, 10f));
+			Assert.Equal(1, bbPhysicsUtility.ProjectileFiringVectorLow(out low, new Vector3(100f, 0f, 0f), 10f, 10f));
 			Near(new Vector3(Mathf.Sqrt(0.5f), Mathf.Sqrt(0.5f), 0f), low);
 			Near(low, high);
 			Assert.Equal(10f, bbPhysicsUtility.ProjectileRange(45f * Mathf.Deg2Rad, 0f, 10f, 10f), 4);
