@@ -11,7 +11,8 @@ public class DetailParticles : MonoBehaviour {
     public bool overrideEmission = true;
     void OnEnable()
     {
-        cloud = GetComponent<DetailCloud>();
+        if (cloud == null)
+            cloud = GetComponent<DetailCloud>();
         if (particleSystem == null)
         {
             enabled = false;

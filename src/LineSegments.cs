@@ -98,7 +98,7 @@ public class LineSegments : MonoBehaviour
 			if (segment.points.Length == 2) this.UpdateSegment (segment, mesh);
 		}
 		
-		if (this.meshFilter.sharedMesh == null) this.meshFilter.sharedMesh = new Mesh();
+		if (this.meshFilter.sharedMesh == null) this.meshFilter.mesh = new Mesh();
 		// With no valid segments, null arrays are written.
 		mesh.WriteToMesh (this.meshFilter.mesh);
 	}

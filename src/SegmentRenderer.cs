@@ -58,7 +58,7 @@ public class SegmentRenderer : MonoBehaviour {
 		}
 
 		if (meshFilter.sharedMesh == null) {
-			meshFilter.sharedMesh = new Mesh();
+			meshFilter.mesh = new Mesh();
 		}
 		segmentMesh.WriteToMesh(meshFilter.mesh);
 

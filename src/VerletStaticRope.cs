@@ -114,7 +114,7 @@ public class VerletStaticRope : MonoBehaviour
 			points[i].force = Physics.gravity;
 		}
 		
-		for (int i = 0; i < points.Length; i++)
+		for (int i = 1; i < points.Length - 1; i++)
 		{
 			Vector3 temp = points[i].position;
 			// Verlet step: the new position is the current one plus velocity and acceleration·dt²,
@@ -131,9 +131,9 @@ public class VerletStaticRope : MonoBehaviour
 			Vector3 del = p1.position - p2.position;
 			float mag = del.magnitude;
 			// Splits the correction by inverse mass. Two pinned ends or coincident points give
-			// NaN, which is skipped below.
+			// NaN or infinity, which is skipped below.
 			float diff = (mag - constraints[i].length) / (mag * (p1.invMass + p2.invMass));
-			if (float.IsNaN(diff))
+			if (float.IsNaN(diff) || float.IsInfinity(diff))
 			{
 				continue;
 			}

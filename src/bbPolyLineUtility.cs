@@ -261,9 +261,11 @@ public class bbPolyLineUtility
             i += 1; // for loop increment
         }
 
-        // Normalizes the last leg direction; if the position already equals the waypoint,
-        // sqrMagnitude is zero and this divides by zero.
-        argDirection = argDirection * (1f / Mathf.Sqrt(sqrMagnitude));
+        // Normalizes the last leg direction; a leg of zero length leaves it zero.
+        if (sqrMagnitude > 0f)
+        {
+            argDirection = argDirection * (1f / Mathf.Sqrt(sqrMagnitude));
+        }
 
         return i - argStartIndex;
     }
