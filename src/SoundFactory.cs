@@ -101,8 +101,7 @@ public class SoundFactory : MonoBehaviour {
 	static List<SoundFactoryChannel> _channels;
 	public static List<SoundFactoryChannel> Channels {
 		get {
-			// Rebuilt only while empty; channels of factories enabled later are not added once the
-			// list is filled.
+			// Rebuilt while empty, and after a factory was enabled or disabled.
 			if(_channels == null || _channels.Count == 0) {
 				_channels = new List<SoundFactoryChannel>();
 				if(soundFactories != null){
@@ -181,8 +180,9 @@ public class SoundFactory : MonoBehaviour {
 				prototypes.Add(proto.name, proto);
 			}
 		}
-		// Flags the static Prototypes table for rebuilding on its next read.
+		// Flags the static Prototypes table for rebuilding on its next read, and the channel list.
 		dirty = true;
+		_channels = null;
 	}
 	
 	void OnDisable () {
@@ -191,6 +191,7 @@ public class SoundFactory : MonoBehaviour {
 		}
 		
 		dirty = true;
+		_channels = null;
 		prototypes = null;
 	}
 

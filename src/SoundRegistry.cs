@@ -833,8 +833,7 @@ public class SoundRegistry : ScriptableObject {
 
     [Obsolete("Use PlayLoop (string).WithVolume (float)")]
     public static AudioSource PlayLoop(string argString, float argVolume) {
-        if (_instance != null) {
-            // Listener is not checked here, unlike the other listener overloads.
+        if (_instance != null && Listener != null) {
             return _instance.LoopOnTransform(argString, Listener.transform, argVolume);
         }
         return null;

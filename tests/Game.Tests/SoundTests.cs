@@ -156,7 +156,13 @@ namespace Game.Tests
 			Factory();
 			Assert.Equal(0f, AudioListener.volume);
 			Assert.Equal(0.5f, SoundFactory.GetVolume("Music"));
-			Assert.Equal(0.5f, SoundFactory.PlayLoop("music").Play().instance.audio.volume);
+			SoundFactoryHandle next = SoundFactory.PlayLoop("music").Play();
+			Assert.Equal(0.5f, next.instance.audio.volume);
+			SoundFactory.SetVolume("Music", 0.25f);
+			SoundFactoryHandle later = SoundFactory.PlayLoop("music").Play();
+			SoundFactory.SetVolume("Music", 1f);
+			Assert.Equal(1f, next.instance.audio.volume);
+			Assert.Equal(1f, later.instance.audio.volume);
 			SoundFactory.Mute = false;
 			Assert.Equal(1f, AudioListener.volume);
 		}
@@ -196,6 +202,9 @@ namespace Game.Tests
 			Engine.Run(1f);
 			Assert.True(music.isPlaying);
 			Assert.True(missing == null);
+			// Without a listener the volume overload plays nothing.
+			Object.DestroyImmediate(listener.gameObject);
+			Assert.Null(SoundRegistry.PlayLoop("music", 1f));
 		}
 
 		[Fact]
