@@ -99,9 +99,8 @@ public class AudioManager : MonoBehaviour {
         }
         actual.Play();
 
-        // The object is destroyed after the clip length, which ignores pitch, so a pitch below 1
-        // cuts playback short.
-        Destroy(audioSource, actual.clip.length);
+        // The object is destroyed after the clip's playing time at its pitch.
+        Destroy(audioSource, actual.clip.length / Mathf.Abs(actual.pitch));
 
         return actual;
     }

@@ -45,7 +45,7 @@ public class PlayRegistrySound : MonoBehaviour {
 	/// </summary>
 	void OnSpawn()
 	{
-		if( playOnAwake )
+		if( playOnAwake && soundName.IsValid )
 		{
 			if( registrySound == null || !registrySound.isPlaying )
 				Play();

@@ -501,9 +501,10 @@ public class SoundFactoryInstance:MonoBehaviour
 		{
 			float length = source.clip.length;
 			AudioReverbFilter reverb = GetComponent<AudioReverbFilter>();
-			// With a reverb filter, the wait is stretched by the decay time and applied again as a
-			// tail after playback, so a 2 s clip with decay 1.5 waits an extra 3 s.
-			if(reverb != null)length *= reverb.decayTime;
+			// With a reverb filter, the wait is stretched by the decay time, never below the clip,
+			// and applied again as a tail after playback, so a 2 s clip with decay 1.5 waits an
+			// extra 3 s.
+			if(reverb != null)length *= Mathf.Max(reverb.decayTime, 1f);
 			for(int count = 0; count < Mathf.Max(loops, 1); ++count)
 			{
 				// Waits until playback has actually advanced, which covers a delayed start or a

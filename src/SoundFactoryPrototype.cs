@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 [Serializable]
@@ -72,7 +73,7 @@ public class SoundFactoryPrototype
 			// When the cycle is about to wrap, the list is reordered so the next round uses a new
 			// order; the current clip is read first.
 			if(randomizeList && cycleIncrement+1 >= clips.Count)
-				clips.Sort(delegate(AudioClip x, AudioClip y){ return UnityEngine.Random.Range(-1, 2); });
+				clips = clips.OrderBy(c => UnityEngine.Random.value).ToList();
 			// Wraps to the start, for example index 2 of 3 clips becomes 0.
 			cycleIncrement = (cycleIncrement+1)%clips.Count;
 			return clip;
@@ -103,7 +104,7 @@ public class SoundFactoryPrototype
 		cycleIncrement = 0;
 		
 		if(randomizeList)
-			clips.Sort(delegate(AudioClip x, AudioClip y){ return UnityEngine.Random.Range(-1, 2); });
+			clips = clips.OrderBy(c => UnityEngine.Random.value).ToList();
 	}
 }
 

@@ -21,8 +21,8 @@ public class bbAudioUtility
 	{
 		AudioSource source = PlayAudioClip(argClip, argPosition, argVolume, argPitch);
 		
-		// Destroyed after the clip length plus a short margin so playback is not cut off. Pitch is
-		// ignored, so a pitch below 1 still gets cut short.
-		GameObject.Destroy(source.gameObject, argClip.length + 0.15f);
+		// Destroyed after the clip's playing time at this pitch plus a short margin so playback is
+		// not cut off.
+		GameObject.Destroy(source.gameObject, argClip.length / Mathf.Abs(argPitch) + 0.15f);
 	}
 }
