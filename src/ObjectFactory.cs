@@ -210,7 +210,7 @@ public class ObjectFactory : MonoBehaviour {
 		// either is added to the global list when it wakes or enables.
 		var resourceOf =(ObjectFactory) Resources.Load("ObjectFactory",typeof(ObjectFactory));
 		if (resourceOf!=null && !objectFactories.Contains(resourceOf)) {
-			objectFactories.Add((ObjectFactory) Instantiate(resourceOf));
+			Instantiate(resourceOf);
 		}
 		if (resourceOf==null) {
 			var goOf = new GameObject("ObjectFactory (Dynamic)");
@@ -465,7 +465,8 @@ public class ObjectFactory : MonoBehaviour {
 		var count = 0;
 		if (dPool.ContainsKey(prototypeName)) {
 			// Recycle only changes state and never removes list entries, so iterating the live
-			// list here is allowed.
+			// list here is allowed once the destroyed entries are culled.
+			dPool[prototypeName].RemoveAll(s=> s==null);
 			foreach (var instance in dPool[prototypeName]) {
 				Recycle(instance.gameObject);
 				count ++;
@@ -683,8 +684,10 @@ public class ObjectFactory : MonoBehaviour {
 				continue;
 			var op = kvp.Value;
 			pool.Add(kvp.Key, new List<ObjectFactoryInstance>());
+			Dirty();
 			for (var i = 0; i<op.prespawn;i++) {
-				// The pool list is created just above, as ColdSpawn appends to it.
+				// The pool list is created and the merged caches dropped just above, as ColdSpawn
+				// appends to it through them.
 				var instance = ColdSpawn(op.gameObject.name);
 				// Non-None prespawns are switched on so their own Awake/Start run; Initialize ones
 				// are queued to be recycled in Start.

@@ -97,6 +97,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void L6_AFactoryFromResourcesIsListedOnceAndALaterFactoryPrespawns()
+		{
+			GameObject asset = Engine.MakeAsset(new GameObject("ObjectFactory"));
+			ObjectFactory resource = asset.AddComponent<ObjectFactory>();
+			Prefab(resource, "Ball");
+			Engine.RegisterResource("ObjectFactory", resource);
+			GameObject ball = Spawn("Ball");
+			Assert.Equal("Ball(Clone)", ball.name);
+			Assert.Single(ObjectFactory.objectFactories);
+			// A pooled copy taken again leaves the merged caches built when the next factory wakes.
+			ObjectFactory.Recycle(ball);
+			Spawn("Ball");
+			ObjectFactory.ObjectFactoryPrototype puff = null, live = null;
+			Scene(f =>
+			{
+				puff = Prefab(f, "Puff");
+				puff.prespawn = 2;
+				live = Prefab(f, "Glow");
+				live.prespawn = 1;
+				live.prespawnType = ObjectFactoryPrespawnType.Live;
+			});
+			Assert.Equal(2, puff.container.childCount);
+			Assert.True(live.container.GetChild(0).gameObject.activeSelf);
+			Assert.Empty(Engine.exceptions);
+		}
+
+		[Fact]
 		public void L6_ATimedRecycleWaitsItsTimeAndCancelKeepsTheObject()
 		{
 			Scene(f => Prefab(f, "Spark"));
@@ -124,6 +151,10 @@ namespace Game.Tests
 			Assert.True(crates[0].activeSelf && crates[1].activeSelf);
 			Assert.Equal(2, ObjectFactory.RecycleAll("Crate"));
 			Assert.False(crates[0].activeSelf || crates[1].activeSelf);
+			// A copy destroyed elsewhere is dropped from its pool, not counted.
+			Object.Destroy(Spawn("Crate"));
+			Engine.Step();
+			Assert.Equal(1, ObjectFactory.RecycleAll("Crate"));
 			Spawn("Crate");
 			Spawn("Spark");
 			ObjectFactory.RecycleAll();
