@@ -201,11 +201,11 @@ public class ObjectFactorySpawnHandler
     }
     
     /// <summary>
-    /// Skipped silently when the component is absent or the action is null.
+    /// Skipped silently when the instance or the component is absent or the action is null.
     /// </summary>
     public ObjectFactorySpawnHandler Action<T>(ObjectFactoryAction<T> action) where T : Component
     {
-        var t = GetComponent<T>();
+        var t = Valid ? GetComponent<T>() : null;
         if (t != null && action != null)
         {
             action(t);

@@ -85,7 +85,7 @@ namespace Game.Tests
 			Assert.Same(ball.container, first.transform.parent);
 			Assert.Same(first, Spawn("Ball"));
 			Assert.NotSame(first, Spawn("Ball"));
-			Assert.Null((GameObject)ObjectFactory.Prefetch("Nothing").Spawn());
+			Assert.Null((GameObject)ObjectFactory.Prefetch("Nothing").Action<Probe>(p => events.Add("action")).Spawn());
 			Assert.Equal(new[] { "spawn Ball(Clone)", "recycle Ball(Clone)", "spawn Ball(Clone)", "spawn Ball(Clone)" }, events);
 			// A prefab that no factory declares is pooled by the first one.
 			GameObject stray = Engine.MakeAsset(new GameObject("Stray"));
