@@ -20,8 +20,9 @@ public class Explosion : MonoBehaviour, ISpawnable
         }, 1, BBJuice.Options.TweenCircOut().CallbackEnd(o =>
         {
             // Puts the shared material back before recycling, so reuse never keeps the tinted
-            // copy.
+            // copy; the copy is destroyed, as each spawn makes a new one.
             shockwaveRenderer.sharedMaterial = original;
+            Destroy(mat);
             ObjectFactory.Recycle(gameObject);
         }));
     }

@@ -270,6 +270,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void L6_AnExplosionTintsItsOwnMaterialCopyAndDestroysItWhenDone()
+		{
+			Material shockwave = new Material("Shockwave");
+			Scene(f =>
+			{
+				GameObject prefab = Prefab(f, "Bomb").gameObject;
+				Explosion explosion = prefab.AddComponent<Explosion>();
+				explosion.shockwave = prefab.transform;
+				explosion.shockwaveRenderer = prefab.AddComponent<MeshRenderer>();
+				explosion.shockwaveRenderer.sharedMaterial = shockwave;
+			});
+			Renderer renderer = Spawn("Bomb").GetComponent<Renderer>();
+			Material tinted = renderer.sharedMaterial;
+			Assert.NotSame(shockwave, tinted);
+			Engine.Run(1.2f);
+			Assert.False(renderer.gameObject.activeSelf);
+			Assert.Same(shockwave, renderer.sharedMaterial);
+			Assert.True(tinted == null);
+		}
+
+		[Fact]
 		public void L6_TrailAndClothHandlersResetTheirObjectOnSpawn()
 		{
 			Scene(f =>
