@@ -118,7 +118,7 @@ public class ObjectRegistry : ScriptableObject
 	public static GameObject Spawn(string argName)
 	{
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
-		if (register != null && register.variants != null)
+		if (register != null && register.GetObjectVariants() > 0)
 		{
 			// Spawns through the factory by prefab name, so the factory must know a prefab with
 			// that exact name.
@@ -130,7 +130,7 @@ public class ObjectRegistry : ScriptableObject
 	public static GameObject Spawn(string argName, int argVariant)
 	{
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
-		if (register != null && register.variants != null)
+		if (register != null && register.GetObjectVariants() > 0)
 		{
 			ObjectVariant variant = register.GetObject(argVariant);
 			GameObject gameObject = null;
@@ -153,7 +153,7 @@ public class ObjectRegistry : ScriptableObject
 	public static GameObject Spawn(string argName, int argVariant, Vector3 position)
 	{
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
-		if (register != null && register.variants != null)
+		if (register != null && register.GetObjectVariants() > 0)
 		{
 			ObjectVariant variant = register.GetObject(argVariant);
 			// Keeps the prefab's own rotation, since no rotation is passed in.
@@ -167,7 +167,7 @@ public class ObjectRegistry : ScriptableObject
 	public static GameObject Spawn(string argName, Vector3 argPosition)
 	{
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
-		if (register != null && register.variants != null)
+		if (register != null && register.GetObjectVariants() > 0)
 		{
 			GameObject gameObject = register.GetObject().gameObject;
 			return ObjectFactory.Prefetch(gameObject.gameObject.name).Position(argPosition).Rotation(gameObject.transform.rotation).Spawn().gameObject;
@@ -178,7 +178,7 @@ public class ObjectRegistry : ScriptableObject
 	public static GameObject Spawn(string argName, Vector3 argPosition, Quaternion argRotation)
 	{
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
-		if (register != null && register.variants != null)
+		if (register != null && register.GetObjectVariants() > 0)
 		{
 			return ObjectFactory.Prefetch(register.GetObject().gameObject.gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 		}
@@ -188,7 +188,7 @@ public class ObjectRegistry : ScriptableObject
 	public static GameObject Spawn(string argName, Vector3 argPosition, Quaternion argRotation, Vector3 argForce)
 	{
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
-		if (register != null && register.variants != null)
+		if (register != null && register.GetObjectVariants() > 0)
 		{
 			GameObject gameObject = ObjectFactory.Prefetch(register.GetObject().gameObject.gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 			// Force is applied only when the spawned object has a rigidbody; otherwise it is
@@ -202,7 +202,7 @@ public class ObjectRegistry : ScriptableObject
 	public static GameObject Spawn(string argName, Vector3 argPosition, Quaternion argRotation, Vector3 argForce, Vector3 argTorque)
 	{
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
-		if (register != null && register.variants != null)
+		if (register != null && register.GetObjectVariants() > 0)
 		{
 			GameObject gameObject = ObjectFactory.Prefetch(register.GetObject().gameObject.gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 			if (gameObject.rigidbody != null)

@@ -346,6 +346,11 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(4f, 0f, 2f), placed.transform.position);
 			Assert.Null(ObjectRegistry.Spawn("Bush"));
 			Assert.Equal(new[] { "spawn Oak(Clone)", "Oak(Clone) variant 0", "spawn Pine(Clone)", "Pine(Clone) variant 7", "spawn " + placed.name }, events);
+			// A register with no variants spawns nothing, by any overload.
+			registry.registers = new[] { tree, new ObjectRegistry.ObjectRegister("Hedge") { variants = new ObjectRegistry.ObjectVariant[0] } };
+			Assert.Null(ObjectRegistry.Spawn("Hedge"));
+			Assert.Null(ObjectRegistry.Spawn("Hedge", 1));
+			Assert.Null(ObjectRegistry.Spawn("Hedge", Vector3.zero, Quaternion.identity));
 		}
 
 		[Fact]
