@@ -62,8 +62,9 @@ public class ParticleHandler : MonoBehaviour, ISpawnable {
 			mainSystem.Play(true);
 		}
 		
-		// StartCoroutine fails on an inactive object, hence the activeInHierarchy check.
-		if(autoRecycle && gameObject.activeInHierarchy){
+		// StartCoroutine fails on an inactive object, hence the activeInHierarchy check; with no
+		// main system there is nothing to wait for.
+		if(autoRecycle && mainSystem != null && gameObject.activeInHierarchy){
 			StartCoroutine(Recycle());
 		}
 	}
