@@ -399,6 +399,18 @@ namespace Game.Tests
 			Assert.Equal(Quaternion.identity, fan.transform.localRotation);
 		}
 
+		// A batter whose animator swings on the "swing" trigger, and its MecanimStates.
+		private static MecanimStates Batter(out Animator animator)
+		{
+			animator = Make<Animator>("Batter");
+			animator.runtimeAnimatorController = new AnimatorController("Bat", new AnimatorLayer("Base Layer",
+				new AnimatorState("idle", 1f, true, new AnimatorTransition("swing", new AnimatorCondition("swing", AnimatorConditionMode.Trigger))),
+				new AnimatorState("swing", 0.5f, false, new AnimatorTransition("idle", 1f))));
+			MecanimStates states = animator.gameObject.AddComponent<MecanimStates>();
+			states.animator = animator;
+			return states;
+		}
+
 		[Fact]
 		public void L16_MecanimStatesCallsEnterExitUpdateAndTimedCallbacks()
 		{
@@ -406,11 +418,7 @@ namespace Game.Tests
 			MecanimStates states = null, loose = null;
 			Engine.Build(() =>
 			{
-				animator = Make<Animator>("Batter");
-				animator.runtimeAnimatorController = new AnimatorController("Bat", new AnimatorLayer("Base Layer",
-					new AnimatorState("idle", 1f, true, new AnimatorTransition("swing", new AnimatorCondition("swing", AnimatorConditionMode.Trigger))),
-					new AnimatorState("swing", 0.5f, false, new AnimatorTransition("idle", 1f))));
-				(states = animator.gameObject.AddComponent<MecanimStates>()).animator = animator;
+				states = Batter(out animator);
 				loose = Make<MecanimStates>("Loose");
 			});
 			Assert.False(loose.enabled);
@@ -439,11 +447,7 @@ namespace Game.Tests
 			MecanimStates states = null;
 			Engine.Build(() =>
 			{
-				animator = Make<Animator>("Batter");
-				animator.runtimeAnimatorController = new AnimatorController("Bat", new AnimatorLayer("Base Layer",
-					new AnimatorState("idle", 1f, true, new AnimatorTransition("swing", new AnimatorCondition("swing", AnimatorConditionMode.Trigger))),
-					new AnimatorState("swing", 0.5f, false, new AnimatorTransition("idle", 1f))));
-				(states = animator.gameObject.AddComponent<MecanimStates>()).animator = animator;
+				states = Batter(out animator);
 			});
 			states.debug = true;
 			states.Listen("Base Layer.swing", 0, Swung);
