@@ -323,8 +323,8 @@ public class GameController : MonoBehaviour
 		}
 	}
 
-	void OnApplicationPause(bool paused) {
-		if (!paused) {
+	void OnApplicationPause(bool pauseStatus) {
+		if (!pauseStatus) {
 			if (waitForBounty != null && waitForBounty.Active) {
 				Messenger.Post(GameEvents.Ready);
 			}

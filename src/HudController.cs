@@ -222,11 +222,11 @@ public class HudController : MonoBehaviour
 			tutorialDescription.text = TutorialInfo.current.description;
 
 			// The fade starts from the current alpha, so interrupting a hide midway does not jump.
-			float a1 = tutorialPanel.alpha;
+			float startAlpha = tutorialPanel.alpha;
 
 			BBJuice.Juice(tutorialPanel, (t) =>
 			{
-				tutorialPanel.alpha = BBMath.Lerp(a1, 1f, t);
+				tutorialPanel.alpha = BBMath.Lerp(startAlpha, 1f, t);
 			}, 0.25f, BBJuice.Options.RealTime());
 
 			controller.swipe.AddCallback(TapToCloseTutorial);
@@ -238,11 +238,11 @@ public class HudController : MonoBehaviour
 
 			if (animated)
 			{
-				float a1 = tutorialPanel.alpha;
+				float startAlpha = tutorialPanel.alpha;
 
 				BBJuice.Juice(tutorialPanel, (t) =>
 				{
-					tutorialPanel.alpha = BBMath.Lerp(a1, 0f, t);
+					tutorialPanel.alpha = BBMath.Lerp(startAlpha, 0f, t);
 				}, 0.25f, BBJuice.Options.RealTime().CallbackEnd((o) =>
 				{
 					tutorialContent.SetActive(false);
@@ -922,16 +922,16 @@ public class HudController : MonoBehaviour
 
 			// The start fill is captured so a refill that interrupts an earlier one continues from
 			// the current value rather than jumping.
-			float a = power.fillAmount;
+			float startFill = power.fillAmount;
 			BBJuice.Juice(power, (t) =>
 			{
-				power.fillAmount = BBMath.Lerp(a, GameController.PowerLevel, t);
+				power.fillAmount = BBMath.Lerp(startFill, GameController.PowerLevel, t);
 			}, 1f, BBJuice.Options.TweenElasticOut().Single("power"));
 
 
 			// Effects start only when the meter moves from not full to full. Position, rotation
 			// and scale are reset first so the rumble and the pulse loop start from rest.
-			if (a != 1f && GameController.PowerLevel >= 1f)
+			if (startFill != 1f && GameController.PowerLevel >= 1f)
 			{
 				power.transform.parent.localRotation = Quaternion.identity;
 				power.transform.parent.localPosition = Vector3.zero;
@@ -1057,19 +1057,19 @@ public class HudController : MonoBehaviour
 			FlipCard(2);
 		}
 
-		private void FlipCard(int card)
+		private void FlipCard(int pickedIndex)
 		{
 			for (int i = 0; i < callbacks.Length; i++)
 			{
 				// Cards to the right of the pick slide 1500 units right, cards to the left slide
 				// left, and the picked card stays.
-				if (i > card)
+				if (i > pickedIndex)
 					HideCard(callbacks[i].gameObject, 1);
-				else if(i < card)
+				else if(i < pickedIndex)
 					HideCard(callbacks[i].gameObject, -1);
 			}
 
-			Transform tm = callbacks[card].transform;
+			Transform tm = callbacks[pickedIndex].transform;
 
 			// Squashing X to zero over 0.25 s reads as the card turning edge-on. The revealed card
 			// then takes over its transform at that moment.
