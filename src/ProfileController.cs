@@ -29,8 +29,8 @@ public class ProfileController<P, T> : GlobalObject<P>
 		
 	public static int CurrentProfileIndex {
 		get {
-			if(((ProfileController<P,T>) Instance).currentProfile != null) {
-				return ((ProfileController<P,T>) Instance).currentProfile.index;
+			if(Instance.currentProfile != null) {
+				return Instance.currentProfile.index;
 			}
 			return -1;
 		}
@@ -46,7 +46,7 @@ public class ProfileController<P, T> : GlobalObject<P>
 	
 	public static T CurrentProfile {
 		get {
-			return ((ProfileController<P,T>) Instance).currentProfile;
+			return Instance.currentProfile;
 		}
 		// The outgoing profile is saved before it is replaced, so pending changes are not lost on
 		// a switch.
@@ -54,12 +54,12 @@ public class ProfileController<P, T> : GlobalObject<P>
 			if(CurrentProfile != null) {
 				SaveCurrentProfile();
 			}
-			((ProfileController<P,T>) Instance).currentProfile = value;
+			Instance.currentProfile = value;
 		}
 	}
 	
 	public static string ProfileName(int index) {
-		return string.Format(((ProfileController<P,T>) Instance).baseProfileName, index);
+		return string.Format(Instance.baseProfileName, index);
 	}
 	
 	public static T GetProfile(int profileIndex, bool createIfMissing = false) {
@@ -80,7 +80,7 @@ public class ProfileController<P, T> : GlobalObject<P>
 		if(profiles == null) {
 			// The cache array is sized once from maxProfiles; raising maxProfiles later makes Add
 			// throw for the new indices.
-			profiles = new T[((ProfileController<P,T>) Instance).maxProfiles];
+			profiles = new T[Instance.maxProfiles];
 		}
 		
 		// Both branches store the profile, so an existing entry at this index is always replaced.
@@ -92,7 +92,7 @@ public class ProfileController<P, T> : GlobalObject<P>
 	}
 	
 	public static T CreateProfile(int profileIndex) {
-		if(profileIndex < 0 || profileIndex >= ((ProfileController<P,T>) Instance).maxProfiles) {
+		if(profileIndex < 0 || profileIndex >= Instance.maxProfiles) {
 			return null;
 		}
 	
@@ -107,7 +107,7 @@ public class ProfileController<P, T> : GlobalObject<P>
 	}
 	
 	public static T LoadProfile(int profileIndex) {
-		if(profileIndex < 0 || profileIndex >= ((ProfileController<P,T>) Instance).maxProfiles) {
+		if(profileIndex < 0 || profileIndex >= Instance.maxProfiles) {
 			Debug.LogWarning(string.Format("Profile Index out of range, {0}.", profileIndex));
 			return null;
 		}
@@ -122,10 +122,10 @@ public class ProfileController<P, T> : GlobalObject<P>
 		// With tamper check off, a value holding no "." leaves split with one element and split[1]
 		// throws.
 		string [] split = collapse.Split('.');
-		if(((ProfileController<P,T>) Instance).useTamperCheck == true) {
+		if(Instance.useTamperCheck == true) {
 			// With tamper check on, a stored value must be exactly "hash.payload"; a missing part
 			// or a hash that does not match the salted payload drops the whole profile.
-			if(split.Length != 2 || split[0].Equals(CalculateMD5Hash(split[1], ((ProfileController<P,T>) Instance).salt)) == false) {
+			if(split.Length != 2 || split[0].Equals(CalculateMD5Hash(split[1], Instance.salt)) == false) {
 				Debug.LogWarning(string.Format("Profile [{0}] has been tampered with, not going to load.", ProfileName(profileIndex)));
 				return null;
 			}
@@ -161,7 +161,7 @@ public class ProfileController<P, T> : GlobalObject<P>
 		// A deleted current profile stops being current first, so no save of the current profile,
 		// such as those made by the reset below, writes it back.
 		if(CurrentProfile == profileData) {
-			((ProfileController<P,T>) Instance).currentProfile = null;
+			Instance.currentProfile = null;
 		}
 
 		PlayerPrefs.DeleteKey(ProfileName(profileIndex));
@@ -187,7 +187,7 @@ public class ProfileController<P, T> : GlobalObject<P>
 		// The JSON is escaped before hashing, so the checksum covers the stored text rather than
 		// the raw JSON, and loading compares the hash against the escaped part.
 		collapse = collapse.Replace(".", "&fullstop;");
-		string finalValue = string.Format("{0}.{1}", CalculateMD5Hash(collapse, ((ProfileController<P,T>) Instance).salt), collapse);
+		string finalValue = string.Format("{0}.{1}", CalculateMD5Hash(collapse, Instance.salt), collapse);
 		PlayerPrefs.SetString(ProfileName(profileData.index), finalValue);
 	}
 
