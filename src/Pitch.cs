@@ -127,9 +127,9 @@ public class Pitch : MonoBehaviour {
 
 		// Pads contactDepths to laneCount × contactPlanes.Count with zeros so every lane/plane
 		// pair has an entry. It never shrinks the list.
-		int axisCount = laneCount * contactPlanes.Count;
-		if ( contactDepths.Count < axisCount ) {
-			while( contactDepths.Count < axisCount ) {
+		int depthCount = laneCount * contactPlanes.Count;
+		if ( contactDepths.Count < depthCount ) {
+			while( contactDepths.Count < depthCount ) {
 				contactDepths.Add( 0f );
 			}
 

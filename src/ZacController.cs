@@ -79,7 +79,7 @@ public class ZacController : MonoBehaviour {
 	void ValidateZac() {
 		if (zac == null) {
 			// The batter is spawned once. Later resets only rebuild the modifier list.
-			zac = (GameObject)ObjectFactory.Prefetch("Zac")
+			zac = ObjectFactory.Prefetch("Zac")
 				.Parent(transform)
 					.LocalPosition(Vector3.zero)
 					.LocalRotation(Quaternion.Euler(0,-90,0))
