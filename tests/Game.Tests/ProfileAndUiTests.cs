@@ -295,7 +295,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Slip_GameOverHideFadesTheBackgroundBackToTransparent()
+		public void GameOverHideFadesTheBackgroundBackToTransparent()
 		{
 			Setup();
 			GameObject hud = new GameObject("Hud");
@@ -315,7 +315,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Slip_NewBadgesOfCardsAndMachinesFadeOutOnce()
+		public void NewBadgesOfCardsAndMachinesFadeOutOnce()
 		{
 			Setup();
 			profile.UnlockCard(0);
