@@ -84,16 +84,16 @@ public class BuoyancyPoints : MonoBehaviour
 	{
 		Vector3 center = Vector3.zero;
 		
-		float totalVolume = 0;
+		float totalRadius = 0;
 		for (int i = 0; i < spheres.Length; ++i)
 		{
-			totalVolume += spheres[i].radius;
+			totalRadius += spheres[i].radius;
 		}
 		
 		// Calculate the buoyant center
 		for (int i = 0; i < spheres.Length; ++i)
 		{
-			center += spheres[i].radius / totalVolume * spheres[i].pos;
+			center += spheres[i].radius / totalRadius * spheres[i].pos;
 		}
 		return center;
 	}

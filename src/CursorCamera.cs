@@ -60,7 +60,7 @@ public class CursorCamera : MonoBehaviour {
     {
         float d = argMove.magnitude;
         RaycastHit h;
-        if (Physics.SphereCast(transform.position, radius, argMove.normalized, out h, d, (int)layerMask))
+        if (Physics.SphereCast(transform.position, radius, argMove.normalized, out h, d, layerMask))
         {
             Debug.DrawRay(h.point, h.normal, Color.blue);
             Debug.DrawRay(h.point, argMove, Color.red);
@@ -71,7 +71,7 @@ public class CursorCamera : MonoBehaviour {
 
             Debug.DrawRay(h.point, argMove, Color.green);
 
-            if (Physics.SphereCast(transform.position, radius, argMove.normalized, out h, d, (int)layerMask))
+            if (Physics.SphereCast(transform.position, radius, argMove.normalized, out h, d, layerMask))
             {
                 return;
             }
@@ -101,8 +101,8 @@ public class CursorCamera : MonoBehaviour {
     {    					
         float rotationInputY    = Input.GetAxis("Mouse Y");
         float rotationInputX    = Input.GetAxis("Mouse X");
-		float translateInputX   = Input.GetAxis("Vertical");
-        float translateInputZ   = Input.GetAxis("Horizontal");
+		float translateInputZ   = Input.GetAxis("Vertical");
+        float translateInputX   = Input.GetAxis("Horizontal");
 				
 		// Scroll input is accumulated and drained over several frames, giving a smoothed vertical
 		// rise or fall.
@@ -143,22 +143,22 @@ public class CursorCamera : MonoBehaviour {
 		Vector3 dir;			
 		Vector3 move = Vector3.zero;
 		
-		if (Mathf.Abs(translateInputX) > float.Epsilon)
+		if (Mathf.Abs(translateInputZ) > float.Epsilon)
 		{
 			dir     = transform.forward;         
 	        // Flattened and renormalised so looking up or down does not slow horizontal movement
 	        // or push the camera vertically.
 	        dir.y   = 0;
 	        dir.Normalize();
-	        move    += dir * translateInputX;
+	        move    += dir * translateInputZ;
 		}
 		
-		if (Mathf.Abs(translateInputZ) > float.Epsilon)
+		if (Mathf.Abs(translateInputX) > float.Epsilon)
 		{
 			dir     = transform.right;         
 	        dir.y   = 0;
 	        dir.Normalize();
-	        move    += dir * translateInputZ;			
+	        move    += dir * translateInputX;			
 		}
 
 		if(Mathf.Abs(_heightAccum) > 0.001f)

@@ -209,20 +209,20 @@ public class OrbitCamera : MonoBehaviour
         {
 			if(Input.multiTouchEnabled)
 			{
-	            List<int> d = UserInput.GetDownIds();		
+	            List<int> downIds = UserInput.GetDownIds();		
 							
 				// The first two new touch ids fill the free slots; further touches are ignored
 				// until a slot frees up.
-				for (int c = 0; c < d.Count; c++)
+				for (int c = 0; c < downIds.Count; c++)
 	            {
 	                if (down1 < 0)
 	                {
-	                    down1 = d[c];
+	                    down1 = downIds[c];
 	                    downPosition1 = UserInput.PositionByID(down1);
 	                }
 	                else if (down2 < 0)
 	                {
-	                    down2 = d[c];
+	                    down2 = downIds[c];
 	                    downPosition2 = UserInput.PositionByID(down2);
 	                }
 	            }
@@ -268,10 +268,10 @@ public class OrbitCamera : MonoBehaviour
 					// Calculate the distance difference
 	                Vector3 u = UserInput.PositionByID(down1);
 	                Vector3 v = UserInput.PositionByID(down2);
-	                float delta = (v - u).magnitude;					
+	                float pinchDistance = (v - u).magnitude;					
 					// Spreading the fingers 100 pixels further apart brings the camera 5 units
 					// closer.
-					orbitDistance = downOrbitDistance + (downDistance - delta) / 20;
+					orbitDistance = downOrbitDistance + (downDistance - pinchDistance) / 20;
 				}
 			}
 
