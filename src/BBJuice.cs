@@ -1816,7 +1816,7 @@ public class BBJuice : MonoBehaviour
 
         // The curve dips below 0 before rising. At t 0.5 with the default overshoot: 0.25 ×
         // (2.70158 × 0.5 − 1.70158) ≈ −0.088.
-        return ((float)1 * (time /= (float)1) * time * ((s + 1) * time - s));
+        return (1f * (time /= 1f) * time * ((s + 1) * time - s));
     }
 
     /// <summary>
@@ -1838,7 +1838,7 @@ public class BBJuice : MonoBehaviour
         }
 
         // The mirror of BackIn: it rises past 1 near the end before settling at 1.
-        return ((float)1 * ((time = time / (float)1 - 1) * time * ((s + 1) * time + s) + 1));
+        return (1f * ((time = time / 1f - 1) * time * ((s + 1) * time + s) + 1));
     }
 
     public static float TweenBackInOut(ref float time)
@@ -1857,12 +1857,12 @@ public class BBJuice : MonoBehaviour
         }
 
         // The overshoot is scaled by 1.525 for each half, so the default becomes about 2.595.
-        if ((time /= ((float)0.5)) < 1)
+        if ((time /= 0.5f) < 1)
         {
-            return ((float)0.5 * (time * time * (((s *= (1.525f)) + 1) * time - s)));
+            return (0.5f * (time * time * (((s *= (1.525f)) + 1) * time - s)));
         }
 
-        return ((float)0.5 * ((time -= 2) * time * (((s *= (1.525f)) + 1) * time + s) + 2));
+        return (0.5f * ((time -= 2) * time * (((s *= (1.525f)) + 1) * time + s) + 2));
     }
 
     /// <summary>
@@ -1875,19 +1875,19 @@ public class BBJuice : MonoBehaviour
         // 0.9375 and 0.984375.
         if ((time) < (1 / 2.75f))
         {
-            time = ((float)1 * (7.5625f * (time) * (time)));
+            time = (1f * (7.5625f * (time) * (time)));
         }
         else if (time < (2 / 2.75f))
         {
-            time = ((float)1 * (7.5625f * (time -= (1.5f / 2.75f)) * time + .75f));
+            time = (1f * (7.5625f * (time -= (1.5f / 2.75f)) * time + .75f));
         }
         else if (time < (2.5 / 2.75))
         {
-            time = ((float)1 * (7.5625f * (time -= (2.25f / 2.75f)) * time + .9375f));
+            time = (1f * (7.5625f * (time -= (2.25f / 2.75f)) * time + .9375f));
         }
         else
         {
-            time = ((float)1 * (7.5625f * (time -= (2.625f / 2.75f)) * time + .984375f));
+            time = (1f * (7.5625f * (time -= (2.625f / 2.75f)) * time + .984375f));
         }
 
         return time;

@@ -180,9 +180,7 @@ public class Messenger : MonoBehaviour
 	
 	static Type GetListenerType<T>()
 	{
-		Type messageType = typeof(T);
-		
-		return messageType;
+		return typeof(T);
 	}
 
 	public static void Listen<T>(Action<T> handler, int order = 0)

@@ -267,9 +267,7 @@ public class bbArrayUtility<T>
 		
 		int read;
 		int len = array.Length;
-		int idx = len - num;
-		
-		T[] dst = new T[idx];
+		T[] dst = new T[len - num];
 		num = -1;
 		
 		for (read=0; read<len; read++)
@@ -293,9 +291,7 @@ public class bbArrayUtility<T>
 		
 		int read;
 		int len = array.Length;
-		int idx = len - num;
-		
-		T[] dst = new T[idx];
+		T[] dst = new T[len - num];
 		num = -1;
 		
 		for (read=0; read<len; read++)
@@ -319,9 +315,7 @@ public class bbArrayUtility<T>
 		
 		int read;
 		int len	= array.Length;
-		int idx = len - num;
-		
-		T[] dst = new T[idx];
+		T[] dst = new T[len - num];
 		num = -1;
 		
 		for (read=0; read<len; read++)
@@ -372,23 +366,23 @@ public class bbArrayUtility<T>
 		
 		if (index < 0) index = 0;
 		
-		int src = array.Length;
-		if (index > src) index = src;
+		int oldLength = array.Length;
+		if (index > oldLength) index = oldLength;
 		
 		// E.g. length 5, index 3, delta -10 becomes delta -2, leaving 3 elements.
-		if (delta < 0 && -delta > (src - index)) delta = -src + index;
+		if (delta < 0 && -delta > (oldLength - index)) delta = -oldLength + index;
 		
-		int dst = src + delta;
+		int newLength = oldLength + delta;
 		
-		if (dst <= 0)
+		if (newLength <= 0)
 			return new T[0];
 		
-		T[] resized = new T[dst];
+		T[] resized = new T[newLength];
 		int i = 0;
 		
 		int limit = index;
 		
-		if (limit > dst) limit = dst;
+		if (limit > newLength) limit = newLength;
 		
 		for (i=0; i<limit; i++)
 			resized[i] = array[i];
@@ -402,13 +396,13 @@ public class bbArrayUtility<T>
 			// over the gap.
 			dstIdx = index + delta;
 			srcIdx = index;
-			limit = dst - index - delta;
+			limit = newLength - index - delta;
 		}
 		else
 		{
 			dstIdx = index;
 			srcIdx = index - delta;
-			limit = src - index + delta;
+			limit = oldLength - index + delta;
 		}
 		
 		for (i=0; i<limit; i++)

@@ -40,14 +40,14 @@ public class bbStatsUtility
         // caller's array is reused.
         if (length != argMaxLength)
         {
-            int argMaxLengthOne = (length + 1) > argMaxLength ? argMaxLength : (length + 1);
-            int minLength = (length >= argMaxLengthOne) ? (argMaxLengthOne) : (length);
-            Vector3[] values = new Vector3[argMaxLengthOne];
+            int newLength = (length + 1) > argMaxLength ? argMaxLength : (length + 1);
+            int minLength = (length >= newLength) ? (newLength) : (length);
+            Vector3[] values = new Vector3[newLength];
 
-            if (length > argMaxLengthOne)
+            if (length > newLength)
             {
                 // remove some off the beginning of the array
-                int offset = length - argMaxLengthOne;
+                int offset = length - newLength;
 
                 // Starts at 1 so that the oldest kept value is dropped, leaving room for argValue
                 // at the end.
@@ -66,7 +66,7 @@ public class bbStatsUtility
                 }
             }
 
-            values[argMaxLengthOne - 1] = argValue;
+            values[newLength - 1] = argValue;
 
             return values;
         }
@@ -131,14 +131,14 @@ public class bbStatsUtility
 
         if (length != argMaxLength)
         {
-            int argMaxLengthOne = (length + 1) > argMaxLength ? argMaxLength : (length + 1);
-            int minLength = (length >= argMaxLengthOne) ? (argMaxLengthOne) : (length);
-            float[] values = new float[argMaxLengthOne];
+            int newLength = (length + 1) > argMaxLength ? argMaxLength : (length + 1);
+            int minLength = (length >= newLength) ? (newLength) : (length);
+            float[] values = new float[newLength];
 
-            if (length > argMaxLengthOne)
+            if (length > newLength)
             {
                 // remove some off the beginning of the array
-                int offset = length - argMaxLengthOne;
+                int offset = length - newLength;
 
                 for (i = 1; i < minLength; ++i)
                 {
@@ -155,7 +155,7 @@ public class bbStatsUtility
                 }
             }
 
-            values[argMaxLengthOne - 1] = argValue;
+            values[newLength - 1] = argValue;
 
             return values;
         }
