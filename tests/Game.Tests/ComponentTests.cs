@@ -200,7 +200,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L15_Slip_ATouchDownGoesToTheZoneWhereThisTouchStarts()
+		public void L15_ATouchDownGoesToTheZoneWhereThisTouchStarts()
 		{
 			SwipeScene();
 			Swipe(100f, 300f, 100f, 300f);
@@ -278,7 +278,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L16_Slip_DisableGameObjectModesDeactivateTheObjectAndRecursivelyItsChildren()
+		public void L16_DisableGameObjectModesDeactivateTheObjectAndRecursivelyItsChildren()
 		{
 			TriggerMessage one = Make<TriggerMessage>("One"), all = Make<TriggerMessage>("All");
 			Transform oneChild = Make<Transform>("Child", one), allChild = Make<Transform>("Child", all);
@@ -582,7 +582,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void L21_Slip_ALeadingSpaceStillGivesALowerCaseFirstWord()
+		public void L21_ALeadingSpaceStillGivesALowerCaseFirstWord()
 		{
 			Assert.Equal("bigRedBox", " big red box".ToCamelCase());
 		}
