@@ -231,7 +231,7 @@ public class GameController : MonoBehaviour
 		GA.API.Design.NewEvent("Game:Started");
 
 		// Create the finite state machine
-	    gameHsm = new global::bbHsmFramework.Hsm("GameHSM");
+	    gameHsm = new bbHsmFramework.Hsm("GameHSM");
         // Get a handle on the root state - this is the top level of abstraction of the state machine.
         var game = gameHsm.Root;
         
