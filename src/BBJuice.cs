@@ -173,7 +173,7 @@ public class BBJuice : MonoBehaviour
                 {
                     // Creating the GameObject with the component type runs BBJuice's Awake
                     // immediately, which also assigns instance.
-                    GameObject newInstance = new GameObject("BBJuice", new System.Type[] { typeof(BBJuice) });
+                    GameObject newInstance = new GameObject("BBJuice", typeof(BBJuice));
                     instance = newInstance.GetComponent<BBJuice>();
                 }
 			}
