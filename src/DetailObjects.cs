@@ -74,13 +74,13 @@ public class DetailObjects : MonoBehaviour
         // falloff
         if (distanceSizeFalloff != null)
         {
-            hashCode ^= ((System.Boolean)useDistanceSizeFalloff).GetHashCode() << 6 ^ distanceSizeFalloff.GetHashCode() << 7 ^ falloffDistance.GetHashCode() << 5;
+            hashCode ^= useDistanceSizeFalloff.GetHashCode() << 6 ^ distanceSizeFalloff.GetHashCode() << 7 ^ falloffDistance.GetHashCode() << 5;
         }
         if (angleSizeFalloff != null)
         {
-            hashCode ^= ((System.Boolean)useAngleSizeFalloff).GetHashCode() << 6 ^ angleSizeFalloff.GetHashCode() << 7 ^ falloffAngle.GetHashCode() << 5 ^ angleSizeVector.GetHashCode();
+            hashCode ^= useAngleSizeFalloff.GetHashCode() << 6 ^ angleSizeFalloff.GetHashCode() << 7 ^ falloffAngle.GetHashCode() << 5 ^ angleSizeVector.GetHashCode();
         }
-        hashCode ^= ((System.Boolean)randomXFlip).GetHashCode() << 8 ^ ((System.Boolean)xFlip).GetHashCode() << 6;
+        hashCode ^= randomXFlip.GetHashCode() << 8 ^ xFlip.GetHashCode() << 6;
         // Only the references of the material and the mesh array are hashed, so editing a mesh in
         // place or changing one element of the array does not change the value.
         if (material != null && prototypeMesh != null)
@@ -147,18 +147,16 @@ public class DetailObjects : MonoBehaviour
             }
         }
         // Combine instances
-        Transform targetTransform = transform;
         // In legacy mode the child target is given the inverse of the parent's local scale, so the
         // parent's own scale is cancelled out. For example, a parent scale of (2, 2, 4) gives the
         // child (0.5, 0.5, 0.25). A zero component here divides by zero.
         if (legacy)
         {
-            Transform temp = targetMeshFilter.transform;
-            Vector3 scale = targetTransform.localScale;
+            Vector3 scale = transform.localScale;
             scale.x = 1 / scale.x;
             scale.y = 1 / scale.y;
             scale.z = 1 / scale.z;
-            temp.localScale = scale;
+            targetMeshFilter.transform.localScale = scale;
         }
         List<CombineInstance> combine = cloud.instanceData.ConvertAll<CombineInstance>(i => ToCombine(i));
         // ToCombine leaves the mesh null for instances scaled too small, so those entries are
@@ -200,15 +198,15 @@ public class DetailObjects : MonoBehaviour
         normal = Vector3.Lerp(normal, transform.InverseTransformDirection(gravityVector * Mathf.Sign(gravitation)), Mathf.Abs(gravitation));
         normal.Normalize();
         normal += Random.insideUnitSphere * normalTurbulence;
-        Vector3 Vvec;
+        Vector3 instancePosition;
         // transform the coordinates from the world space to target local space
         if (legacy)
         {
-            Vvec = targetMeshFilter.transform.InverseTransformPoint(transform.TransformPoint(data.position));
+            instancePosition = targetMeshFilter.transform.InverseTransformPoint(transform.TransformPoint(data.position));
         }
         else
         {
-            Vvec = transform.TransformPoint(data.position);
+            instancePosition = transform.TransformPoint(data.position);
         }
         // prepare other data
         Vector3 transformScale = Vector3.one * (Random.Range(minScale, maxScale) * baseScale);
@@ -218,7 +216,7 @@ public class DetailObjects : MonoBehaviour
             // Distance is measured only in the local XY plane, and the curve is sampled at
             // distance divided by falloffDistance, so 1 on the curve corresponds to
             // falloffDistance.
-            transformScale *= distanceSizeFalloff.Evaluate(Vector3.Scale(Vvec, new Vector3(1, 1, 0)).magnitude / falloffDistance);
+            transformScale *= distanceSizeFalloff.Evaluate(Vector3.Scale(instancePosition, new Vector3(1, 1, 0)).magnitude / falloffDistance);
         }
         if (useAngleSizeFalloff && falloffAngle > 0 && angleSizeVector.sqrMagnitude > 0.0001)
         {
@@ -228,7 +226,7 @@ public class DetailObjects : MonoBehaviour
             transformScale *= angleSizeFalloff.Evaluate(Vector3.Angle(normal, relativeAngleSize) / falloffAngle);
         }
         // offset (we do offset along normals only along major axises)
-        Vvec += Vector3.Scale(transformScale, normal * RandomNormalOffset);
+        instancePosition += Vector3.Scale(transformScale, normal * RandomNormalOffset);
         if (xFlip)
         {
             transformScale.x *= -1;
@@ -286,7 +284,7 @@ public class DetailObjects : MonoBehaviour
             // calculate SRT
             c.transform = transform.worldToLocalMatrix *
                 Matrix4x4.TRS(
-                    Vvec,
+                    instancePosition,
                     Quaternion.AngleAxis(Random.Range(minAngle, maxAngle) + baseAngle, normal) *
                     Quaternion.LookRotation(normal, Vector3.forward) * Quaternion.Euler(baseRotation),
                     transformScale);
