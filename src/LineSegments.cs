@@ -118,9 +118,9 @@ public class LineSegments : MonoBehaviour
 		
 		// Coincident points give mag 0, so d and the quad become NaN.
 		d /= mag;
-		Vector3 uv = this.gameCamera.transform.forward;
+		Vector3 viewDirection = this.gameCamera.transform.forward;
 		// Perpendicular to the segment and the view direction, half the width each side.
-		Vector3 corner = Vector3.Cross (d, uv) * thisWidth * 0.5f;
+		Vector3 corner = Vector3.Cross (d, viewDirection) * thisWidth * 0.5f;
 		
 		newVertices[0] = v1 + corner;
 		newVertices[1] = v1 - corner;

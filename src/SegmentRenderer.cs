@@ -87,7 +87,7 @@ public class SegmentRenderer : MonoBehaviour {
 		float nextDist;
 		float crossSectionFactor;
 
-		float halfWidth = segment.baseWidth * width;
+		float stripWidth = segment.baseWidth * width;
 
 		float segmentLength = segment.Length;
 
@@ -154,7 +154,7 @@ public class SegmentRenderer : MonoBehaviour {
 
 			Vector3 normal = segment.normal;
 			// The point's w scales the strip width at that point.
-			Vector3 perpDir = Vector3.Cross(tangent, normal) * halfWidth / crossSectionFactor * concretePoints[i].w;
+			Vector3 perpDir = Vector3.Cross(tangent, normal) * stripWidth / crossSectionFactor * concretePoints[i].w;
 
 			// bias -1 puts the first vertex on the point, 0 centres the strip, 1 puts the second
 			// vertex on it.
@@ -168,13 +168,12 @@ public class SegmentRenderer : MonoBehaviour {
 					nextDist = 0;
 				}
 				else {
-					Vector3 vec = (current - prev);
-					nextDist = vec.magnitude;
+					nextDist = (current - prev).magnitude;
 					totalLength += nextDist;
 				}
 
-				// E.g. 4 units along the path with halfWidth 2 and uLength 1 gives u = 2.
-				float uRange = totalLength / halfWidth / segment.uLength;
+				// E.g. 4 units along the path with stripWidth 2 and uLength 1 gives u = 2.
+				float uRange = totalLength / stripWidth / segment.uLength;
 
 				uv[i * 2] = new Vector2(uRange, segment.vRange.x);
 				uv[i * 2 + 1] = new Vector2(uRange, segment.vRange.y);
@@ -211,7 +210,7 @@ public class SegmentRenderer : MonoBehaviour {
 			// UV assignments
 			if (segment.uvMapping == SegmentUVMapping.StretchToFit) {
 
-				float uRange = segmentLength / halfWidth / segment.uLength;
+				float uRange = segmentLength / stripWidth / segment.uLength;
 
 				uv[p] = new Vector2(uRange, segment.vRange.x);
 				uv[p + 1] = new Vector2(uRange, segment.vRange.y);
@@ -335,9 +334,7 @@ public class SegmentRenderer : MonoBehaviour {
 					segmentPoints = new Vector4[0];
 				}
 				// Returns a copy: editing the result leaves the segment unchanged.
-				Vector4 [] points = (Vector4 [])segmentPoints.Clone();
-
-				return points;
+				return (Vector4 [])segmentPoints.Clone();
 			}
 
 			set {
