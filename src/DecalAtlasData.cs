@@ -33,9 +33,9 @@ public class DecalAtlasRegion {
   /// </summary>
   public Vector2 TransformPoint(Vector2 point)
   {
-    Vector2 locCO = centerOffset * 0.5f;
-    point.x = point.x * region.width  + region.x + (region.width  * (locCO.x));
-    point.y = point.y * region.height + region.y - (region.height * (locCO.y));
+    Vector2 halfOffset = centerOffset * 0.5f;
+    point.x = point.x * region.width  + region.x + (region.width  * (halfOffset.x));
+    point.y = point.y * region.height + region.y - (region.height * (halfOffset.y));
     return point;
   }
   

@@ -28,8 +28,7 @@ public class DecalBatch : MonoBehaviour {
     // Combine runs first. Afterwards only the decal components are disabled, and their game
     // objects stay active to draw the combined mesh.
     StaticBatchingUtility.Combine(DecalObjects, gameObject);
-    DecalBase[] d = Decals;
-    foreach(DecalBase dec in d)
+    foreach(DecalBase dec in Decals)
       dec.enabled = false;
   }
   

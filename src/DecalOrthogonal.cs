@@ -65,15 +65,14 @@ public class DecalOrthogonal : DecalBase {
     if(tris==null) return;
     
     // remove any huge or useless triangles
-    DecalTriangle[] t = new DecalTriangle[tris.Length];
+    DecalTriangle[] kept = new DecalTriangle[tris.Length];
     int count = 0;
     Bounds b = new Bounds(new Vector3(CenterOffset.x * -0.5f, CenterOffset.y * 0.5f, 0.5f), Vector3.one); // the local box for pre-verification
     Bounds b2 = new Bounds(Vector3.forward * 0.5f * transform.localScale.z, transform.localScale); // the scaled box for worldspace verification
-    Vector3 zero = Vector3.zero;
     foreach(DecalTriangle tri in tris)
     {
       // make a bounds to test the triangle
-      b2.size = zero;
+      b2.size = Vector3.zero;
       b2.center = tri.verts[0].position;
       b2.Encapsulate(tri.verts[1].position);
       b2.Encapsulate(tri.verts[2].position);
@@ -81,12 +80,12 @@ public class DecalOrthogonal : DecalBase {
       // them exactly.
       if(b.Intersects(b2))
       {
-        t[count++] = tri;
+        kept[count++] = tri;
       }
     }
     
-    System.Array.Resize<DecalTriangle>(ref t, count);
-    tris = t;
+    System.Array.Resize<DecalTriangle>(ref kept, count);
+    tris = kept;
     
     // clip triangles to the box drawn by the gizmo
     if(tris!=null)

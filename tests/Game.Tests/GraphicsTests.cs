@@ -387,7 +387,6 @@ namespace Game.Tests
 			}
 		}
 
-		// Mended slips
 		[Fact]
 		public void DecalBoundsSpanTheBoxDepthFromZeroToOne()
 		{
