@@ -45,63 +45,63 @@ public class AudioManager : MonoBehaviour {
             clipName = argName;
         }
 
-        GameObject audioSource = null;
-        AudioSource actual = null;
+        GameObject soundObject = null;
+        AudioSource source = null;
 
         if(prefabName.Length > 0) {
             // Resources paths are joined directly, so prefabPath and audioPath must already
             // contain any separator they need.
             Object prefab = Resources.Load(prefabPath + prefabName);
             if(prefab != null) {
-                audioSource = (GameObject) Instantiate(prefab);
+                soundObject = (GameObject) Instantiate(prefab);
             }
         }
 
-        if(audioSource == null) {
+        if(soundObject == null) {
             // failed to create prefab
             if(defaultPrefab != null) {
-                audioSource = (GameObject) Instantiate(defaultPrefab);
+                soundObject = (GameObject) Instantiate(defaultPrefab);
             }
 
-            if(audioSource == null) {
-                audioSource = new GameObject("", typeof(AudioSource));
+            if(soundObject == null) {
+                soundObject = new GameObject("", typeof(AudioSource));
             }
 
-            if(audioSource == null) {
+            if(soundObject == null) {
                 return null;
             }
         }
 
-        actual = audioSource.GetComponent<AudioSource>();
+        source = soundObject.GetComponent<AudioSource>();
 
         if(clipName.Length > 0) {
             AudioClip newClip = (AudioClip) Resources.Load(audioPath + clipName, typeof(AudioClip));
             if(newClip != null) {
-                actual.clip = newClip;
+                source.clip = newClip;
             }
         }
 
         // Without a clip from Resources or from the prefab, the created object is destroyed and
         // null is returned.
-        if(actual.clip == null) {
-            DestroyImmediate(audioSource);
+        if(source.clip == null) {
+            DestroyImmediate(soundObject);
             return null;
         }
 
-        audioSource.name = "wav_" + clipName;
-        audioSource.transform.parent = argEmitter;
-        audioSource.transform.localPosition = argLocalPosition;
+        soundObject.name = "wav_" + clipName;
+        soundObject.transform.parent = argEmitter;
+        soundObject.transform.localPosition = argLocalPosition;
         if(argVolume >= 0) {
-            actual.volume = argVolume;
+            source.volume = argVolume;
         }
         if(argPitch != float.NegativeInfinity) {
-            actual.pitch = argPitch;
+            source.pitch = argPitch;
         }
-        actual.Play();
+        source.Play();
 
         // The object is destroyed after the clip's playing time at its pitch.
-        Destroy(audioSource, actual.clip.length / Mathf.Abs(actual.pitch));
+        Destroy(soundObject, source.clip.length / Mathf.Abs(source.pitch));
 
-        return actual;
+        return source;
     }
 }

@@ -55,7 +55,7 @@ public class SoundFactory : MonoBehaviour {
 		get {
 			if (dynamicFactory == null) {
 				var dynamicFactoryObject = 
-					new GameObject("SoundFactory (Dynamic)", new System.Type[] {typeof(SoundFactory)});
+					new GameObject("SoundFactory (Dynamic)", typeof(SoundFactory));
 			
 				dynamicFactory = dynamicFactoryObject.GetComponent<SoundFactory>();
 			}
@@ -241,8 +241,8 @@ public class SoundFactory : MonoBehaviour {
 		audio.pitch = 1f;			
 		audio.loop = loop;			
 
-		var SoundRegister = go.AddComponent<SoundFactoryInstance>();
-        SoundRegister.Initialize();
+		var instance = go.AddComponent<SoundFactoryInstance>();
+        instance.Initialize();
 		
 		if (audio.pitch == 0 && Time.timeScale > 0f) {
 			audio.Stop();
@@ -253,7 +253,7 @@ public class SoundFactory : MonoBehaviour {
 			return null;
 		}
 		
-		return SoundRegister;
+		return instance;
 	
     }
     
@@ -317,34 +317,34 @@ public class SoundFactory : MonoBehaviour {
 		source.clip = proto.GetClip();
         source.priority = proto.priority;
 		
-		var SoundRegister = go.AddComponent<SoundFactoryInstance>();
-		SoundRegister.Initialize();
+		var instance = go.AddComponent<SoundFactoryInstance>();
+		instance.Initialize();
 		
-		if (SoundRegister == null) {
-			SoundRegister = go.AddComponent<SoundFactoryInstance>();
+		if (instance == null) {
+			instance = go.AddComponent<SoundFactoryInstance>();
 		}
 		
-		SoundRegister.prototype = proto;
-		SoundRegister.managed = true;
-		SoundRegister.Channel = proto.Channel;
-		SoundRegister.useTimeScale = proto.useTimeScale;
+		instance.prototype = proto;
+		instance.managed = true;
+		instance.Channel = proto.Channel;
+		instance.useTimeScale = proto.useTimeScale;
 		
 		// The controls are shared prototype objects; Initialize only rebinds the update delegate
 		// from controlType.
-		SoundRegister.VolumeControl = proto.volumeControl;
-		SoundRegister.VolumeControl.Initialize();
+		instance.VolumeControl = proto.volumeControl;
+		instance.VolumeControl.Initialize();
 		
-		SoundRegister.PitchControl = proto.pitchControl;
-		SoundRegister.PitchControl.Initialize();
+		instance.PitchControl = proto.pitchControl;
+		instance.PitchControl.Initialize();
 		
-		SoundRegister.SpreadControl = proto.spreadControl;
-		SoundRegister.SpreadControl.Initialize();
+		instance.SpreadControl = proto.spreadControl;
+		instance.SpreadControl.Initialize();
 		
-		SoundRegister.PanControl = proto.panControl;
-		SoundRegister.PanControl.Initialize();
+		instance.PanControl = proto.panControl;
+		instance.PanControl.Initialize();
 		
 		// A loop plays until stopped (loops 0); a one-shot plays once.
-		SoundRegister.SetLoops(loop ? 0 : 1);
+		instance.SetLoops(loop ? 0 : 1);
 		
 		if (source.pitch == 0 && Time.timeScale > 0f) {
 			source.Stop();
@@ -357,7 +357,7 @@ public class SoundFactory : MonoBehaviour {
 			return null;
 		}
 		
-		return SoundRegister;
+		return instance;
 	}
     #endregion
 }

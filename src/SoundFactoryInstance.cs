@@ -323,9 +323,9 @@ public class SoundFactoryInstance:MonoBehaviour
 		if( timeScale < 0.0f )
 			timeScale = Time.timeScale;
 
-		foreach( SoundFactoryInstance il in activeSounds )
-			if( il.useTimeScale )
-				il.UpdatePitch();
+		foreach( SoundFactoryInstance sound in activeSounds )
+			if( sound.useTimeScale )
+				sound.UpdatePitch();
 
 		timeScale = Time.timeScale;
 	}
@@ -335,8 +335,8 @@ public class SoundFactoryInstance:MonoBehaviour
 		if( activeSounds == null )
 			return;
 
-		foreach( SoundFactoryInstance il in activeSounds )
-			il.UpdateVolume();
+		foreach( SoundFactoryInstance sound in activeSounds )
+			sound.UpdateVolume();
 	}
 
 	public SoundFactoryPrototype prototype

@@ -452,39 +452,39 @@ public class SoundRegistry : ScriptableObject {
 
     private RegistrySound Loop(string name) {
         //find the description of the sound of this name
-        RegistrySound go = SoundAtPoint(name, Vector3.zero, -1, 1, 1);
-        if (go) {
-            go.name = "Loop audio - " + name;
+        RegistrySound sound = SoundAtPoint(name, Vector3.zero, -1, 1, 1);
+        if (sound) {
+            sound.name = "Loop audio - " + name;
             //so the sound stays with the listener
             //this could fall over at any time
-            go.OnListener();
-            return go;
+            sound.OnListener();
+            return sound;
         } else {
             // A missing sound still gives back a RegistrySound, and its object is removed one
             // second later.
             var newGameObject = new GameObject("Invalid sound - " + name);
-            go = newGameObject.AddComponent<RegistrySound>();
+            sound = newGameObject.AddComponent<RegistrySound>();
             Debug.Log(string.Format("{0} was not found in {1}", name, this.name));
             Destroy(newGameObject, 1);
         }
-        return go;
+        return sound;
     }
 
     private RegistrySound OneShot(string name) {
         // A loop count of 1 means the sound plays once.
-        RegistrySound go = SoundAtPoint(name, Vector3.zero, 1, 1, 1);
-        if (go) {
-            go.name = "One Shot audio - " + name;
+        RegistrySound sound = SoundAtPoint(name, Vector3.zero, 1, 1, 1);
+        if (sound) {
+            sound.name = "One Shot audio - " + name;
             //so the sound stays with the listener
             //this could fall over at any time
-            go.OnListener();
-            return go;
+            sound.OnListener();
+            return sound;
         } else {
             var newGameObject = new GameObject("Invalid sound - " + name);
-            go = newGameObject.AddComponent<RegistrySound>();
+            sound = newGameObject.AddComponent<RegistrySound>();
             Destroy(newGameObject, 1);
         }
-        return go;
+        return sound;
     }
 
     #region OneShots
@@ -582,16 +582,16 @@ public class SoundRegistry : ScriptableObject {
 
     //all of the sound points lead here, this is also the only totally configurable section
     private RegistrySound SoundAtPoint(AudioClip clip, Vector3 argPoint, float argVolume, float argPitch) {
-        GameObject prefab;
+        GameObject soundObject;
         AudioSource spawnSource;
         if (defaultSourcePrefab!=null) {
             spawnSource = (AudioSource)Instantiate(defaultSourcePrefab);
-            prefab = spawnSource.gameObject;
+            soundObject = spawnSource.gameObject;
         }else {
-            prefab = new GameObject("One shot audio");
-            spawnSource = prefab.AddComponent<AudioSource>();
+            soundObject = new GameObject("One shot audio");
+            spawnSource = soundObject.AddComponent<AudioSource>();
         }
-        prefab.transform.position = argPoint;
+        soundObject.transform.position = argPoint;
 
         spawnSource.clip = clip;
         spawnSource.volume = argVolume;
@@ -599,13 +599,13 @@ public class SoundRegistry : ScriptableObject {
         spawnSource.loop = false;
                
         //now we can add sound register and manage it
-        RegistrySound soundController = prefab.AddComponent<RegistrySound>();
+        RegistrySound soundController = soundObject.AddComponent<RegistrySound>();
         soundController.register = GlobalRegister;
         soundController.managed = true;
         //return null if pitch is zero because sound will never end
         if (spawnSource.pitch <= 0) {
             spawnSource.Stop();
-            Destroy(prefab);
+            Destroy(soundObject);
             return null;
         }
         soundController.Initialize();
@@ -637,25 +637,25 @@ public class SoundRegistry : ScriptableObject {
             return null;
         }
 
-        GameObject prefab;
+        GameObject soundObject;
         AudioSource spawnSource;
         //must create one in the scene
         if (register.prefabSource!=null) {
             spawnSource =(AudioSource)Instantiate(register.prefabSource) ;
-            prefab = spawnSource.gameObject;
+            soundObject = spawnSource.gameObject;
         } else if (defaultSourcePrefab != null) {
             spawnSource = (AudioSource)Instantiate(defaultSourcePrefab);
-            prefab = spawnSource.gameObject;
+            soundObject = spawnSource.gameObject;
         } else {
-            prefab = new GameObject("One shot audio");
-            spawnSource = prefab.AddComponent<AudioSource>();
+            soundObject = new GameObject("One shot audio");
+            spawnSource = soundObject.AddComponent<AudioSource>();
         }
-        prefab.transform.position = argPoint;
+        soundObject.transform.position = argPoint;
 
         spawnSource.clip = clip;
 
         //now we can add sound register and manage it
-        RegistrySound soundController = prefab.AddComponent<RegistrySound>();
+        RegistrySound soundController = soundObject.AddComponent<RegistrySound>();
         soundController.register = register;
         soundController.managed = true;
 
@@ -710,7 +710,7 @@ public class SoundRegistry : ScriptableObject {
         // null.
         if (spawnSource.pitch == 0 && Time.timeScale > 0) {
             spawnSource.Stop();
-            Destroy(prefab);
+            Destroy(soundObject);
             Debug.Log("SoundRegistry: Zero Pitch Sound, Destroying");
             if (Time.timeScale <= 0) {
                 Debug.LogWarning("SoundRegistry: Time scale is zero (or less) sounds won't spawn");
