@@ -47,8 +47,8 @@ public class ClothHandler : MonoBehaviour, ISpawnable
 
 	private IEnumerator InitializeCloth()
 	{
-		bool storeRenderer = renderer.enabled;
-		bool storeGameObject = gameObject.activeSelf;
+		bool rendererWasEnabled = renderer.enabled;
+		bool wasActive = gameObject.activeSelf;
 		// Waits a frame so the spawn finishes before the cloth is reset.
 		yield return null;
 
@@ -68,8 +68,8 @@ public class ClothHandler : MonoBehaviour, ISpawnable
 
 		cloth.enabled = true;
 		cloth.tearFactor = tearFactor;
-		renderer.enabled = storeRenderer;
+		renderer.enabled = rendererWasEnabled;
 		// Restores the activity and renderer state captured before the first wait.
-		gameObject.SetActive(storeGameObject);
+		gameObject.SetActive(wasActive);
 	}
 }

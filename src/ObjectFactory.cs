@@ -162,8 +162,8 @@ public class ObjectFactory : MonoBehaviour {
 			if (_pool==null) {
 				_pool = new Dictionary<string, List<ObjectFactoryInstance>>();
 				objectFactories.RemoveAll(o=>o==null);
-				for (int count = 0; count<objectFactories.Count;count++)
-					foreach (var pkvp in objectFactories[count].pool) {
+				for (int i = 0; i<objectFactories.Count;i++)
+					foreach (var pkvp in objectFactories[i].pool) {
 						if (_pool.ContainsKey(pkvp.Key)) {
 							Debug.LogWarning(string.Format("Duplicate prototype found {0}",pkvp.Key));
 							continue;
@@ -208,15 +208,15 @@ public class ObjectFactory : MonoBehaviour {
 		}
 		// Tries a factory asset from Resources first and falls back to an empty dynamic one;
 		// either is added to the global list when it wakes or enables.
-		var resourceOf =(ObjectFactory) Resources.Load("ObjectFactory",typeof(ObjectFactory));
-		if (resourceOf!=null && !objectFactories.Contains(resourceOf)) {
-			Instantiate(resourceOf);
+		var factory =(ObjectFactory) Resources.Load("ObjectFactory",typeof(ObjectFactory));
+		if (factory!=null && !objectFactories.Contains(factory)) {
+			Instantiate(factory);
 		}
-		if (resourceOf==null) {
-			var goOf = new GameObject("ObjectFactory (Dynamic)");
-			resourceOf = goOf.AddComponent<ObjectFactory>();
-			if (resourceOf!=null && !objectFactories.Contains(resourceOf)) {
-				objectFactories.Add((ObjectFactory) Instantiate(resourceOf));
+		if (factory==null) {
+			var factoryObject = new GameObject("ObjectFactory (Dynamic)");
+			factory = factoryObject.AddComponent<ObjectFactory>();
+			if (factory!=null && !objectFactories.Contains(factory)) {
+				objectFactories.Add((ObjectFactory) Instantiate(factory));
 			}
 		}
 		if (objectFactories==null || objectFactories.Count==0)
@@ -231,11 +231,11 @@ public class ObjectFactory : MonoBehaviour {
 	public static List<string> GetCategoryObjects(string categoryName) {
 		var foundPrototypes = new List<string>();
 		var categoryIndex = -1;
-		foreach (var of in objectFactories) {
+		foreach (var factory in objectFactories) {
 			// FindIndex gives -1 for an unknown category, which also matches prototypes whose
 			// category is -1.
-			categoryIndex = of.categories.FindIndex(category=>category==categoryName);
-			foreach(var pkvp in of.prototypes) {
+			categoryIndex = factory.categories.FindIndex(category=>category==categoryName);
+			foreach(var pkvp in factory.prototypes) {
 				if (pkvp.Value.category!=categoryIndex)
 					continue;
 				foundPrototypes.Add(pkvp.Key);
@@ -283,11 +283,11 @@ public class ObjectFactory : MonoBehaviour {
 	
 	#region PrefabManager General Methods
 	private static ObjectFactoryInstance ColdSpawn(string prototypeName) {
-		var po = Prototypes;
-		var po2 = Pool;
-		if (!po.ContainsKey(prototypeName))
+		var allPrototypes = Prototypes;
+		var allPools = Pool;
+		if (!allPrototypes.ContainsKey(prototypeName))
 			return null;
-		var factoryPrototype = po[prototypeName];
+		var factoryPrototype = allPrototypes[prototypeName];
 		var instanceGameObject = (GameObject)Instantiate(factoryPrototype.gameObject);
 		var instance = instanceGameObject.AddComponent<ObjectFactoryInstance>();
 		instanceGameObject.SetActive(false);
@@ -297,13 +297,13 @@ public class ObjectFactory : MonoBehaviour {
 		instanceGameObject.transform.position = Vector3.zero;
 		// Assumes the pool already has a list for this name; Awake and SpawnBase create it before
 		// any call reaches here.
-		po2[prototypeName].Add(instance);
+		allPools[prototypeName].Add(instance);
 		// count is the 1-based position at creation: the third copy of a prototype gets 3.
-		instance.count = po2[prototypeName].Count;	
+		instance.count = allPools[prototypeName].Count;	
 		instance.state = ObjectFactoryInstanceState.Pooled;
 		instance.source = factoryPrototype.objectFactory;
-		// Pool and Prototypes are rebuilt on next access, so po and po2 above must not be reused
-		// after this call.
+		// Pool and Prototypes are rebuilt on next access, so allPrototypes and allPools above must
+		// not be reused after this call.
 		Dirty();
 		return instance;
 	}
@@ -313,7 +313,7 @@ public class ObjectFactory : MonoBehaviour {
 		if (prototype==null)
 			return null;
 		var dPool = Pool;
-		var instance = (ObjectFactoryInstance)null;
+		ObjectFactoryInstance instance = null;
 		if (!dPool.ContainsKey(prototype.name))
 			dPool.Add(prototype.name, new List<ObjectFactoryInstance>());
 
@@ -324,12 +324,12 @@ public class ObjectFactory : MonoBehaviour {
 		if (instance==null) {
 			// Reaching maxCount counts every list entry, pooled or not, so a maxCount of 0 treats
 			// the limit as always reached.
-			var spawnWholeSale = prototype.maxCount<=dPool[prototype.name].Count;
+			var maxCountReached = prototype.maxCount<=dPool[prototype.name].Count;
 			// IgnoreMaxCount always cold-spawns once no pooled instance is free, so the pool can
 			// grow past maxCount without bound.
-			if (!spawnWholeSale || prototype.maxCountBehaviour==MaxCountBehaviour.IgnoreMaxCount) {
+			if (!maxCountReached || prototype.maxCountBehaviour==MaxCountBehaviour.IgnoreMaxCount) {
 				instance = ColdSpawn(prototype.name);
-			} else if (spawnWholeSale) {
+			} else if (maxCountReached) {
 				if (prototype.maxCountBehaviour==MaxCountBehaviour.StopSpawning) {
 					return null;
 				}
@@ -358,29 +358,29 @@ public class ObjectFactory : MonoBehaviour {
 	private static ObjectFactoryInstance SpawnBase(GameObject prototypeGameObject) {
 		if (prototypeGameObject==null)
 			return null;
-		var po = Prototypes;
-		var prototypePrefab=(ObjectFactoryPrototype)null;
+		var allPrototypes = Prototypes;
+		ObjectFactoryPrototype newPrototype = null;
 		// quick search for existing objectfactory prototype
-		if (po!=null)
-			foreach (var pkvp in po) {
+		if (allPrototypes!=null)
+			foreach (var pkvp in allPrototypes) {
 				if (pkvp.Value.gameObject==prototypeGameObject)
 					return SpawnBase(pkvp.Value);
 			}
 		// none found, wholesale instance... create ObjectFactoryPrototype wholesale
-		prototypePrefab = new ObjectFactoryPrototype(prototypeGameObject);
+		newPrototype = new ObjectFactoryPrototype(prototypeGameObject);
 		// Validate() guarantees at least one factory, so objectFactories[0] is the target for
 		// prototypes that no factory declared.
 		if (Validate() && objectFactories[0].factoryPrototypes==null)
 			objectFactories[0].factoryPrototypes = new List<ObjectFactoryPrototype>();
 		// add it to our first object factory
-		objectFactories[0].factoryPrototypes.Add(prototypePrefab);
+		objectFactories[0].factoryPrototypes.Add(newPrototype);
 		// Registered under the GameObject name, so a second, different object with the same name
 		// throws on this Add.
-		objectFactories[0].prototypes.Add(prototypeGameObject.name, prototypePrefab);
+		objectFactories[0].prototypes.Add(prototypeGameObject.name, newPrototype);
 		objectFactories[0].pool.Add(prototypeGameObject.name, new List<ObjectFactoryInstance>());
 		Dirty();
 		// return our spawn request now that we have wholesale created an object factory instance
-		return SpawnBase(prototypePrefab);
+		return SpawnBase(newPrototype);
 	}
 	
 	private static ObjectFactoryInstance SpawnBase(string prototypeName, int proxyVariant=-1) {

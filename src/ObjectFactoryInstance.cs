@@ -58,14 +58,14 @@ public class ObjectFactoryInstance : MonoBehaviour {
 		var behaviours = GetComponentsInChildren<MonoBehaviour>(true);
 		onSpawn=null;
 		onRecycle=null;
-		ISpawnable iBehaviour;
-		var hasHit =0;
+		ISpawnable spawnable;
+		var spawnableCount =0;
 		foreach(var behaviour in behaviours ) {
-			iBehaviour = behaviour as ISpawnable;
-			if (iBehaviour!=null) {
-				hasHit++;
-				RegisterSpawn(iBehaviour.OnSpawn);
-				RegisterRecycle(iBehaviour.OnRecycle);
+			spawnable = behaviour as ISpawnable;
+			if (spawnable!=null) {
+				spawnableCount++;
+				RegisterSpawn(spawnable.OnSpawn);
+				RegisterRecycle(spawnable.OnRecycle);
 			}
 		}
 	}

@@ -122,7 +122,7 @@ public class ObjectRegistry : ScriptableObject
 		{
 			// Spawns through the factory by prefab name, so the factory must know a prefab with
 			// that exact name.
-			return ObjectFactory.Prefetch(register.GetObject().gameObject.gameObject.name).Spawn().gameObject;
+			return ObjectFactory.Prefetch(register.GetObject().gameObject.name).Spawn().gameObject;
 		}
 		return null;
 	}
@@ -136,7 +136,7 @@ public class ObjectRegistry : ScriptableObject
 			GameObject gameObject = null;
 			// Outside play mode the prefab is instantiated directly instead of going through the
 			// factory.
-			if (Application.isPlaying) gameObject = ObjectFactory.Prefetch(variant.gameObject.gameObject.name).Spawn().gameObject;
+			if (Application.isPlaying) gameObject = ObjectFactory.Prefetch(variant.gameObject.name).Spawn().gameObject;
 			else gameObject = GameObject.Instantiate(variant.gameObject) as GameObject;
 			// A null message also differs from string.Empty, so it would still be sent.
 			if (register.variantMessage != string.Empty)
@@ -157,7 +157,7 @@ public class ObjectRegistry : ScriptableObject
 		{
 			ObjectVariant variant = register.GetObject(argVariant);
 			// Keeps the prefab's own rotation, since no rotation is passed in.
-			GameObject gameObject = ObjectFactory.Prefetch(variant.gameObject.gameObject.name).Position(position).Rotation(variant.gameObject.transform.rotation).Spawn().gameObject;
+			GameObject gameObject = ObjectFactory.Prefetch(variant.gameObject.name).Position(position).Rotation(variant.gameObject.transform.rotation).Spawn().gameObject;
 			if (register.variantMessage != string.Empty) bbMessageUtility.Send(gameObject, register.variantMessage, variant.variantId < 0 ? argVariant : variant.variantId);
 			return gameObject;
 		}
@@ -170,7 +170,7 @@ public class ObjectRegistry : ScriptableObject
 		if (register != null && register.GetObjectVariants() > 0)
 		{
 			GameObject gameObject = register.GetObject().gameObject;
-			return ObjectFactory.Prefetch(gameObject.gameObject.name).Position(argPosition).Rotation(gameObject.transform.rotation).Spawn().gameObject;
+			return ObjectFactory.Prefetch(gameObject.name).Position(argPosition).Rotation(gameObject.transform.rotation).Spawn().gameObject;
 		}
 		return null;
 	}
@@ -180,7 +180,7 @@ public class ObjectRegistry : ScriptableObject
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
 		if (register != null && register.GetObjectVariants() > 0)
 		{
-			return ObjectFactory.Prefetch(register.GetObject().gameObject.gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
+			return ObjectFactory.Prefetch(register.GetObject().gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 		}
 		return null;
 	}
@@ -190,7 +190,7 @@ public class ObjectRegistry : ScriptableObject
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
 		if (register != null && register.GetObjectVariants() > 0)
 		{
-			GameObject gameObject = ObjectFactory.Prefetch(register.GetObject().gameObject.gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
+			GameObject gameObject = ObjectFactory.Prefetch(register.GetObject().gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 			// Force is applied only when the spawned object has a rigidbody; otherwise it is
 			// dropped silently.
 			if (gameObject.rigidbody != null) gameObject.rigidbody.AddForce(argForce);
@@ -204,7 +204,7 @@ public class ObjectRegistry : ScriptableObject
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
 		if (register != null && register.GetObjectVariants() > 0)
 		{
-			GameObject gameObject = ObjectFactory.Prefetch(register.GetObject().gameObject.gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
+			GameObject gameObject = ObjectFactory.Prefetch(register.GetObject().gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 			if (gameObject.rigidbody != null)
 			{
 				gameObject.rigidbody.AddForce(argForce);

@@ -51,7 +51,7 @@ public class RegisterObjectSpawner : MonoBehaviour
 					// Passing true includes inactive children, so hidden parts also get the
 					// spawner's layer.
 					Transform[] transformList = spawn.GetComponentsInChildren<Transform>(true);
-					foreach(Transform transform in transformList)	transform.gameObject.layer = this.gameObject.layer;
+					foreach(Transform child in transformList)	child.gameObject.layer = this.gameObject.layer;
 				}
 			}
 		}
