@@ -272,7 +272,7 @@ public class bbArrayUtility<T>
 		
 		for (read=0; read<len; read++)
 			if (!match(array[read]))
-				dst[num = num + 1] = array[read];
+				dst[++num] = array[read];
 		
 		return dst;
 	}
@@ -296,7 +296,7 @@ public class bbArrayUtility<T>
 		
 		for (read=0; read<len; read++)
 			if (!ReferenceEquals(array[read], reference))
-				dst[num = num + 1] = array[read];
+				dst[++num] = array[read];
 		
 		return dst;
 	}
@@ -320,7 +320,7 @@ public class bbArrayUtility<T>
 		
 		for (read=0; read<len; read++)
 			if (!object.Equals(array[read], value))
-				dst[num = num + 1] = array[read];
+				dst[++num] = array[read];
 			
 		return dst;
 	}
