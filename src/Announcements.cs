@@ -44,17 +44,17 @@ public class Announcements : MonoBehaviour
                 mPanel = GetComponent<UIPanel>();
             }
 
-            Vector4 cr = mPanel.clipRange;
+            Vector4 clipRange = mPanel.clipRange;
             Bounds b = bounds;
             // A zero clip height gives the full screen height as the half extent; otherwise half
             // the clip height reaches from centre to edge.
-            float hy = (cr.w == 0f) ? Screen.height : cr.w * 0.5f;
+            float hy = (clipRange.w == 0f) ? Screen.height : clipRange.w * 0.5f;
 
             // A zero speed never scrolls, even when the labels overflow the clip area.
             if (!Mathf.Approximately(speed, 0f))
             {
-                if (b.min.y < cr.y - hy) return true;
-                if (b.max.y > cr.y + hy) return true;
+                if (b.min.y < clipRange.y - hy) return true;
+                if (b.max.y > clipRange.y + hy) return true;
             }
 
             return false;

@@ -109,23 +109,23 @@ public class BowlEvent {
 		if(machine.ballAlternateOrigins != null && machine.ballAlternateOrigins.Count > 0 && 
 			machine.type == MachineType.Boss) 
 		{
-			int i = 0;
+			int originIndex = 0;
 			// The origin slot is 0 for axis 0. For other axes it is 1 or 2 by bounce sign, and
 			// with no bounce it is 3 when a lane hint is set.
 			if(axis == 0) {
-				i = 0;
+				originIndex = 0;
 			} else {
 				if(bounceDirection != 0) {
-					i = (bounceDirection > 0) ? 1 : 2;
+					originIndex = (bounceDirection > 0) ? 1 : 2;
 				} else {
 					if(laneHint != 0) {
-						i = 3;
+						originIndex = 3;
 					} else {
-						i = 0;
+						originIndex = 0;
 					}
 				}
 			}
-			machine.ballOrigin.position = machine.ballAlternateOrigins[i].position;
+			machine.ballOrigin.position = machine.ballAlternateOrigins[originIndex].position;
 		}
 		// The origin must be moved before spawning, since the ball spawns at its current position.
 		handle = ObjectFactory.Prefetch(ballPrototype, -1).Position(machine.ballOrigin.position).Spawn().GetComponent<CricketBall>();

@@ -647,7 +647,7 @@ public class BowlingMachine : MonoBehaviour
 	private void GameOverEnter()
 	{
 		float power = animator.GetFloat(BowlingHash.Power);
-		float lane = animator.GetFloat(BowlingHash.LaneChange);
+		float laneChange = animator.GetFloat(BowlingHash.LaneChange);
 		float direction = animator.GetFloat(BowlingHash.Direction);
 		float height = animator.GetFloat(BowlingHash.Height);
 
@@ -657,7 +657,7 @@ public class BowlingMachine : MonoBehaviour
 			t =>
 			{
 				animator.SetFloat(BowlingHash.Power, BBMath.Lerp(power, 0.0f, t));
-				animator.SetFloat(BowlingHash.LaneChange, BBMath.Lerp(lane, 0, t));
+				animator.SetFloat(BowlingHash.LaneChange, BBMath.Lerp(laneChange, 0, t));
 				animator.SetFloat(BowlingHash.Direction, BBMath.Lerp(direction, 0, t));
 				animator.SetFloat(BowlingHash.Height, BBMath.Lerp(height, 0, t));
 			},
@@ -732,7 +732,7 @@ public class BowlingMachine : MonoBehaviour
 		animator.SetFloat(BowlingHash.MovementSpeed, 0);
 
 		float power = animator.GetFloat(BowlingHash.Power);
-		float lane = animator.GetFloat(BowlingHash.LaneChange);
+		float laneChange = animator.GetFloat(BowlingHash.LaneChange);
 		float direction = animator.GetFloat(BowlingHash.Direction);
 		float height = animator.GetFloat(BowlingHash.Height);
 
@@ -740,7 +740,7 @@ public class BowlingMachine : MonoBehaviour
 			t =>
 			{
 				animator.SetFloat(BowlingHash.Power, BBMath.Lerp(power, 0.0f, t));
-				animator.SetFloat(BowlingHash.LaneChange, BBMath.Lerp(lane, 0, t));
+				animator.SetFloat(BowlingHash.LaneChange, BBMath.Lerp(laneChange, 0, t));
 				animator.SetFloat(BowlingHash.Direction, BBMath.Lerp(direction, 0, t));
 				animator.SetFloat(BowlingHash.Height, BBMath.Lerp(height, 0, t));
 			},

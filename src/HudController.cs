@@ -1077,7 +1077,7 @@ public class HudController : MonoBehaviour
 				(o) =>
 				{
 					tm.gameObject.SetActive(false);
-					this.card.gameObject.SetActive(true);
+					this.card.SetActive(true);
 					this.card.transform.localScale = tm.localScale;
 					this.card.transform.position = tm.position;
 					this.card.transform.localRotation = tm.localRotation;

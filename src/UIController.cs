@@ -431,10 +431,10 @@ public class UIController : MonoBehaviour
 		{
 			Vector2 outgoingPosition = Vector2.right;
 			Vector2 incomingPosition = -Vector2.right;
-			var p = anchor.relativeOffset;
+			var startOffset = anchor.relativeOffset;
 
 			BBJuice.Juice(anchor,(float t) =>{
-				anchor.relativeOffset = BBMath.Lerp(p, outgoingPosition, t);
+				anchor.relativeOffset = BBMath.Lerp(startOffset, outgoingPosition, t);
 			},0.25f,BBJuice.Options.TweenCircOut().CallbackEnd((o) => {
 				// Both grids flip their active state together, so exactly one stays visible as
 				// long as exactly one was visible before; InitializePage sets that starting state.
@@ -499,9 +499,9 @@ public class UIController : MonoBehaviour
 			if (animated)
 			{
 				SoundFactory.PlayOneShot("cardPageSwipe").Play();
-				var p = anchor.relativeOffset;
+				var startOffset = anchor.relativeOffset;
 				BBJuice.Juice(anchor,(float t) =>{
-					anchor.relativeOffset = BBMath.Lerp(p, outgoingPosition, t);
+					anchor.relativeOffset = BBMath.Lerp(startOffset, outgoingPosition, t);
 				},0.25f,BBJuice.Options.TweenCircOut().CallbackEnd((o) => {
 					for (int i=0;i<widgets.Count;i++){
 						// Five widgets per page, so page 3 shows achievement numbers 15 to 19.
@@ -624,9 +624,9 @@ public class UIController : MonoBehaviour
 			if (animated)
 			{
 				SoundFactory.PlayOneShot("cardPageSwipe").Play();
-				var p = anchor.relativeOffset;
+				var startOffset = anchor.relativeOffset;
 				BBJuice.Juice(anchor,(float t) =>{
-					anchor.relativeOffset = BBMath.Lerp(p, outgoingPosition, t);
+					anchor.relativeOffset = BBMath.Lerp(startOffset, outgoingPosition, t);
 				},0.25f,BBJuice.Options.TweenCircOut().CallbackEnd((o) => {
 					for (int i=0;i<cardListObjects.Count;i++){
 						// Each page shows nine consecutive card numbers, so page 1 covers cards 9
@@ -742,9 +742,9 @@ public class UIController : MonoBehaviour
 			if (animated)
 			{
 				SoundFactory.PlayOneShot("cardPageSwipe").Play();
-				var p = anchor.relativeOffset;
+				var startOffset = anchor.relativeOffset;
 				BBJuice.Juice(anchor,(float t) =>{
-					anchor.relativeOffset = BBMath.Lerp(p, outgoingPosition, t);
+					anchor.relativeOffset = BBMath.Lerp(startOffset, outgoingPosition, t);
 				},0.25f,BBJuice.Options.TweenCircOut().CallbackEnd((o) => {
 					// Setting the property rather than the field is what fills the labels, through
 					// the roster's Set call, and happens mid-slide while the page is off screen.

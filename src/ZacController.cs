@@ -436,8 +436,8 @@ public class ZacController : MonoBehaviour {
 		// Angles run clockwise from up. Adding 22.5 centres each 45 degree sector on its
 		// direction. For (1,1): angle 45, then 67.5 / 45 floors to 1, giving UpperRight. For
 		// (-1,0): angle 90 becomes 270, then 292.5 / 45 floors to 6, giving MiddleLeft.
-		int area = (Mathf.FloorToInt(Mathf.Repeat(angle+45f/2f, 360f) / 45f));
-		switch (area) {
+		int sector = (Mathf.FloorToInt(Mathf.Repeat(angle+45f/2f, 360f) / 45f));
+		switch (sector) {
 			case 0: return Area.UpperCenter;
 			case 1: return Area.UpperRight;
 			case 2: return Area.MiddleRight;
