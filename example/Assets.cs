@@ -237,13 +237,13 @@ public static class Assets
 		machine.laneProbabilities = new List<float> { 0.3f, 0.4f, 0.3f };
 		machine.axisProbabilities = new List<float> { 0.3f, 0.5f, 0.2f };
 		machine.bounceProbabilities = new List<float> { 0.25f, 0.5f, 0.25f };
-		float level = type == MachineType.Boss ? 0.5f : 1f - 0.15f * ((int)type % 3);
+		float windowScale = type == MachineType.Boss ? 0.5f : 1f - 0.15f * ((int)type % 3);
 		machine.hitZone = new HitZone(1f) { earlyRange = -0.7f, lateRange = 0.9f };
 		float[] tiers = { 0.9f, 0.65f, 0.4f, 0.2f };
 		for(int i = 0; i < 4; i++)
 		{
-			machine.hitZone.early[i] = tiers[i] * level;
-			machine.hitZone.late[i] = tiers[i] * level;
+			machine.hitZone.early[i] = tiers[i] * windowScale;
+			machine.hitZone.late[i] = tiers[i] * windowScale;
 		}
 		return machine;
 	}

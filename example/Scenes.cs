@@ -116,9 +116,9 @@ public static class Scenes
 		hud.uiCamera = uiCamera;
 		hud.gameCamera = gameCamera;
 		hud.swipe = swipe;
-		GameObject ball = new GameObject("ballIndicator");
-		Make<UILabel>("label", ball.transform);
-		hud.inPlay.ballIndicatorPrototype = ball;
+		GameObject ballIndicator = new GameObject("ballIndicator");
+		Make<UILabel>("label", ballIndicator.transform);
+		hud.inPlay.ballIndicatorPrototype = ballIndicator;
 		hud.pickACard.callbacks = new UIButtonCallback[] { Make<UIButtonCallback>("card1"), Make<UIButtonCallback>("card2"), Make<UIButtonCallback>("card3") };
 		Fill(hud, null);
 		Nest(hud.pause, "main:pauseContent", "options:pauseContent", "achievements:pauseContent", "help:pauseContent", "continueGame:pauseContent", "resetGame:pauseContent", "quitGame:pauseContent",
@@ -127,7 +127,7 @@ public static class Scenes
 		Nest(hud.bounty, "bountyMessage:bounty");
 		Nest(hud.play, "bountyTitle:bounty", "bountyMessage:bounty");
 		Nest(hud.pickACard, "playerName:card", "playerPortrait:card");
-		ball.transform.parent = hud.inPlay.root.transform;
+		ballIndicator.transform.parent = hud.inPlay.root.transform;
 		foreach(UIButtonCallback card in hud.pickACard.callbacks)
 		{
 			card.transform.parent = hud.pickACard.root.transform;

@@ -28,7 +28,7 @@ namespace Game.Tests
 		/// A fresh engine with the game scene: machines of types 0.., all unlocked; every hit within
 		/// half the early window and the late window is a six.
 		/// </summary>
-		private void Scene(int overs, int overBalls, int wickets = 3, int machineCount = 1, BallType ball = BallType.Standard)
+		private void Scene(int overs, int overBalls, int wickets = 3, int machineCount = 1, BallType ballType = BallType.Standard)
 		{
 			Engine.Reset();
 			Engine.printLog = false;
@@ -47,7 +47,7 @@ namespace Game.Tests
 				foreach(string name in new[] { "CricketBall", "CricketBallHigh", "CricketBallBeginner", "CricketBallHighBeginner" })
 				{
 					CricketBall prefab = Prefab<CricketBall>(factory, name);
-					prefab.type = ball;
+					prefab.type = ballType;
 					prefab.hitSound = "hitBall";
 					prefab.gameObject.AddComponent<Rigidbody>();
 				}
@@ -307,7 +307,7 @@ namespace Game.Tests
 		public void AHitPieIsCountedOnce()
 		{
 			// A pie is removed with its result, then recycled at once through RemoveImmediate.
-			Scene(5, 6, ball: BallType.Pie);
+			Scene(5, 6, ballType: BallType.Pie);
 			ZacController.Instance.autoBat = true;
 			Play(1);
 			Await(GameEvents.BowlCompleted, 1);
