@@ -289,8 +289,7 @@ public class MecanimStates : MonoBehaviour {
         // current states.
         for (int layer = 0; layer < animator.layerCount; layer++)
         {
-            int hash = animator.GetCurrentAnimatorStateInfo(layer).nameHash;
-            lastHash[layer] = hash;
+            lastHash[layer] = animator.GetCurrentAnimatorStateInfo(layer).nameHash;
         }
     }
 

@@ -326,11 +326,11 @@ public class Messenger : MonoBehaviour
 	{
 		if(handledListeners == null) return;
 
-		foreach(KeyValuePair<Type, List<HandledListener>> listener in handledListeners)
+		foreach(KeyValuePair<Type, List<HandledListener>> entry in handledListeners)
 		{
 			// Matches on the delegate's Target, so handlers on static methods (null Target) are
 			// not removed by this.
-			listener.Value.RemoveAll(s => s.handler.Target == listenerTarget); 
+			entry.Value.RemoveAll(s => s.handler.Target == listenerTarget); 
 		}
 	}
 	
@@ -358,7 +358,7 @@ public class Messenger : MonoBehaviour
 			int i;
 			for(i=0; i<handled.Length; i++)
 			{
-				handled[i].handler.DynamicInvoke(new object[]{message});
+				handled[i].handler.DynamicInvoke(message);
 				
 				// A handler calling Use stops delivery to later, higher-order listeners;
 				// Message.SendMessage resets used before each send.
@@ -408,7 +408,7 @@ public class Messenger : MonoBehaviour
 			{
 				if( handled[i].signal == signal)
 				{
-					handled[i].handler.DynamicInvoke(new object[]{message});
+					handled[i].handler.DynamicInvoke(message);
 				}
 				
 				// Checked after every entry, matching or not, so delivery ends as soon as a

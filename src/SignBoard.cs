@@ -17,18 +17,18 @@ public class SignBoard : MonoBehaviour {
 		public SignBoard 	parent;
 
 		public void Activate() {
-			Color c = renderer.material.color;
+			Color startColor = renderer.material.color;
 			// The start colour is captured once, so the 0.2 s fade always runs from the colour the
 			// bulb had when it started.
 			BBJuice.Juice( this, t => { 
-				renderer.material.color = BBMath.Lerp( c, parent.activeColor, t );
+				renderer.material.color = BBMath.Lerp( startColor, parent.activeColor, t );
 			}, 0.2f, BBJuice.Options.Halt( () => renderer == null ).Single("light") );
 		}
 
 		public void Deactivate() {
-			Color c = renderer.material.color;
+			Color startColor = renderer.material.color;
 			BBJuice.Juice( this, t => { 
-				renderer.material.color = BBMath.Lerp( c, parent.inactiveColor, t );
+				renderer.material.color = BBMath.Lerp( startColor, parent.inactiveColor, t );
 			}, 0.2f, BBJuice.Options.Halt( () => renderer == null ).Single("light") );
 		}
 
@@ -37,9 +37,9 @@ public class SignBoard : MonoBehaviour {
 		/// back to inactive when its flash ends.
 		/// </summary>
 		public void Flash() {
-			Color c = renderer.material.color;
+			Color startColor = renderer.material.color;
 			BBJuice.Juice( this, t => { 
-				renderer.material.color = BBMath.Lerp( c, parent.activeColor, t );
+				renderer.material.color = BBMath.Lerp( startColor, parent.activeColor, t );
 			}, 0.2f, BBJuice.Options.Halt( () => renderer == null ).Delay( UnityEngine.Random.value * 0.2f ).Single("light").CallbackEnd( o=>Deactivate() ) );
 		}
 
