@@ -390,10 +390,10 @@ namespace Game.Tests
 			fan.Play();
 			sign.Stop();
 			sign.Play();
-			float a = fan.transform.localEulerAngles.y, b = sign.transform.eulerAngles.y;
+			float fanStart = fan.transform.localEulerAngles.y, signStart = sign.transform.eulerAngles.y;
 			Engine.Run(0.5f);
-			Assert.InRange(fan.transform.localEulerAngles.y - a, 44.9f, 45.1f);
-			Assert.InRange(sign.transform.eulerAngles.y - b, 44.9f, 45.1f);
+			Assert.InRange(fan.transform.localEulerAngles.y - fanStart, 44.9f, 45.1f);
+			Assert.InRange(sign.transform.eulerAngles.y - signStart, 44.9f, 45.1f);
 			fan.Stop();
 			Engine.Step();
 			Assert.Equal(Quaternion.identity, fan.transform.localRotation);
@@ -613,9 +613,9 @@ namespace Game.Tests
 			version.buildDate = "2014-05-01";
 			Engine.RegisterResource("versionInfo", version);
 			Assert.Same(collector, ResourceCollector.collector);
-			ResourceCollector.Resource camera = collector.resources[0];
-			Assert.Equal(new[] { "MainCamera", "GameObject", "Material" }, new[] { camera.name, camera.type, collector.resources[1].type });
-			Assert.Equal(new List<string> { "Transform", "Camera" }, camera.subResources.ConvertAll(r => r.type));
+			ResourceCollector.Resource cameraResource = collector.resources[0];
+			Assert.Equal(new[] { "MainCamera", "GameObject", "Material" }, new[] { cameraResource.name, cameraResource.type, collector.resources[1].type });
+			Assert.Equal(new List<string> { "Transform", "Camera" }, cameraResource.subResources.ConvertAll(r => r.type));
 			Assert.Null(collector.resources[1].subResources);
 			Assert.Equal(new[] { "1.2.0", "2014-05-01" }, new[] { VersionInfo.BundleVersion, VersionInfo.BuildDate });
 		}

@@ -166,12 +166,12 @@ namespace Game.Tests
 		[Fact]
 		public void L2_MetricChangeEncompassesThresholdsCrossedUpward()
 		{
-			MessageProfileMetricChanged heard = null;
-			Messenger.Listen<MessageProfileMetricChanged>(m => heard = m);
+			MessageProfileMetricChanged changed = null;
+			Messenger.Listen<MessageProfileMetricChanged>(m => changed = m);
 			MessageProfileMetricChanged.Send("fours", 7f, 4f);
-			Assert.Equal(3f, heard.metricValueDifference);
-			Assert.True(heard.Encompasses(5f) && heard.Encompasses(7f));
-			Assert.False(heard.Encompasses(4f) || heard.Encompasses(8f));
+			Assert.Equal(3f, changed.metricValueDifference);
+			Assert.True(changed.Encompasses(5f) && changed.Encompasses(7f));
+			Assert.False(changed.Encompasses(4f) || changed.Encompasses(8f));
 		}
 	}
 }

@@ -88,18 +88,18 @@ namespace Game.Tests
 		[Fact]
 		public void L21_RunningWindowsGrowSlideAndShrink()
 		{
-			float sum;
-			float[] grown = bbStatsUtility.AppendedAverage(out sum, new[] { 1f }, 2f, 3);
+			float result;
+			float[] grown = bbStatsUtility.AppendedAverage(out result, new[] { 1f }, 2f, 3);
 			Assert.Equal(new[] { 1f, 2f }, grown);
-			Assert.Equal(1.5f, sum);
+			Assert.Equal(1.5f, result);
 			float[] full = { 1f, 2f, 3f };
-			Assert.Same(full, bbStatsUtility.AppendedSum(out sum, full, 4f, 3));
+			Assert.Same(full, bbStatsUtility.AppendedSum(out result, full, 4f, 3));
 			Assert.Equal(new[] { 2f, 3f, 4f }, full);
-			Assert.Equal(9f, sum);
-			Assert.Equal(new[] { 4f, 5f }, bbStatsUtility.AppendedAverage(out sum, new[] { 1f, 2f, 3f, 4f }, 5f, 2));
-			Assert.Equal(4.5f, sum);
-			Assert.Empty(bbStatsUtility.AppendedSum(out sum, full, 8f, 0));
-			Assert.Equal(8f, sum);
+			Assert.Equal(9f, result);
+			Assert.Equal(new[] { 4f, 5f }, bbStatsUtility.AppendedAverage(out result, new[] { 1f, 2f, 3f, 4f }, 5f, 2));
+			Assert.Equal(4.5f, result);
+			Assert.Empty(bbStatsUtility.AppendedSum(out result, full, 8f, 0));
+			Assert.Equal(8f, result);
 			Vector3 total;
 			Vector3[] shrunk = bbStatsUtility.AppendedSum(out total, new[] { Vector3.one, Vector3.up, Vector3.right }, Vector3.forward, 2);
 			Assert.Equal(new[] { Vector3.right, Vector3.forward }, shrunk);
