@@ -55,9 +55,9 @@ public class DecalOrthogonal : DecalBase {
       else
       {
         newTris = DecalTrianglesFromMesh(dr.transform, dr.sharedMesh, dr.sharedMesh.triangles);
-        int i = tris.Length;
-        System.Array.Resize<DecalTriangle>(ref tris, i + newTris.Length);
-        newTris.CopyTo(tris, i);
+        int oldLength = tris.Length;
+        System.Array.Resize<DecalTriangle>(ref tris, oldLength + newTris.Length);
+        newTris.CopyTo(tris, oldLength);
       }
     }
     

@@ -245,9 +245,9 @@ public class DetailObjects : MonoBehaviour
         if (transformScale.sqrMagnitude > 0.01f)
         {
             // define UVs
-            Mesh temp = (Mesh)Instantiate(prototypeMesh[Random.Range(0, prototypeMesh.Length)]);
-            Vector2[] uv1s = temp.uv;
-            Vector2[] uv2s = temp.uv2;
+            Mesh instanceMesh = (Mesh)Instantiate(prototypeMesh[Random.Range(0, prototypeMesh.Length)]);
+            Vector2[] uv1s = instanceMesh.uv;
+            Vector2[] uv2s = instanceMesh.uv2;
             // Receiver UV modes assign the surface's single UV to every vertex, so the whole
             // decoration samples one texel.
             if (uv1Operation == DecalUVOperation.UseReceiverUV1)
@@ -278,9 +278,9 @@ public class DetailObjects : MonoBehaviour
                     uv2s[i] = data.uv2;
                 }
             }
-            temp.uv = uv1s;
-            temp.uv2 = uv2s;
-            c.mesh = temp;
+            instanceMesh.uv = uv1s;
+            instanceMesh.uv2 = uv2s;
+            c.mesh = instanceMesh;
             // calculate SRT
             c.transform = transform.worldToLocalMatrix *
                 Matrix4x4.TRS(

@@ -28,12 +28,12 @@ public class DetailParticles : MonoBehaviour {
 	void Update () {
         // One point is picked per frame, so every particle emitted in the same frame starts from
         // that point.
-        DetailCloudInstanceData d = cloud.instanceData[Random.Range(0, cloud.instanceData.Count)];
+        DetailCloudInstanceData point = cloud.instanceData[Random.Range(0, cloud.instanceData.Count)];
         accumulator += Time.deltaTime * particleSystem.emissionRate;
         while (accumulator > 1f)
         {
-            particleSystem.Emit(cloud.transform.TransformPoint(d.position),
-                cloud.transform.TransformDirection(d.direction.normalized * particleSystem.startSpeed),
+            particleSystem.Emit(cloud.transform.TransformPoint(point.position),
+                cloud.transform.TransformDirection(point.direction.normalized * particleSystem.startSpeed),
                 particleSystem.startSize, particleSystem.startLifetime, particleSystem.startColor);
             accumulator--;
         }

@@ -114,7 +114,7 @@ public class LineSegments : MonoBehaviour
 		Vector3 d = v2 - v1;
 		float mag = d.magnitude;
 		float thisWidth = segment.width * width;
-		float length = 0;
+		float uRange = 0;
 		
 		// Coincident points give mag 0, so d and the quad become NaN.
 		d /= mag;
@@ -128,11 +128,11 @@ public class LineSegments : MonoBehaviour
 		newVertices[3] = v2 - corner;
 		
 		// U repeats along the length in width units. Mag 4, width 1 and uLength 1 give a U of 4.
-		length = mag / thisWidth / (segment.uLength * uLength);
+		uRange = mag / thisWidth / (segment.uLength * uLength);
 		newUv[0] = new Vector2 (0, 0);
 		newUv[1] = new Vector2 (0, 1);
-		newUv[2] = new Vector2 (length, 0);
-		newUv[3] = new Vector2 (length, 1);
+		newUv[2] = new Vector2 (uRange, 0);
+		newUv[3] = new Vector2 (uRange, 1);
 		
 		// Two triangles 0-1-2 and 1-3-2 cover the quad.
 		newTriangles[0] = 0;

@@ -105,11 +105,11 @@ public class bbPhysicsUtility
         // Cosine of the maximum-range elevation for a height offset; with y 0 it reduces to
         // sqrt(1/2), which is 45 degrees.
         float cos = Mathf.Sqrt((offsets + speedSqr) / (offsets + speedSqr + speedSqr));
-        float reciprocalDistXZ = cos / Mathf.Sqrt(distXZsqr);
+        float horizontalScale = cos / Mathf.Sqrt(distXZsqr);
 
-        maxArc.x = targetOffset.x * reciprocalDistXZ;
+        maxArc.x = targetOffset.x * horizontalScale;
         maxArc.y = Mathf.Sqrt(1f - cos * cos);
-        maxArc.z = targetOffset.z * reciprocalDistXZ;
+        maxArc.z = targetOffset.z * horizontalScale;
 
         return true;
     }
@@ -178,9 +178,9 @@ public class bbPhysicsUtility
             return ((speed * speed) * Mathf.Sin(2f * argElevationAngle)) / gravity;
         }
 
-        float temp = speed * Mathf.Sin(argElevationAngle);
+        float verticalSpeed = speed * Mathf.Sin(argElevationAngle);
 
-        return ((speed * Mathf.Cos(argElevationAngle)) / gravity) * (temp + Mathf.Sqrt(temp * temp - 2f * gravity * targetHeightOffset));
+        return ((speed * Mathf.Cos(argElevationAngle)) / gravity) * (verticalSpeed + Mathf.Sqrt(verticalSpeed * verticalSpeed - 2f * gravity * targetHeightOffset));
     }
 
     /// <summary>
@@ -197,8 +197,8 @@ public class bbPhysicsUtility
         float offsets = -2f * gravity * targetHeightOffset;
         float speedSqr = speed * speed;
         float cos = Mathf.Sqrt((offsets + speedSqr) / (offsets + speedSqr + speedSqr));
-        float temp = speed * Mathf.Sqrt(1 - cos * cos);
+        float verticalSpeed = speed * Mathf.Sqrt(1 - cos * cos);
 
-        return (speed * cos / gravity) * (temp + Mathf.Sqrt(temp * temp - 2f * gravity * targetHeightOffset));
+        return (speed * cos / gravity) * (verticalSpeed + Mathf.Sqrt(verticalSpeed * verticalSpeed - 2f * gravity * targetHeightOffset));
     }
 }

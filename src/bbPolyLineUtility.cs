@@ -8,18 +8,18 @@ public class bbPolyLineUtility
     /// </summary>
     public static float[] CatmullRomSpline(float[] argKnots, int argStepCount, bool argClosed)
     {
-        int knotCount = argKnots.Length - ((argClosed == true) ? (0) : (1));
+        int segmentCount = argKnots.Length - ((argClosed == true) ? (0) : (1));
 
-        if (knotCount < 1)
+        if (segmentCount < 1)
         {
             return new float[0];
         }
 
         // Each segment writes indices start+1..start+steps; only segment 0 writes its start. For
         // example, 4 open knots with 10 steps give 3 segments and 31 samples.
-        float[] spline = new float[(knotCount * argStepCount) + 1];
+        float[] spline = new float[(segmentCount * argStepCount) + 1];
 
-        for (int i = 0; i < knotCount; ++i)
+        for (int i = 0; i < segmentCount; ++i)
         {
             CatmullRomSplineSegment(spline, i * argStepCount, i, argKnots, argStepCount, argClosed);
         }
@@ -29,16 +29,16 @@ public class bbPolyLineUtility
 
     public static Vector3[] CatmullRomSpline(Vector3[] argKnots, int argStepCount, bool argClosed)
     {
-        int knotCount = argKnots.Length - (((argClosed == true) ? (0) : (1)));
+        int segmentCount = argKnots.Length - (((argClosed == true) ? (0) : (1)));
 
-        if (knotCount < 1)
+        if (segmentCount < 1)
         {
             return new Vector3[0];
         }
 
-        Vector3[] spline = new Vector3[(knotCount * argStepCount) + 1];
+        Vector3[] spline = new Vector3[(segmentCount * argStepCount) + 1];
 
-        for (int i = 0; i < knotCount; ++i)
+        for (int i = 0; i < segmentCount; ++i)
         {
             CatmullRomSplineSegment(spline, i * argStepCount, i, argKnots, argStepCount, argClosed);
         }
@@ -275,16 +275,16 @@ public class bbPolyLineUtility
     /// </summary>
     public static Vector3[] BezierSpline(Vector3[] knots, int stepCount, bool closed)
     {
-        int knotCount = knots.Length / 4;
+        int segmentCount = knots.Length / 4;
 
-        if (knotCount < 1)
+        if (segmentCount < 1)
         {
             return new Vector3[0];
         }
 
-        Vector3[] spline = new Vector3[(knotCount * stepCount) + 1];
+        Vector3[] spline = new Vector3[(segmentCount * stepCount) + 1];
 
-        for (int i = 0; i < knotCount; ++i)
+        for (int i = 0; i < segmentCount; ++i)
         {
             BezierSplineSegment(spline, i * stepCount, i, knots, stepCount, closed);
         }
