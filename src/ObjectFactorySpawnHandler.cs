@@ -205,10 +205,10 @@ public class ObjectFactorySpawnHandler
     /// </summary>
     public ObjectFactorySpawnHandler Action<T>(ObjectFactoryAction<T> action) where T : Component
     {
-        var t = Valid ? GetComponent<T>() : null;
-        if (t != null && action != null)
+        var component = Valid ? GetComponent<T>() : null;
+        if (component != null && action != null)
         {
-            action(t);
+            action(component);
         }
         return this;
     }

@@ -169,8 +169,8 @@ public class ObjectRegistry : ScriptableObject
 		ObjectRegister register = ObjectRegistry.FindRegister(argName);
 		if (register != null && register.GetObjectVariants() > 0)
 		{
-			GameObject gameObject = register.GetObject().gameObject;
-			return ObjectFactory.Prefetch(gameObject.name).Position(argPosition).Rotation(gameObject.transform.rotation).Spawn().gameObject;
+			GameObject prefab = register.GetObject().gameObject;
+			return ObjectFactory.Prefetch(prefab.name).Position(argPosition).Rotation(prefab.transform.rotation).Spawn().gameObject;
 		}
 		return null;
 	}

@@ -119,10 +119,10 @@ public class SoundFactory : MonoBehaviour {
 	}
 	
 	public static void SetVolume(string name, float volume) {
-		List<SoundFactoryChannel> c = Channels.FindAll(delegate(SoundFactoryChannel channel) { return channel.name == name; });
+		List<SoundFactoryChannel> matchingChannels = Channels.FindAll(delegate(SoundFactoryChannel channel) { return channel.name == name; });
 		
-		if(c != null && c.Count > 0) {
-			c.ForEach(delegate(SoundFactoryChannel channel) { channel.volume = volume;});
+		if(matchingChannels != null && matchingChannels.Count > 0) {
+			matchingChannels.ForEach(delegate(SoundFactoryChannel channel) { channel.volume = volume;});
 		}
 		else {
 			// Every channel sharing the name is updated, as several factories may define the same

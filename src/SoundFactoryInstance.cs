@@ -454,18 +454,18 @@ public class SoundFactoryInstance:MonoBehaviour
 	{
 		float initVolume = Volume;
 
-		BBJuiceOptions o = BBJuice.Options;
-		if( !useTimeScale )o.RealTime();
+		BBJuiceOptions options = BBJuice.Options;
+		if( !useTimeScale )options.RealTime();
 
 		if( autoDestroyOnSilence && target <= 0.0f )
-			o.CallbackEnd( delegate(System.Object obj){ RemoveSound(); } );
+			options.CallbackEnd( delegate(System.Object obj){ RemoveSound(); } );
 
 		return 
 			BBJuice.Juice(
 				this,
 				delegate(float t) { Volume = BBMath.Lerp(initVolume, target, t); },
 				time,
-				o.Single("fade"));
+				options.Single("fade"));
 	}
 
 	public Coroutine Fade(float target, float time)
